@@ -1,0 +1,9 @@
+using UnityFramework;
+
+public class DailyGoods : Goods
+{
+    public DailyGoods(GoodsData data)
+        : base(data)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DailyUseShelves : Shelves
+{
+    public DailyUseShelves(ShelvesData data) : base(data)
+    {
+    }
+}

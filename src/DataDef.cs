@@ -1,0 +1,10 @@
+public enum BgType
+{
+    OK,
+    Warn,
+    Error
+}
+
+public class DataDef
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityFramework;
+
+public class ParentCenter : RecommendInfo
+{
+    public string Icon;
+}

@@ -1,0 +1,83 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
+
+public class UIClothesBuy : UIBase
+{
+	[SerializeField]
+	private Button _showClothesBtn;
+
+	[SerializeField]
+	private Button _showShoeshatsBtn;
+
+	public override void OnBackPressed()
+	{
+	}
+
+	public override void OnCreate()
+	{
+		base.OnCreate();
+		_showClothesBtn.onClick.AddListener(OnShowClothesBtnClicked);
+		_showShoeshatsBtn.onClick.AddListener(OnShowShoeshatsBtnClicked);
+	}
+
+	public override void OnVisible()
+	{
+		base.OnVisible();
+		_showShoeshatsBtn.gameObject.SetActive(true);
+		_showClothesBtn.gameObject.SetActive(false);
+	}
+
+	private void OnShowClothesBtnClicked()
+	{
+		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		{
+			MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
+			if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
+			{
+				MonoSingleton<GuideManager>.Instance.CloseGuide();
+			}
+		}
+		else if (MonoSingleton<GuideManager>.Instance.AutoShow)
+		{
+			MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+		}
+		_showShoeshatsBtn.gameObject.SetActive(true);
+		_showClothesBtn.gameObject.SetActive(false);
+		BroadcastManager.Broadcast(2018);
+		UmengHandle.Instance.Event(UmengEvent.clothes_change_shelves);
+	}
+
+	private void OnShowShoeshatsBtnClicked()
+	{
+		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		{
+			MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
+			if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
+			{
+				MonoSingleton<GuideManager>.Instance.CloseGuide();
+			}
+		}
+		else if (MonoSingleton<GuideManager>.Instance.AutoShow)
+		{
+			MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+		}
+		_showShoeshatsBtn.gameObject.SetActive(false);
+		_showClothesBtn.gameObject.SetActive(true);
+		BroadcastManager.Broadcast(2019);
+		UmengHandle.Instance.Event(UmengEvent.clothes_change_shelves);
+	}
+
+	public void ShowShelvesBtnClickGuide()
+	{
+		Vector3 vector = UIManager.Instance.UICamera().WorldToScreenPoint(_showShoeshatsBtn.transform.position);
+		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		{
+			MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, -1, vector, default(Vector3));
+		}
+		else
+		{
+			MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, 8f, vector, default(Vector3));
+		}
+	}
+}

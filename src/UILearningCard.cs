@@ -1,0 +1,59 @@
+using UnityEngine; 
+using UnityEngine.UI;
+
+using UnityFramework;
+
+/// <summary>
+/// 学习卡的UI
+/// </summary>
+public class UILearningCard : UIBase
+{
+    [SerializeField]
+    private Button _homeBtn;
+    [SerializeField]
+    private LearningCardScrollView _scrollView;
+
+    public override void OnCreate()
+    {
+        base.OnCreate();
+        _homeBtn.onClick.AddListener(OnHomeBtnClick);
+    }
+
+    public override void OnVisible()
+    {
+        base.OnVisible();
+        BroadcastManager.Broadcast<bool>(2003, false);
+        AudioManager.Instance.PushMusic();
+        SpwanLearningCard();
+    }
+
+    public override void OnStop()
+    {
+        base.OnStop();
+        _scrollView.DestroyCardMeshCache();
+        Resources.UnloadUnusedAssets();
+        AudioManager.Instance.PlayMusic();
+        BroadcastManager.Broadcast(2005);
+    }
+
+    public override void OnBackPressed()
+    {
+        OnHomeBtnClick();
+    }
+
+    private void OnHomeBtnClick()
+    {
+        BroadcastManager.Broadcast<bool>(2003, true);
+        UIManager.Instance.CloseUI(this);
+    }
+
+    /// <summary>
+    /// 生成学习卡片
+    /// </summary>
+    private void SpwanLearningCard()
+    {
+        _scrollView.SetItemData();
+        _scrollView.ResortPage();
+        _scrollView.LoadCardMesh();
+    }
+}

@@ -1,0 +1,156 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityFramework;
+
+public class UISupermarketNear : UIBase, IPointerDownHandler
+{
+    [SerializeField] private Button _returnBtn;
+
+
+    [SerializeField] private GameObject _upGuidepost;
+    [SerializeField] private GameObject _downGuidepost;
+    /// <summary>
+    /// 左右按钮禁用态显示
+    /// </summary>
+    [SerializeField] private GameObject _leftGuidepost;
+    [SerializeField] private GameObject _rightGuidepost;
+
+    /// <summary>
+    /// 系统调用-组件初始化
+    /// </summary>
+    public override void OnCreate()
+    {
+        base.OnCreate();
+        _returnBtn.onClick.AddListener(OnReturnBtnClicked);
+    }
+
+    public override void OnVisible()
+    {
+        base.OnVisible();
+        BroadcastManager.AddListener<bool>((ushort)BroadcastType.ShowV3Guidepost, ShowGuidepost);
+        BroadcastManager.AddListener<bool>((ushort) BroadcastType.SetLeftGuidepost, SetLeftGuidepostState);
+        BroadcastManager.AddListener<bool>((ushort) BroadcastType.SetRightGuidepost, SetRightGuidepostState);
+        BroadcastManager.AddListener((ushort) BroadcastType.HideV3Guidepost, HideGuidepost);
+    }
+
+    public override void OnStop()
+    {
+        base.OnStop();
+        HideGuidepost();
+        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.ShowV3Guidepost, ShowGuidepost);
+        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.SetLeftGuidepost, SetLeftGuidepostState);
+        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.SetRightGuidepost, SetRightGuidepostState);
+        BroadcastManager.RemoveListener((ushort) BroadcastType.HideV3Guidepost, HideGuidepost);
+    }
+
+    public override void OnBackPressed() { }
+
+    private void OnReturnBtnClicked()
+    {
+        if (_handelAble)
+        {
+            BroadcastManager.Broadcast((ushort)BroadcastType.SupermarketNearReturn);
+            if (MonoSingleton<GuideManager>.Instance.GuideShow)
+            {
+                MonoSingleton<GuideManager>.Instance.CloseGuide();
+            }
+            if (MonoSingleton<GuideManager>.Instance.EffectShow)
+            {
+                MonoSingleton<GuideManager>.Instance.CloseEffect();
+            }
+            if (MonoSingleton<GuideManager>.Instance.AutoShow)
+            {
+                MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            }
+        }
+    }
+
+
+    public void SetLeftGuidepostState(bool isOn)
+    {
+        _leftGuidepost.gameObject.SetActive(isOn);
+    }
+
+    public void SetRightGuidepostState(bool isOn)
+    {
+        _rightGuidepost.gameObject.SetActive(isOn);
+        if (!isOn && MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerRightMove)
+        {
+            MonoSingleton<GuideManager>.Instance.CloseGuide();
+        }
+    }
+
+    public void ShowGuidepost(bool isUp)
+    {
+        if (isUp)
+        {
+            _upGuidepost.SetActive(true);
+        }
+        else
+        {
+            _downGuidepost.SetActive(true);
+        }
+    }
+
+    private void HideGuidepost()
+    {
+        _upGuidepost.SetActive(false);
+        _downGuidepost.SetActive(false);
+        if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
+        {
+            MonoSingleton<GuideManager>.Instance.CloseGuide();
+        }
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        GameObject curRaycast = eventData.pointerCurrentRaycast.gameObject;
+        if (curRaycast.Equals(_upGuidepost) || curRaycast.Equals(_downGuidepost))
+        {
+            if (MonoSingleton<GuideManager>.Instance.GuideShow
+                && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove)
+                && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
+            {
+                MonoSingleton<GuideManager>.Instance.CloseGuide();
+                MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_CustomerDownMove,true);
+            }
+            HideGuidepost();
+            BroadcastManager.Broadcast((ushort)BroadcastType.SupermarketNearGuidepostClicked);
+        }
+    }
+
+    public void ShowRightBtnGuide()
+    {
+        if (!_rightGuidepost.activeInHierarchy)
+        {
+            return;
+        }
+        Vector3 rightBtnScreenPos = UIManager.Instance.UICamera().WorldToScreenPoint(_rightGuidepost.transform.position);
+        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_CustomerRightMove, EGUIDETYPE.Click, -1, rightBtnScreenPos, Vector3.zero, EGESTURESHOWTYPE.Left);
+    }
+
+    public void ShowDownBtnGuide()
+    {
+        if (!_downGuidepost.activeInHierarchy)
+        {
+            return;
+        }
+        Vector3 downBtnScreenPos =
+            UIManager.Instance.UICamera()
+                .WorldToScreenPoint(_downGuidepost.transform.position + new Vector3(0f, 50f, 0f));
+        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_CustomerDownMove, EGUIDETYPE.Click, -1,
+            downBtnScreenPos, Vector3.zero, EGESTURESHOWTYPE.Up);
+    }
+
+    public bool HitRightBtn(Vector2 screenPos)
+    {
+        Vector2 rightBtnScreenPos = UIManager.Instance.UICamera().WorldToScreenPoint(_rightGuidepost.transform.position);
+        return Vector2.Distance(rightBtnScreenPos, screenPos) <= 50f;
+    }
+
+    public void SetReturnBtnState(bool isOn)
+    {
+        _returnBtn.gameObject.SetActive(isOn);
+    }
+}
