@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityFramework;
-using UnityFramework.Machine;
 
 public class BuyStepManager : ShelvesStepManager {
 

@@ -1,10 +1,3 @@
-public enum BgType
-{
-    OK,
-    Warn,
-    Error
-}
-
 public class DataDef
 {
 }

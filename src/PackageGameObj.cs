@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityFramework;
-using SP.UI;
 using DG.Tweening;
 
 /// <summary>

@@ -2,7 +2,6 @@
  * Holds the current game step and tutorial guide key in a singleton that is created on first
  * access; changing to a different step resets the guide key to -1.
  */
-using EnumType;
 using UnityEngine;
 
 public class ProxyGame : ProxyBase

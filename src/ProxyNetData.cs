@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
 using UnityFramework;
 
 public class ProxyNetData : ProxyBase

@@ -1,10 +1,20 @@
 using UnityFramework;
 
 /// <summary>
-/// 分享信息
+/// 分享信息; every string starts empty, so a share whose Info is never set stops early in every
+/// share method.
 /// </summary>
 public class ShareInfo : RecommendInfo
 {
+    public int GoodId = 0;
+
+    public ShareInfo()
+    {
+        Info = "";
+        ImageURL = "";
+        Title = "";
+        URL = "";
+    }
 
     public string DownLoadQRURL;
 

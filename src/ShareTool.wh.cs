@@ -232,16 +232,3 @@ public class ShareTool : MonoBehaviour
 
 }
 
-
-/// <summary>
-/// Plain data for one share; every string defaults to empty, so a share whose Info is never set
-/// stops early in every share method.
-/// </summary>
-public class ShareInfo
-{
-    public string Info = "";
-    public string ImageURL = "";
-    public string Title = "";
-    public string URL = "";
-    public int GoodId = 0;
-}

@@ -10,12 +10,6 @@ using System.Collections;
 using UnityFramework;
 using Debug = UnityEngine.Debug;
 
-public enum PrivacyType
-{
-    Privacy,
-    UseAgreement
-}
-
 public class UIPrivacy : UIBase
 {
 

@@ -12,11 +12,13 @@ using DG.Tweening;
 
 #region BgType 背景类型枚举
 /// <summary>
-/// Normal is the only member, so every value, including an unset default, reads as Normal.
+/// Normal is 0, so an unset default reads as Normal.
 /// </summary>
 public enum BgType
 {
     Normal = 0,
+    Warn,
+    Error,
 }
 #endregion
 

@@ -72,10 +72,14 @@ namespace UnityEngine
 
         internal byte[] _data;
 
+        /// <summary>Keeps the bytes; a PNG gives its width and height from its header, anything else is no picture.</summary>
         public bool LoadImage(byte[] data)
         {
             _data = data;
-            return data != null && data.Length > 0;
+            bool png = data != null && data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
+            width = png ? data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19] : 0;
+            height = png ? data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23] : 0;
+            return png;
         }
     }
 
@@ -238,5 +242,22 @@ namespace UnityEngine
     public enum TextAnchor
     {
         MiddleCenter = 4,
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Plays nothing: it keeps its clip, volume and loop, and whether it was told to play.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = clip != null; }
     }
 }

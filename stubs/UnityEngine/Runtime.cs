@@ -88,6 +88,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string productName { get { return "Supermarket"; } }
         public static string version { get { return "1.0.0"; } }
         public static void Quit()
@@ -122,6 +123,17 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && _pressed && _frame == Engine._frame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && _up && _frame == Engine._frame; }
         public static float GetAxis(string axisName) { return 0f; }
+        public static bool GetKeyDown(KeyCode key) { return _keyFrame == Engine._frame && _key == key; }
+
+        static KeyCode _key;
+        static int _keyFrame;
+
+        /// <summary>The host's part: a key (the phone's back key is Escape) is pressed, seen by the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            _key = key;
+            _keyFrame = Engine._frame + 1;
+        }
 
         /// <summary>The host's part: a finger goes down (true) or up (false) at a screen point, seen by the next frame.</summary>
         public static void Touch(Vector3 position, bool down)
@@ -132,6 +144,12 @@ namespace UnityEngine
             _down = down;
             _frame = Engine._frame + 1;
         }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27,
     }
 
     public static class LayerMask
