@@ -51,12 +51,12 @@ public class BabyDataPanel : MonoBehaviour
         Refresh();
         gameObject.SetActive(true);
         _handleAble = true;
-        BroadcastManager.AddListener<string>((int)BROADCASTTYPE.AVATAR_CALLBACK, OnAvaterCallBack);
+        BroadcastManager.AddListener<string>((ushort)EBROADCASTEVENT_DEVICE.AvatarCallback, OnAvaterCallBack);
     }
 
     public void Close()
     {
-        BroadcastManager.RemoveListener<string>((int)BROADCASTTYPE.AVATAR_CALLBACK, OnAvaterCallBack);
+        BroadcastManager.RemoveListener<string>((ushort)EBROADCASTEVENT_DEVICE.AvatarCallback, OnAvaterCallBack);
         if (ChooseHeadPanel.activeSelf)
         {
             ShwoHeadList(false);

@@ -21,7 +21,7 @@ public class BuyStepManager : ShelvesStepManager {
 
     protected virtual void BuyAnimOver() {
         if (_curBuyGoods.GoodsState != EGOODSSTATE.Buy) {
-            BroadcastManager.Broadcast<string>(BroadCastType.BuyCountAdd, _curBuyGoods.GoodsName);
+            BroadcastManager.Broadcast<string>((ushort)EBROADCASTEVENT_UI.UIShoppingList_GoodsBuyEnough, _curBuyGoods.GoodsName);
             CheckEndBuy();
         }
         _curBuyGoods = null;

@@ -320,7 +320,7 @@ public class CakeBuyStepManager: BuyStepManager
         _gameCamera.transform.position = buyCamTrans.position;
         _gameCamera.transform.rotation = buyCamTrans.rotation;
         _gameCamera.fieldOfView = buyCamTrans.GetComponent<Camera>().fieldOfView;
-        BroadcastManager.Broadcast((ushort)EBROADCAST.ChangeFloating, ESHELVESTYPE.Cake);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Cake);
         BeginBuy();
     }
 
@@ -378,7 +378,7 @@ public class CakeBuyStepManager: BuyStepManager
         base.QuitStep();
         GoodsCache.Instance.DisposeResources(_disposeGoodsList);
         
-        BroadcastManager.Broadcast((ushort)EBROADCAST.ChangeFloating, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     public override void OnClick(Vector2 clickPos)
@@ -506,7 +506,7 @@ public class CakeBuyStepManager: BuyStepManager
 
         if (bAllFinish)
         {
-            BroadcastManager.Broadcast((ushort)EBROADCAST.OnShoppingList_OnObjBuy, _curCakeAnchor.GoodsName);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_GoodsBuyEnough, _curCakeAnchor.GoodsName);
             CheckEndBuy();
         }
     }

@@ -52,7 +52,7 @@ public class CakeIceListScrollView : UIScrollView
         if (_itemList.Count > index && _itemList[index] != null)
         {
             _lastSelect = index;
-            BroadcastManager.Broadcast((ushort)MessageId.ChangeCakeTopping, _itemList[index].GoodsName);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.SelectCakeOrIceOnePart, _itemList[index].GoodsName);
         }
     }
 

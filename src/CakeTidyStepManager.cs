@@ -22,7 +22,7 @@ public class CakeTidyStepManager : TidyStepManager {
         if (_cakeList == null || _cakeList.Count <= 0) {
             _cakeList = new List<GoodsData>();
             for (int i = 0; i < XmlManager.Instance.GoodsData.GoodsDataList.Count; i++) {
-                if (XmlManager.Instance.GoodsData.GoodsDataList[i].ShelvesType == (int)ESHELVESTYPE.QLDG) {
+                if (XmlManager.Instance.GoodsData.GoodsDataList[i].ShelvesType == (int)ESHELVESTYPE.Cake) {
                     _cakeList.Add(XmlManager.Instance.GoodsData.GoodsDataList[i]);
                 }
             }
@@ -50,7 +50,7 @@ public class CakeTidyStepManager : TidyStepManager {
     public override void BeginStep() {
         base.BeginStep();
 
-        BroadcastManager.AddListener(BroadcastID.ID_COMPLETECAKEPAR, CompleteCurrentPart);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart, CompleteCurrentPart);
 
         _canDrag = false;
         _click = false;
@@ -76,7 +76,7 @@ public class CakeTidyStepManager : TidyStepManager {
     public override void QuitStep() {
         base.QuitStep();
 
-        BroadcastManager.RemoveListener(BroadcastID.ID_COMPLETECAKEPAR, CompleteCurrentPart);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart, CompleteCurrentPart);
 
         //商品卸载
         MonoSingleton<GoodsCache>.Instance.DisposeResources(_cakeList);
@@ -186,7 +186,7 @@ public class CakeTidyStepManager : TidyStepManager {
         if (_curSelectGoods != null) {
             Destroy(_curSelectGoods.gameObject);
         } else {
-            BroadcastManager.Broadcast(BroadcastID.ID_CAKEPARSTART);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowCompleteBtn);
         }
 
         _curSelectGoodsName = goodsName;
@@ -225,7 +225,7 @@ public class CakeTidyStepManager : TidyStepManager {
         }
 
         //显示下一引导
-        BroadcastManager.Broadcast(BroadcastID.ID_CAKESTAGE, _stage);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowNextGoodsList, _stage);
 
         if (MonoSingleton<GuideManager>.Instance.GuideShow) {
             MonoSingleton<GuideManager>.Instance.CloseGuide();

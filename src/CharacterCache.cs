@@ -48,7 +48,7 @@ public class CharacterCache : MonoSingleton<CharacterCache>
     /// <param name="loadItem"></param>
     private void LoadResoucesDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.ASSET_STAGE_COMPLETE_SUCCESS)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             StartCoroutine(DelayAddNewRes(loadItem));
         }

@@ -129,8 +129,8 @@ public class ClothesBuyStepManager : BuyStepManager
     {
         base.BeginStep();
 
-        BroadcastManager.AddListener(EMESSAGE.ClothesBuy_ShowShoeshatsShelves, ShowShoeshatsShelves);
-        BroadcastManager.AddListener(EMESSAGE.ClothesBuy_ShowClothesShelves, ShowClothesShelves);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.ShowShoeshatsShelves, ShowShoeshatsShelves);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.ShowClothesShelves, ShowClothesShelves);
 
         _clothesShelves.ShelvesShow();
         _shoeshatsShelves.ShelvesHide();
@@ -151,7 +151,7 @@ public class ClothesBuyStepManager : BuyStepManager
         _gameCamera.transform.position = buyCamera.position;
         _gameCamera.transform.rotation = buyCamera.rotation;
         _gameCamera.fieldOfView = buyCamera.GetComponent<Camera>().fieldOfView;
-        BroadcastManager.Broadcast(EMESSAGE.MAIN_HIDE_BUTTON, ESHELVESTYPE.Clothes);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Clothes);
 
         BeginBuy();
     }
@@ -174,10 +174,10 @@ public class ClothesBuyStepManager : BuyStepManager
             _shoeshatsShelves = null;
         }
 
-        BroadcastManager.RemoveListener(EMESSAGE.ClothesBuy_ShowShoeshatsShelves, ShowShoeshatsShelves);
-        BroadcastManager.RemoveListener(EMESSAGE.ClothesBuy_ShowClothesShelves, ShowClothesShelves);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.ShowShoeshatsShelves, ShowShoeshatsShelves);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.ShowClothesShelves, ShowClothesShelves);
 
-        BroadcastManager.Broadcast(EMESSAGE.MAIN_HIDE_BUTTON, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
         UIManager.Instance.CloseUI(EUITYPE.ClothesBuy, null);
 
         Resources.UnloadUnusedAssets();

@@ -65,9 +65,9 @@ public class ClothesTidyStepManager : TidyStepManager
     {
         base.BeginStep();
 
-        BroadcastManager.AddListener<int>(EMESSAGE.ClothesTidy_ModelRotateAround, ModelRotateAround);
-        BroadcastManager.AddListener<string, EBODYPARTTYPE>(EMESSAGE.ClothesTidy_WearOrTakeoffClothes, WearOrTakeoffClothes);
-        BroadcastManager.AddListener(EMESSAGE.ClothesTidy_EndTidy, EndTidy);
+        BroadcastManager.AddListener<int>((ushort)EBROADCASTEVENT_GAME.ModelRotateAround, ModelRotateAround);
+        BroadcastManager.AddListener<string, EBODYPARTTYPE>((ushort)EBROADCASTEVENT_GAME.ModelWearOrTakeoffClothes, WearOrTakeoffClothes);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.QuitClothesTidy, EndTidy);
 
         //相机视角移动
         Transform buyCamera = _shelvesScene.ArchorDic["TidyCamera"] as Transform;
@@ -86,9 +86,9 @@ public class ClothesTidyStepManager : TidyStepManager
 
         Destroy(_shelvesScene.gameObject);
 
-        BroadcastManager.RemoveListener<int>(EMESSAGE.ClothesTidy_ModelRotateAround, ModelRotateAround);
-        BroadcastManager.RemoveListener<string, EBODYPARTTYPE>(EMESSAGE.ClothesTidy_WearOrTakeoffClothes, WearOrTakeoffClothes);
-        BroadcastManager.RemoveListener(EMESSAGE.ClothesTidy_EndTidy, EndTidy);
+        BroadcastManager.RemoveListener<int>((ushort)EBROADCASTEVENT_GAME.ModelRotateAround, ModelRotateAround);
+        BroadcastManager.RemoveListener<string, EBODYPARTTYPE>((ushort)EBROADCASTEVENT_GAME.ModelWearOrTakeoffClothes, WearOrTakeoffClothes);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.QuitClothesTidy, EndTidy);
 
         //回收货架缓存
         GoodsCache.Instance.DisposeResources(_clothesList);

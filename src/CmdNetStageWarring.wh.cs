@@ -20,7 +20,7 @@ public class CmdNetStageWarring
     /// </summary>
     public static bool CheckNetStage()
     {
-        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.None)
+        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NoneNetwork)
         {
             return false;
         }
@@ -100,11 +100,11 @@ public class CmdNetStageWarring
     /// </summary>
     public static void NetworkStageChangedToast(ENETWORKTYPE lastStage, ENETWORKTYPE currentType)
     {
-        if (lastStage == ENETWORKTYPE.None && currentType == ENETWORKTYPE._3G4G)
+        if (lastStage == ENETWORKTYPE.NoneNetwork && currentType == ENETWORKTYPE.MOBILE)
         {
             ShowToast("当前正在使用流量");
         }
-        else if (lastStage != ENETWORKTYPE.None && currentType == ENETWORKTYPE.None)
+        else if (lastStage != ENETWORKTYPE.NoneNetwork && currentType == ENETWORKTYPE.NoneNetwork)
         {
             ShowToast("当前无网络");
         }

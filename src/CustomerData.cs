@@ -48,7 +48,7 @@ public class CustomerData
         {
             ESHELVESTYPE type = (ESHELVESTYPE)XmlManager.Instance.ShelvesData.ShelvesDataList[i].ShelvesType;
 
-            if (MonoSingleton<ScoreManager>.Instance.GetShelvesState(type) == EHADSHELVES.UnSuccess)
+            if (MonoSingleton<ScoreManager>.Instance.GetShelvesState(type) == ESHELVESSTATE.Lock)
             {
                 RemoveShelvesAllGoods(goodsList, type);
             }

@@ -77,7 +77,7 @@ public class DrinkShelves : Shelves
         }
         for (int i = 0; i < _allGoods.Count; i++)
         {
-            EGOODSTEMPERATURE goodsTemperature = i < 6 ? EGOODSTEMPERATURE.Normal : EGOODSTEMPERATURE.Low;
+            EGOODSTEMPERATURE goodsTemperature = i < 6 ? EGOODSTEMPERATURE.Normal : EGOODSTEMPERATURE.Ice;
             bool inShoppingList = false;
             for (int j = 0; j < data.Length; j++)
             {

@@ -460,7 +460,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
     private void LoadTrashDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.EAssetLoadFinish)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _trash = GameObject.Instantiate((GameObject)loadItem.AssetObjectDic[loadItem.AssetNameList[0]]).transform;
             Transform parent = _shelvesScene.ArchorDic["TrashPos"] as Transform;
@@ -479,7 +479,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
     private void LoadBarrowDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.EAssetLoadFinish)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _barrow = GameObject.Instantiate((GameObject)loadItem.AssetObjectDic[loadItem.AssetNameList[0]]).GetComponent<Transform>();
             Transform parent = _shelvesScene.ArchorDic["BarrowPos"] as Transform;
@@ -497,7 +497,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
     private void LoadScannerDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.EAssetLoadFinish)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _scanner = GameObject.Instantiate((GameObject)loadItem.AssetObjectDic[loadItem.AssetNameList[0]]).GetComponent<ScannerMotion>();
             Transform parent = _shelvesScene.ArchorDic["ScannerPos"] as Transform;

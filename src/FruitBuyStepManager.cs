@@ -36,7 +36,7 @@ public class FruitBuyStepManager : BuyStepManager {
     public override void BeginStep () {
         base.BeginStep ();
 
-        BroadcastManager.Broadcast ((ushort)EBROADCAST.GAMESTEP_SHELVES_BEGIN, ESHELVESTYPE.Fruit);
+        BroadcastManager.Broadcast ((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Fruit);
 
         Transform cameraArchor = _shelvesScene.ArchorDic["BuyCamera"] as Transform;
         _gameCamera.transform.position = cameraArchor.position;
@@ -62,7 +62,7 @@ public class FruitBuyStepManager : BuyStepManager {
     public override void QuitStep () {
         base.QuitStep ();
 
-        BroadcastManager.Broadcast ((ushort)EBROADCAST.GAMESTEP_SHELVES_BEGIN, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast ((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     public override void OnClick (Vector2 clickPos) {

@@ -277,7 +277,7 @@ public class FruitTidyStepManager : TidyStepManager {
     }
 
     private void LoadTrashDone (AssetItem loadItem) {
-        if (loadItem.AssetStage == EASSETSTAGE.Load) {
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded) {
             _trash = Object.Instantiate<GameObject> (loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject).transform;
             Transform trashPos = _shelvesScene.ArchorDic["TrashPos"] as Transform;
             _trash.SetParent (trashPos);
@@ -292,7 +292,7 @@ public class FruitTidyStepManager : TidyStepManager {
     }
 
     private void LoadBarrowDone (AssetItem loadItem) {
-        if (loadItem.AssetStage == EASSETSTAGE.Load) {
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded) {
             _barrow = (Object.Instantiate<GameObject> (loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject)).GetComponent<Transform> ();
             Transform barrowPos = _shelvesScene.ArchorDic["BarrowPos"] as Transform;
             _barrow.transform.SetParent (barrowPos);

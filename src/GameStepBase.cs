@@ -74,7 +74,7 @@ public class GameStepBase : MonoBehaviour, IGameStep {
     }
 
     protected void LoadAudioEffectDone (AssetItem loadItem) {
-        if (loadItem.AssetStage == EASSETSTAGE.Load) {
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded) {
             _audioEffectDic.Clear ();
             for (int i = 0; i < loadItem.AssetNameList.Count; i++) {
                 AudioClip clip = loadItem.AssetObjectDic[loadItem.AssetNameList[i]] as AudioClip;

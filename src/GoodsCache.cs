@@ -53,7 +53,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     /// <param name="hotUpdate">true检查更新，false直接加载</param>
     /// <param name="delaySpawn">延帧实例化</param>
     /// <returns></returns>
-    public IEnumerator LoadResouces(Dictionary<ESHELVESTYPE , List<string>> resShouldLoadDic, bool hotUpdate, bool delaySpawn = false)
+    public IEnumerator LoadResouces(Dictionary<ESHELVESTYPE , List<string>> resShouldLoadDic, bool hotUpdate = true, bool delaySpawn = false)
     {
         _delaySpawn = delaySpawn;
         var keys = new ESHELVESTYPE[resShouldLoadDic.Keys.Count];
@@ -80,7 +80,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     /// <param name="loadItem"></param>
     private void LoadResoucesDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.ASSET_STAGE_COMPLETE_SUCCESS)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             if (_delaySpawn)
             {

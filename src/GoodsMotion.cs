@@ -116,7 +116,7 @@ public class GoodsMotion : MotionComponent
         base.OnClick(clickPos);
 
         Vector3 pos = Vector3.zero;
-        var trans = CommonUtil.RayHitTransform(clickPos, out pos, LayerMask.NameToLayer("Barrow"));
+        var trans = CommonUtil.RayHitTransform(clickPos, ref pos, LayerMask.NameToLayer("Barrow"));
         if (trans != null && trans.gameObject.CompareTag("Goods"))
         {
             GoodsMotion p = trans.GetComponent<GoodsMotion>();

@@ -188,7 +188,7 @@ public class GuideManager : MonoSingleton<GuideManager> {
 	/// </summary>
 	/// <param name="guideName"></param>
 	/// <param name="guided"></param>
-	public void SetGuideState(EGUIDENAME guideName, bool guided) {
+	public void SetGuideState(EGUIDENAME guideName, bool guided = true) {
 		if (!_guideStateDic.ContainsKey(guideName)) {
 			return;
 		}

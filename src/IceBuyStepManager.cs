@@ -361,7 +361,7 @@ public class IceBuyStepManager : BuyStepManager
         _gameCamera.transform.rotation = beginCamTrans.rotation;
         _gameCamera.fieldOfView = beginCamTrans.GetComponent<Camera>().fieldOfView;
 
-        BroadcastManager.Broadcast(BroadcastType.ShowBuyCakeTip, ESHELVESTYPE.Ice);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Ice);
 
         //有箭头指
         BeginBuy();
@@ -422,7 +422,7 @@ public class IceBuyStepManager : BuyStepManager
 
         MonoSingleton<GoodsCache>.Instance.DisposeResources(_disposeGoodsList);
 
-        BroadcastManager.Broadcast(BroadcastType.ShowBuyCakeTip, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     //玩家点击场景事件
@@ -561,7 +561,7 @@ public class IceBuyStepManager : BuyStepManager
 
         if (over)
         {
-            BroadcastManager.Broadcast<string>(BroadcastType.CakeShowed, _curCakeAnchor.GoodsName);
+            BroadcastManager.Broadcast<string>((ushort)EBROADCASTEVENT_UI.UIShoppingList_GoodsBuyEnough, _curCakeAnchor.GoodsName);
             CheckEndBuy();
         }
     }

@@ -72,7 +72,7 @@ public class IceTidyStepManager : TidyStepManager
     {
         base.BeginStep();
 
-        BroadcastManager.AddListener((ushort)EBROADCASTTYPE.CompleteCurrentPart, CompleteCurrentPart);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart, CompleteCurrentPart);
 
         _canDrag = false;
 
@@ -118,7 +118,7 @@ public class IceTidyStepManager : TidyStepManager
     {
         base.QuitStep();
   
-        BroadcastManager.RemoveListener((ushort)EBROADCASTTYPE.CompleteCurrentPart, CompleteCurrentPart);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart, CompleteCurrentPart);
 
         GoodsCache.Instance.DisposeResources(_goodsList);
 
@@ -224,7 +224,7 @@ public class IceTidyStepManager : TidyStepManager
             EndTidy();
         }
 
-        BroadcastManager.Broadcast((ushort)EBROADCASTTYPE.GAME_CAKE_STEP_STAGE, _stage);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowNextGoodsList, _stage);
 
         if (GuideManager.Instance.GuideShow)
             GuideManager.Instance.CloseGuide();
@@ -278,7 +278,7 @@ public class IceTidyStepManager : TidyStepManager
         if (_curSelectGoods != null)
             GameObject.Destroy(_curSelectGoods.gameObject);
         else
-            BroadcastManager.Broadcast((ushort)EBROADCASTTYPE.GAME_CAKE_SELECT_FIRST_PART);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowCompleteBtn);
 
         if (!_curCup.activeSelf)
             _curCup.SetActive(true);

@@ -73,8 +73,8 @@ public class InsideManager : GameStepBase
             _noInCharList.Add(_charNames[i]);
         }
 
-        BroadcastManager.AddListener((ushort)EBROADCAST.SHOPPING_FINISH, ShoppingFinish);
-        BroadcastManager.AddListener((ushort)EBROADCAST.DEACTIVE_INSIDE_SCENE, DeactiveInsideScene);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.ShoppingFinish, ShoppingFinish);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.DeactiveInsideScene, DeactiveInsideScene);
     }
 
     public override IEnumerator Prepare(object customPar = null)
@@ -145,12 +145,12 @@ public class InsideManager : GameStepBase
         Debug.Log("Inside Manager Begin");
 
         // 监听广播消息
-        BroadcastManager.AddListener((ushort)EBROADCAST.LEAVE_SUPERMARKET, LeaveSupermarket);
-        BroadcastManager.AddListener((ushort)EBROADCAST.QUIT_SHOPPING_CLICK, OnQuitShoppingClick);
-        BroadcastManager.AddListener((ushort)EBROADCAST.GOTO_LINK_POINT, GotoLinkPoint);
-        BroadcastManager.AddListener<ESHELVESTYPE>((ushort)EBROADCAST.GOTO_SHELVES_POINT, GotoShelvesPoint);
-        BroadcastManager.AddListener((ushort)EBROADCAST.PLAY_GET_HEART_AUDIO, PlayGetHeartWayAudio);
-        BroadcastManager.AddListener((ushort)EBROADCAST.GET_HEART_AUDIO_DONE, GetHeartWayAudioDone);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.LeaveSupermarket, LeaveSupermarket);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick, OnQuitShoppingClick);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.CustomerUpOrDown, GotoLinkPoint);
+        BroadcastManager.AddListener<ESHELVESTYPE>((ushort)EBROADCASTEVENT_GAME.CustomerGotoShelves, GotoShelvesPoint);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, PlayGetHeartWayAudio);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudioDone, GetHeartWayAudioDone);
 
         _customerMaxCnt = MonoSingleton<ScoreManager>.Instance.MaxCustomerCnt;
 
@@ -184,7 +184,7 @@ public class InsideManager : GameStepBase
             }
             if (_curCustomer.CurEnterShelves == ESHELVESTYPE.Clothes)
             {
-                BroadcastManager.Broadcast((ushort)EBROADCAST.OPEN_SHELVES_TIDY_GUIDE, true);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, true);
             }
 
             _curCustomer.Pack(GameObject.Instantiate(_packageContainerPfb), () =>
@@ -313,12 +313,12 @@ public class InsideManager : GameStepBase
         base.QuitStep();
 
         // 移除事件监听广播消息
-        BroadcastManager.RemoveListener((ushort)EBROADCAST.LEAVE_SUPERMARKET, LeaveSupermarket);
-        BroadcastManager.RemoveListener((ushort)EBROADCAST.QUIT_SHOPPING_CLICK, OnQuitShoppingClick);
-        BroadcastManager.RemoveListener((ushort)EBROADCAST.GOTO_LINK_POINT, GotoLinkPoint);
-        BroadcastManager.RemoveListener<ESHELVESTYPE>((ushort)EBROADCAST.GOTO_SHELVES_POINT, GotoShelvesPoint);
-        BroadcastManager.RemoveListener((ushort)EBROADCAST.PLAY_GET_HEART_AUDIO, PlayGetHeartWayAudio);
-        BroadcastManager.RemoveListener((ushort)EBROADCAST.GET_HEART_AUDIO_DONE, GetHeartWayAudioDone);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.LeaveSupermarket, LeaveSupermarket);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick, OnQuitShoppingClick);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.CustomerUpOrDown, GotoLinkPoint);
+        BroadcastManager.RemoveListener<ESHELVESTYPE>((ushort)EBROADCASTEVENT_GAME.CustomerGotoShelves, GotoShelvesPoint);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, PlayGetHeartWayAudio);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudioDone, GetHeartWayAudioDone);
 
         CoroutineManager.Instance.onUpdate -= OnUpdate;
 
@@ -366,7 +366,7 @@ public class InsideManager : GameStepBase
     void LeaveSupermarket()
     {
         _deactiveImmediately = true;
-        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCAST.SWITCH_GAME_STEP, EGAMESTEP.Outside, null);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Outside, null);
         UIManager.Instance.CloseUI(EUITYPE.Guide);
     }
 
@@ -616,7 +616,7 @@ public class InsideManager : GameStepBase
                                 _lastTidyType = curShelves.ShelvesType;
                                 _deactiveImmediately = false;
                                 _showShelvesLoading = true;
-                                BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCAST.SWITCH_GAME_STEP, GameManager.ShelvesTypeToGameStep(curShelves.ShelvesType, _insideType), param);
+                                BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, GameManager.ShelvesTypeToGameStep(curShelves.ShelvesType, _insideType), param);
                             }
                             else if (_insideType == EINSIDETYPE.Near && _curCustomer != null)
                             {
@@ -685,7 +685,7 @@ public class InsideManager : GameStepBase
         {
             _deactiveImmediately = false;
             _showShelvesLoading = true;
-            BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCAST.SWITCH_GAME_STEP, GameManager.ShelvesTypeToGameStep(shelvesType, _insideType), _curCustomer);
+            BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, GameManager.ShelvesTypeToGameStep(shelvesType, _insideType), _curCustomer);
             _curCustomer.CurEnterShelves = shelvesType;
         }
     }
@@ -694,7 +694,7 @@ public class InsideManager : GameStepBase
     {
         _deactiveImmediately = false;
         _showShelvesLoading = false;
-        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCAST.SWITCH_GAME_STEP, EGAMESTEP.Settlement, customer);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Settlement, customer);
     }
 
     void SetWindowData(UIBase uI)
@@ -788,7 +788,7 @@ public class InsideManager : GameStepBase
         _gameCamera.transform.rotation = curCamera.transform.rotation;
         _gameCamera.fieldOfView = farCamera.fieldOfView;
 
-        BroadcastManager.Broadcast((ushort)EBROADCAST.RESET_CHARCTER_POSITION);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Reset);
         UIManager.Instance.CloseUI(EUITYPE.ShoppingList);
         UIManager.Instance.OpenUI(EUITYPE.SupermarketFar);
 
@@ -988,7 +988,7 @@ public class InsideManager : GameStepBase
     #region 资源加载
     void LoadInsideDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.Use)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject iC = GameObject.Instantiate((GameObject)loadItem.AssetObjectDic[loadItem.AssetNameList[0]]);
             iC.name = "Inside";
@@ -1045,7 +1045,7 @@ public class InsideManager : GameStepBase
 
     void LoadBarrowDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.Use)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject iC = GameObject.Instantiate((GameObject)loadItem.AssetObjectDic[loadItem.AssetNameList[0]]);
             iC.name = "Barrow";
@@ -1066,7 +1066,7 @@ public class InsideManager : GameStepBase
 
     void LoadBgmDone(AssetItem loadItem)
     {
-        if(loadItem.AssetStage == EASSETSTAGE.Use)
+        if(loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _bgm = loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as AudioClip;
             _bgm.LoadAudioData();

@@ -97,7 +97,7 @@ public class MedalCache : MonoSingleton<MedalCache>
     /// <param name="loadItem"></param>
     private void LoadResoucesDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.ASSET_STAGE_COMPLETE_SUCCESS)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             StartCoroutine(DelayAddNewRes(loadItem));
         }

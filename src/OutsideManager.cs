@@ -125,7 +125,7 @@ public class OutsideManager : GameStepBase
 
     private void LoadOutsideDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.GetAssetObject)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject outsideObj = UnityEngine.Object.Instantiate(loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject);
             outsideObj.name = "Outside";
@@ -148,7 +148,7 @@ public class OutsideManager : GameStepBase
 
     private void LoadBgmDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.GetAssetObject)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _bgm = loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as AudioClip;
             _bgm.LoadAudioData();

@@ -30,7 +30,7 @@ public class ProxyNetData : ProxyBase
         set
         {
             _startAd = value;
-            BroadcastManager.Broadcast((ushort) ProtocolMessage.ShowRecommendData, _startAd);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.RequestAdData, _startAd);
         }
     }
 
@@ -118,14 +118,14 @@ public class ProxyNetData : ProxyBase
         base.AddListener();
         // The handler needs both the previous and the current network type to detect the step from
         // offline to online.
-        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort) ProtocolMessage.NetworkState,
+        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged,
             NetworkStageChanged);
     }
 
     protected override void ReleaseListener()
     {
         base.ReleaseListener();
-        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort) ProtocolMessage.NetworkState,
+        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged,
             NetworkStageChanged);
     }
 

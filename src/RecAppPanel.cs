@@ -172,12 +172,12 @@ public class RecAppPanel : SettingChildPanelBase
     {
         CloseBtn.onClick.AddListener(OnCloseClick);
         JumpBtn.onClick.AddListener(OnJumpClick);
-        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTTYPE.Net_Stage_Changed, NetworkStageChanged);
+        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
     }
 
     private void RemoveListener()
     {
-        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTTYPE.Net_Stage_Changed, NetworkStageChanged);
+        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
     }
 
     /// <summary>

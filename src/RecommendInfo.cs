@@ -46,7 +46,7 @@ public class RecommendInfo {
     /// </summary>
     public bool IsNew;
     
-    public void GetPic(Callback<Texture2D> callBack)
+    public void GetPic(Callback<Texture2D> callBack = null)
     {
         if(ImageURL == null)
         {
@@ -57,7 +57,7 @@ public class RecommendInfo {
         GetPic(ImageURL, callBack);
     }
 
-    public void GetPic(string url,Callback<Texture2D> callBack)
+    public void GetPic(string url,Callback<Texture2D> callBack = null)
     {
         string[] arr = url.Split('/');
 

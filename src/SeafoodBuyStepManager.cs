@@ -87,7 +87,7 @@ public class SeafoodBuyStepManager : BuyStepManager
         _gameCamera.transform.rotation = archorTrans.rotation;
         _gameCamera.fieldOfView = archorTrans.GetComponent<Camera>().fieldOfView;
 
-        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)GAMESTEPEVENT.NotifyChangeBackShelves, ESHELVESTYPE.Seafood);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Seafood);
 
         BeginBuy();
     }
@@ -121,7 +121,7 @@ public class SeafoodBuyStepManager : BuyStepManager
     public override void QuitStep()
     {
         base.QuitStep();
-        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)GAMESTEPEVENT.NotifyChangeBackShelves, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     /// <summary>

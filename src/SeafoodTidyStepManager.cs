@@ -121,7 +121,7 @@ public class SeafoodTidyStepManager : TidyStepManager
         Vector3 screenPos = _gameCamera.WorldToScreenPoint(worldPos);
         if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetDiscard))
         {
-            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetDiscard, EGUIDETYPE.Click, -1f, screenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetDiscard, EGUIDETYPE.Click, -1, screenPos);
         }
         else
         {
@@ -177,7 +177,7 @@ public class SeafoodTidyStepManager : TidyStepManager
         Vector3 screenPos = _gameCamera.WorldToScreenPoint(worldPos);
         if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodOxyBtn))
         {
-            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, -1f, screenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, -1, screenPos);
         }
         else
         {
@@ -393,7 +393,7 @@ public class SeafoodTidyStepManager : TidyStepManager
         Vector3 screenPos2 = _gameCamera.WorldToScreenPoint(worldPos2);
         if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragSeafoodTemBtn))
         {
-            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragSeafoodTemBtn, EGUIDETYPE.Drag, -1f, screenPos1, screenPos2);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragSeafoodTemBtn, EGUIDETYPE.Drag, -1, screenPos1, screenPos2);
         }
         else
         {
@@ -495,7 +495,7 @@ public class SeafoodTidyStepManager : TidyStepManager
 
     private void LoadTrashDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.ASS_LOADED)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject trash = loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject;
             _trash = GameObject.Instantiate(trash).transform;
@@ -512,7 +512,7 @@ public class SeafoodTidyStepManager : TidyStepManager
 
     private void LoadNetDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.ASS_LOADED)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject net = loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject;
             _netMotion = GameObject.Instantiate(net).GetComponent<NetMotion>();

@@ -221,7 +221,7 @@ public class SettlementStepManager : GameStepBase
         if (_packageCnt <= 0)
         {
             Transform outPos = _settlementScene.ArchorDic["OutPos"] as Transform;
-            _customer.Barrow.MoveToPoint(outPos.position);
+            _customer.Barrow.MoveToPoint(outPos.position, 1f);
         }
     }
 
@@ -492,7 +492,7 @@ public class SettlementStepManager : GameStepBase
     /// <param name="loadItem"></param>
     private void LoadSettlementDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.OnUnPackLoaded)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject managerObj = Instantiate(loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject);
             managerObj.name = "Settlement";

@@ -38,7 +38,7 @@ public class ShelvesCache : MonoSingleton<ShelvesCache>
 
     private void LoadResoucesDone(AssetItem loadItem)
     {
-        if(loadItem.AssetStage == EASSETSTAGE.LOADED)
+        if(loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             StartCoroutine(DelayAddNewRes(loadItem));
         } 

@@ -37,7 +37,7 @@ public class ShelvesStepManager : GameStepBase
     /// <param name="path"></param>
     /// <param name="names"></param>
     /// <returns></returns>
-    protected IEnumerator LoadShelvesScene(string path,string[] names)     
+    protected IEnumerator LoadShelvesScene(string path, params string[] names)     
     {
         //加载货架场景
         if (_shelvesScene == null)
@@ -58,7 +58,7 @@ public class ShelvesStepManager : GameStepBase
 
     protected void LoadShelvesSceneDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.OnUnPackLoaded)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject sene = Instantiate(loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject);
             GameObjectTool.ReplaceNameWithoutClone(sene);

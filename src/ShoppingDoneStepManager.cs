@@ -57,7 +57,7 @@ public class ShoppingDoneStepManager : GameStepBase
         {
             Transform charPos = (_scene.ArchorDic["CharacterPos"]) as Transform;
             _customer.transform.SetParent(charPos);
-            BroadcastManager.Broadcast(MsgID.GameSystemSetTimeScale);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.DestorySettlementScene);
             _customer.transform.ResetLocal();
 
             if (_customer.Barrow != null)
@@ -114,8 +114,8 @@ public class ShoppingDoneStepManager : GameStepBase
         {
             CancelInvoke();
             _customer.ShoppingFinish();
-            BroadcastManager.Broadcast(MsgID.CustomerChange);
-            BroadcastManager.Broadcast<EGAMESTEP, object>(MsgID.GameSystemChangeStep, EGAMESTEP.Inside, null);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ShoppingFinish);
+            BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Inside, null);
         }
     }
 
@@ -159,7 +159,7 @@ public class ShoppingDoneStepManager : GameStepBase
     {
         for (int i = 0; i < ScoreManager.Instance.NewShelvesList.Count; i++)
         {
-            yield return StartCoroutine(_goodsForShow.GetGoodsForShow(ScoreManager.Instance.NewShelvesList[i], GoodsForShowLoadDone));
+            yield return StartCoroutine(_goodsForShow.GetGoodsForShow(ScoreManager.Instance.NewShelvesList[i], GoodsForShowLoadDone, false));
         }
     }
 
@@ -294,8 +294,8 @@ public class ShoppingDoneStepManager : GameStepBase
     private void ShoppingDone()
     {
         _customer.ShoppingFinish();
-        BroadcastManager.Broadcast(MsgID.CustomerChange);
-        BroadcastManager.Broadcast<EGAMESTEP, object>(MsgID.GameSystemChangeStep, EGAMESTEP.Inside, null);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ShoppingFinish);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Inside, null);
     }
 
     private void ThankAudioPlayDone(AudioClip clip)
@@ -315,7 +315,7 @@ public class ShoppingDoneStepManager : GameStepBase
 
     private void LoadSceneDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.Done)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             GameObject scene = GameObject.Instantiate(loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject);
             scene.name = "ShoppingDone";

@@ -54,14 +54,14 @@ public class SnackBuyStepManager : BuyStepManager
         _gameCamera.transform.position = camTrans.position;
         _gameCamera.transform.rotation = camTrans.rotation;
         _gameCamera.fieldOfView = camTrans.GetComponent<Camera>().fieldOfView;
-        BroadcastManager.Broadcast(MsgID.PAUSETIMING, ESHELVESTYPE.Snack);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Snack);
         BeginBuy();
     }
 
     public override void QuitStep()
     {
         base.QuitStep();
-        BroadcastManager.Broadcast(MsgID.PAUSETIMING, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     public override void OnClick(Vector2 clickPos)

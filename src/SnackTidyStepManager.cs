@@ -138,7 +138,7 @@ public class SnackTidyStepManager : TidyStepManager
 
                 if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
                 {
-                    MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, start_s, target_s);
+                    MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, -1, start_s, target_s);
                 }
                 else
                 {
@@ -172,7 +172,7 @@ public class SnackTidyStepManager : TidyStepManager
         Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
         if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, pos_s);
+            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
         }
         else
         {
@@ -320,7 +320,7 @@ public class SnackTidyStepManager : TidyStepManager
         {
             Vector3 pos = _snackShelves.GetGroundingCoverPos();
             Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, pos_s);
+            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
         }
         else if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
         {

@@ -84,7 +84,7 @@ public class ToyBuyStepManager : BuyStepManager
         Vector3 gesturePosSP = _gameCamera.WorldToScreenPoint(gesturePos);
         if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyBtn))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, gesturePosSP);
+            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, -1, gesturePosSP);
         }
         else
         {

@@ -90,7 +90,7 @@ public class ToyTidyStepManager : TidyStepManager
 
     private void LoadRagDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.DONE)
+        if (loadItem.AssetStage == EASSETSTAGE.Loaded)
         {
             _ragMotion = Instantiate(loadItem.AssetObjectDic[loadItem.AssetNameList[0]] as GameObject).GetComponent<RagMotion>();
             _ragMotion.transform.SetParent(_ragPos,false);

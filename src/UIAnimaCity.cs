@@ -23,7 +23,7 @@ public class UIAnimaCity : UIBase
 
         GameManager.Instance._isIgnoreRestTime = false;
 
-        BroadcastManager.Broadcast(MessageID.PLAY_RESET_TIME);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio);
     }
 
     public override void OnResume()
@@ -52,14 +52,14 @@ public class UIAnimaCity : UIBase
     #region 事件添加与撤销
     private void AddListener()
     {
-        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>(MessageID.NETWORK_STAGE_CHANGE, NetworkStageChanged);
-        BroadcastManager.AddListener(MessageID.DEVICE_WEB_VIEW_CLOSED, DeviceWebViewClosed);
+        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_DEVICE.WebViewClosed, DeviceWebViewClosed);
     }
 
     private void RemoveListener()
     {
-        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>(MessageID.NETWORK_STAGE_CHANGE, NetworkStageChanged);
-        BroadcastManager.RemoveListener(MessageID.DEVICE_WEB_VIEW_CLOSED, DeviceWebViewClosed);
+        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_DEVICE.WebViewClosed, DeviceWebViewClosed);
     }
     #endregion
 

@@ -60,7 +60,7 @@ public class UIDiscovery : UIBase
     public override void OnStop()
     {
         base.OnStop();
-        BroadcastManager.Broadcast(EEventType.EVENT_ENDLESS_PLAY_OPERATION_ANIMATION_FINISH);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio);
         AudioManager.Instance.PlayMusic();
         GameManager.Instance._isIgnoreRestTime = false;
     }
@@ -192,7 +192,7 @@ public class UIDiscovery : UIBase
 
     private void ScrollViewRefresh()
     {
-        BroadcastManager.AddListener(EEventType.EVENT_DISCOVERY_DATA_DOWN, OnRequestRefreshData);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, OnRequestRefreshData);
         ProxyNetData.Instance.InitDiscover();
     }
 
@@ -201,7 +201,7 @@ public class UIDiscovery : UIBase
     {
         if (_addNewAble)
         {
-            BroadcastManager.AddListener(EEventType.EVENT_DISCOVERY_DATA_DOWN, OnRequestPageData);
+            BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, OnRequestPageData);
             curIndex++;
             ProxyNetData.Instance.InitDiscover();
         }
@@ -209,7 +209,7 @@ public class UIDiscovery : UIBase
 
     private void OnRequestPageData()
     {
-        BroadcastManager.RemoveListener(EEventType.EVENT_DISCOVERY_DATA_DOWN, OnRequestPageData);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, OnRequestPageData);
         if (ProxyNetData.Instance.DiscoveryValue.ContainsKey(curIndex))
         {
             List<DiscoveryInfo> info = ProxyNetData.Instance.DiscoveryValue[curIndex];
@@ -226,7 +226,7 @@ public class UIDiscovery : UIBase
 
     private void OnRequestRefreshData()
     {
-        BroadcastManager.RemoveListener(EEventType.EVENT_DISCOVERY_DATA_DOWN, OnRequestRefreshData);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, OnRequestRefreshData);
         Refresh();
     }
 

@@ -54,14 +54,14 @@ public class UIDownloadApk : UIBase
     public override void OnVisible()
     {
         base.OnVisible();
-        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>(EEventType.EVENT_NETWORK_STAGE_CHANGE, NetworkStageChanged);
+        BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
         Refresh();
     }
 
     public override void OnStop()
     {
         base.OnPause();
-        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>(EEventType.EVENT_NETWORK_STAGE_CHANGE, NetworkStageChanged);
+        BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
     }
 
     public override void OnBackPressed()
@@ -109,7 +109,7 @@ public class UIDownloadApk : UIBase
         {
             StopLoad();
         }
-        if (newType == ENETWORKTYPE.NONE)
+        if (newType == ENETWORKTYPE.NoneNetwork)
         {
             ShowNoneNetworkTipWindow();
         }
@@ -125,7 +125,7 @@ public class UIDownloadApk : UIBase
 
     public void PrepareLoad()
     {
-        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NONE)
+        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NoneNetwork)
         {
             ShowNoneNetworkTipWindow();
         }
@@ -206,7 +206,7 @@ public class UIDownloadApk : UIBase
         UIManager.Instance.CloseUI(EUITYPE.TipWindow);
         if (UpdateState == EAPKUPDATESTATE.normalUpdate)
         {
-            BroadcastManager.Broadcast(EEventType.EVENT_REQUEST_SCENE);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.DownLoadApkCheckDone);
             UIManager.Instance.CloseUI(this);
         }
         else
@@ -237,7 +237,7 @@ public class UIDownloadApk : UIBase
         {
             UIManager.Instance.CloseUI(EUITYPE.DownloadApk);
             UIManager.Instance.CloseUI(EUITYPE.TipWindow);
-            BroadcastManager.Broadcast(EEventType.EVENT_REQUEST_SCENE);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.DownLoadApkCheckDone);
             
         }
     }
@@ -285,7 +285,7 @@ public class UIDownloadApk : UIBase
         if( _askState != EAPKUPDATESTATE.forceUpdate)
         {
             UIManager.Instance.CloseUI(this);
-            BroadcastManager.Broadcast(EEventType.EVENT_REQUEST_SCENE);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.DownLoadApkCheckDone);
         }
     }
 
@@ -406,7 +406,7 @@ public class UIDownloadApk : UIBase
         if(_askState != EAPKUPDATESTATE.forceUpdate)
         {
             UIManager.Instance.CloseUI(EUITYPE.TipWindow);
-            BroadcastManager.Broadcast(EEventType.EVENT_REQUEST_SCENE);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.DownLoadApkCheckDone);
         }
     }
 

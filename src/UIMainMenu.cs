@@ -65,7 +65,7 @@ public class UIMainMenu : UIBase
         
         PlayBtnOnShow();
 		_airShipAnima.Play();
-		BroadcastManager.AddListener<bool, bool>(MessageID.PARENT_LOCK_RESULT, ParentLockResult);
+		BroadcastManager.AddListener<bool, bool>((ushort)EBROADCASTEVENT_UI.ParentLockResult, ParentLockResult);
 	}
 
 	private IEnumerator DelaySomeSec( float duration )
@@ -77,7 +77,7 @@ public class UIMainMenu : UIBase
 	public override void OnStop()
 	{
 		base.OnStop();
-		BroadcastManager.RemoveListener<bool, bool>(MessageID.PARENT_LOCK_RESULT, ParentLockResult);
+		BroadcastManager.RemoveListener<bool, bool>((ushort)EBROADCASTEVENT_UI.ParentLockResult, ParentLockResult);
 	}
 
 	public override void OnResume()
@@ -142,7 +142,7 @@ public class UIMainMenu : UIBase
 			UIAnimaCity.URL = _animaCityUrl;
 		}
         UIManager.Instance.OpenUI(EUITYPE.AnimaCity);
-		BroadcastManager.Broadcast(MessageID.STOP_RESET_TIME);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio);
         UmengHandle.Instance.Event(UmengEvent.main_cartoon);
     }
 
@@ -155,7 +155,7 @@ public class UIMainMenu : UIBase
 			CmdNetStageWarring.ShowNoneNetWorkTipWindow(OnNewsClick);
 			return;
 		}
-		BroadcastManager.Broadcast(MessageID.STOP_RESET_TIME);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio);
 		UIManager.Instance.OpenUI(EUITYPE.Discovery);
 		UmengHandle.Instance.Event(UmengEvent.main_news);
 	}
@@ -175,7 +175,7 @@ public class UIMainMenu : UIBase
 		if (!_handelAble)
 			return;
         UIManager.Instance.OpenUI(EUITYPE.LearningCard);
-		BroadcastManager.Broadcast(MessageID.STOP_RESET_TIME);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio);
         UmengHandle.Instance.Event(UmengEvent.main_card);
     }
 
@@ -203,7 +203,7 @@ public class UIMainMenu : UIBase
 		}
 		else
 		{
-			BroadcastManager.Broadcast(MessageID.STOP_RESET_TIME);
+			BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio);
 			UIManager.Instance.OpenUI(EUITYPE.Setting);
 		}
     }

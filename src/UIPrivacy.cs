@@ -70,7 +70,7 @@ public class UIPrivacy : UIBase
         if (!PlayerPrefs.HasKey("PrivacyUpdateVersion"))
         {
             //如果想本地初始化后，可以弹隐私的话，这里的判定应该是没有网络弹出为false
-            if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NONETWORK)
+            if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NoneNetwork)
             {
                 PlayerPrefs.SetString("PrivacyUpdateVersion", "-1");
             }

@@ -25,7 +25,7 @@ public class UIRest : UIBase
         CoroutineManager.Instance.onUpdate += OnUpdate;
         CoroutineManager.Instance.onApplicationFocus += OnApplicationFocus;
         CoroutineManager.Instance.onApplicationPause += OnApplicationPause;
-        BroadcastManager.AddListener<bool, bool>((int)BROADCASTTYPE.HANDLE_PRAENT_LOCK, ParentLockResult);
+        BroadcastManager.AddListener<bool, bool>((ushort)EBROADCASTEVENT_UI.ParentLockResult, ParentLockResult);
 
         for (int i = 0; i < _flowers.Length; i++)
         {
@@ -50,8 +50,8 @@ public class UIRest : UIBase
         CoroutineManager.Instance.onUpdate -= OnUpdate;
         CoroutineManager.Instance.onApplicationFocus -= OnApplicationFocus;
         CoroutineManager.Instance.onApplicationPause -= OnApplicationPause;
-        BroadcastManager.Broadcast((int)BROADCASTTYPE.SHOW_NEXT_GUIDE);
-        BroadcastManager.RemoveListener<bool, bool>((int)BROADCASTTYPE.HANDLE_PRAENT_LOCK, ParentLockResult);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIRestPanelClosed);
+        BroadcastManager.RemoveListener<bool, bool>((ushort)EBROADCASTEVENT_UI.ParentLockResult, ParentLockResult);
     }
 
     public override void OnResume()

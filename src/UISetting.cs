@@ -69,7 +69,7 @@ public class UISetting : UIBase
 
         InitShowRecApp();
 
-        BroadcastManager.AddListener<Sprite>(BroadcastType.OnSettingOpenBigImg, OpenBigImgPanel);
+        BroadcastManager.AddListener<Sprite>((ushort)EBROADCASTEVENT_UI.OpenBigImgPanelKey, OpenBigImgPanel);
         AudioManager.Instance.PushMusic();
     }
 
@@ -77,9 +77,9 @@ public class UISetting : UIBase
     {
         base.OnStop();
 
-        BroadcastManager.RemoveListener<Sprite>(BroadcastType.OnSettingOpenBigImg, OpenBigImgPanel);
+        BroadcastManager.RemoveListener<Sprite>((ushort)EBROADCASTEVENT_UI.OpenBigImgPanelKey, OpenBigImgPanel);
         AudioManager.Instance.PlayMusic();
-        BroadcastManager.Broadcast(BroadcastType.CheckMonthVipFreeDays);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio);
     }
 
     public override void OnBackPressed()

@@ -43,17 +43,17 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
     public override void OnVisible()
     {
         base.OnVisible();
-        BroadcastManager.AddListener((ushort)EBroadcastEvent.GenerateMoney, SpawnMoney);
-        BroadcastManager.AddListener((ushort)EBroadcastEvent.DestroySettlementMoney, DestroyMoney);
-        BroadcastManager.AddListener<bool>((ushort)EBroadcastEvent.SetMoneyPosEffect, SetMoneyPosEff);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UISettlement_SpawnMoney, SpawnMoney);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UISettlement_DestroyMoney, DestroyMoney);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, SetMoneyPosEff);
     }
 
     public override void OnStop()
     {
         base.OnStop();
-        BroadcastManager.RemoveListener((ushort)EBroadcastEvent.GenerateMoney, SpawnMoney);
-        BroadcastManager.RemoveListener((ushort)EBroadcastEvent.DestroySettlementMoney, DestroyMoney);
-        BroadcastManager.RemoveListener<bool>((ushort)EBroadcastEvent.SetMoneyPosEffect, SetMoneyPosEff);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UISettlement_SpawnMoney, SpawnMoney);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UISettlement_DestroyMoney, DestroyMoney);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, SetMoneyPosEff);
     }
 
     public override void OnBackPressed()
@@ -63,13 +63,13 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
     private void OnCashBtnClicked()
     {
         UIManager.Instance.CloseUI(this);
-        BroadcastManager.Broadcast((ushort)EBroadcastEvent.CashBtnClicked);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.SelectCashPayment);
     }
 
     private void OnMobileBtnClicked()
     {
         UIManager.Instance.CloseUI(this);
-        BroadcastManager.Broadcast((ushort)EBroadcastEvent.MobileBtnClicked);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.SelectMobilePayment);
     }
 
     private void SetMoneyPosEff(bool isShow)
@@ -189,7 +189,7 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
             if(_moneyCnt <= 0)
             {
                 Debug.Log("购买成功");
-                BroadcastManager.Broadcast((ushort)EBroadcastEvent.BuyStart);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.PayCashDone);
             }
             else
             {

@@ -28,15 +28,15 @@ public class UIStartAd : UIBase
         CloseAdBtn.onClick.AddListener(OnCloseBtnClicked);
         AdImage.gameObject.SetActive(false);
         InitAdPic();
-        BroadcastManager.AddListener<StartAdInfo>((ushort)BroadcastType.OnNetworkLoadADSucceed, OnRequestAdData);
-        BroadcastManager.AddListener((ushort)BroadcastType.Orientation180Screen, OnCloseBtnClicked);
+        BroadcastManager.AddListener<StartAdInfo>((ushort)EBROADCASTEVENT_GAME.RequestAdData, OnRequestAdData);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UIAdClosed, OnCloseBtnClicked);
     }
 
     public override void OnDestroy()
     {
         base.OnDestroy();
-        BroadcastManager.RemoveListener<StartAdInfo>((ushort)BroadcastType.OnNetworkLoadADSucceed, OnRequestAdData);
-        BroadcastManager.RemoveListener((ushort)BroadcastType.Orientation180Screen,OnCloseBtnClicked);
+        BroadcastManager.RemoveListener<StartAdInfo>((ushort)EBROADCASTEVENT_GAME.RequestAdData, OnRequestAdData);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UIAdClosed,OnCloseBtnClicked);
     }
 
 
@@ -53,7 +53,7 @@ public class UIStartAd : UIBase
 
     public void ShowStartAd()
     {
-        if (DeviceManager.Instance.NetworkState != ENETWORKTYPE.NONE && ProxyNetData.Instance.StartAd != null && AdImage.texture != null)
+        if (DeviceManager.Instance.NetworkState != ENETWORKTYPE.NoneNetwork && ProxyNetData.Instance.StartAd != null && AdImage.texture != null)
         {
             StartAd();
         }
@@ -84,7 +84,7 @@ public class UIStartAd : UIBase
         if (!string.IsNullOrEmpty(ProxyNetData.Instance.StartAd.URL))
         {
             StopCoroutine("WaitTimePass");
-            if (DeviceManager.Instance.NetworkState != ENETWORKTYPE.NONE)
+            if (DeviceManager.Instance.NetworkState != ENETWORKTYPE.NoneNetwork)
             {
                 DeviceEventHandle.Instance.CallFunction("ShowWebView", ProxyNetData.Instance.StartAd.URL, ProxyNetData.Instance.StartAd.Title);
             }

@@ -36,7 +36,7 @@ public class UISupermarketFar : UIBase
         if (_handelAble)
         {
             _returnBtn.interactable = false;
-            BroadcastManager.Broadcast((ushort)BroadcastType.SupermarketFarReturn);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.LeaveSupermarket);
         }
     }
 
@@ -51,7 +51,7 @@ public class UISupermarketFar : UIBase
         {
             return;
         }
-        BroadcastManager.Broadcast((ushort)BroadcastType.WorldPark_HideScore);//隐藏分数UI
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio);//隐藏分数UI
         _playAudio = true;
         GameStepBase.PlaySound("sound/maoxiaoshuai", "get_heart_way", true,GetHeartWayPlayDone);
     }
@@ -60,6 +60,6 @@ public class UISupermarketFar : UIBase
     {
         clip.UnloadAudioData();
         _playAudio = false;
-        BroadcastManager.Broadcast((ushort)BroadcastType.WorldPark_ShowScore);//准备下次显示分数UI
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudioDone);//准备下次显示分数UI
     }
 }

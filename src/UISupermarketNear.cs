@@ -28,20 +28,20 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
     public override void OnVisible()
     {
         base.OnVisible();
-        BroadcastManager.AddListener<bool>((ushort)BroadcastType.ShowV3Guidepost, ShowGuidepost);
-        BroadcastManager.AddListener<bool>((ushort) BroadcastType.SetLeftGuidepost, SetLeftGuidepostState);
-        BroadcastManager.AddListener<bool>((ushort) BroadcastType.SetRightGuidepost, SetRightGuidepostState);
-        BroadcastManager.AddListener((ushort) BroadcastType.HideV3Guidepost, HideGuidepost);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, ShowGuidepost);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, SetLeftGuidepostState);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, SetRightGuidepostState);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UISupermarketNear_HideGuidepost, HideGuidepost);
     }
 
     public override void OnStop()
     {
         base.OnStop();
         HideGuidepost();
-        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.ShowV3Guidepost, ShowGuidepost);
-        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.SetLeftGuidepost, SetLeftGuidepostState);
-        BroadcastManager.RemoveListener<bool>((ushort) BroadcastType.SetRightGuidepost, SetRightGuidepostState);
-        BroadcastManager.RemoveListener((ushort) BroadcastType.HideV3Guidepost, HideGuidepost);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, ShowGuidepost);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, SetLeftGuidepostState);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, SetRightGuidepostState);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UISupermarketNear_HideGuidepost, HideGuidepost);
     }
 
     public override void OnBackPressed() { }
@@ -50,7 +50,7 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
     {
         if (_handelAble)
         {
-            BroadcastManager.Broadcast((ushort)BroadcastType.SupermarketNearReturn);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick);
             if (MonoSingleton<GuideManager>.Instance.GuideShow)
             {
                 MonoSingleton<GuideManager>.Instance.CloseGuide();
@@ -116,7 +116,7 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
                 MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_CustomerDownMove,true);
             }
             HideGuidepost();
-            BroadcastManager.Broadcast((ushort)BroadcastType.SupermarketNearGuidepostClicked);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.CustomerUpOrDown);
         }
     }
 

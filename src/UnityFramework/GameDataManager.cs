@@ -245,6 +245,20 @@ public enum EBROADCASTEVENT_Test : ushort
 }
 #endregion
 
+#region EBROADCASTEVENT_DEVICE 设备类广播事件ID枚举
+/// <summary>
+/// What the phone's native side reports back through DeviceEventHandle and DeviceManager. The uuid
+/// keeps the id 6 that its listener was written against; the others follow it.
+/// </summary>
+public enum EBROADCASTEVENT_DEVICE : ushort
+{
+    DeviceUuid = 6,
+    AvatarCallback,
+    WebViewClosed,
+    NetworkStageChanged,
+}
+#endregion
+
 #region EGOODSSTATE 商品状态枚举
 /// <summary>
 /// There are no explicit values, so Normal is 0 and the unset default.

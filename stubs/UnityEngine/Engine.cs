@@ -23,6 +23,11 @@ namespace UnityEngine
         internal static float _time;
         static int _phase;
 
+        static readonly List<Action> _posted = new List<Action>();
+
+        /// <summary>Runs an action at the next frame, as a message from outside the engine arrives.</summary>
+        internal static void Post(Action action) { _posted.Add(action); }
+
         /// <summary>Runs when each frame's updates are done; the tween replacement hooks in here.</summary>
         internal static event Action onUpdate;
 
@@ -38,6 +43,9 @@ namespace UnityEngine
         {
             _frame++;
             _time += FrameTime;
+            var posted = _posted.ToArray();
+            _posted.Clear();
+            foreach (var action in posted) action();
             foreach (var b in _behaviours.ToArray())
             {
                 if (!b._started && b.isActiveAndEnabled && b._awoken)

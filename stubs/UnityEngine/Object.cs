@@ -168,6 +168,17 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
+        public static GameObject Find(string name)
+        {
+            return Engine.AllObjects().OfType<GameObject>().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+
+        /// <summary>Calls the method of that name on every behaviour of this object that has one.</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (var b in GetComponents<Behaviour>()) Engine.Send(b, methodName, value);
+        }
+
         public T GetComponent<T>()
         {
             foreach (var c in _components) if (c is T t && !c._destroyed) return t;
