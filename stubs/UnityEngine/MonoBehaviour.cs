@@ -114,6 +114,13 @@ namespace UnityEngine
         internal bool _done;
     }
 
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> _predicate;
+        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting { get { return _predicate(); } }
+    }
+
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float _seconds;
