@@ -1,8 +1,8 @@
 /*
  * The scene's start object. Awake makes what the scene holds: the main camera (with its camera
  * animation), the UI root, the coroutine runner, the share tool and one object per game step.
- * Start runs the boot: the permission tip when a must-have permission is missing, Loading, the
- * proxies and the content fetch, privacy consent, the start ad, the version check, the data
+ * Start runs the boot: Loading, the proxies and the content fetch, the permission tip when a
+ * must-have permission is missing, privacy consent, the start ad, the version check, the data
  * tables, score, guide and rest timer, each step's Init, the caches, and then the Outside step.
  * It switches steps on broadcast 2002 (QuitStep of the current step, Prepare of the next with its
  * parameter, then BeginStep), hands touches to the current step, and ticks the rest timer each
@@ -72,6 +72,11 @@ public class GameManager : MonoSingleton<GameManager>
     private IEnumerator Boot()
     {
         Debug.Log("GameManager: boot");
+        UIManager.Instance.OpenUI(EUITYPE.Loading);
+
+        Debug.Log("GameManager: proxies made: " + ProxyPlayer.Instance.ProxyType + ", " + ProxyGame.Instance.ProxyType + ", " + ProxyNetData.Instance.ProxyType);
+        ProxyNetData.Instance.InitNetData();
+
         foreach (string permission in MustPermissions)
         {
             if (!PermissionManager.Instance.CheckPermission(permission))
@@ -80,10 +85,6 @@ public class GameManager : MonoSingleton<GameManager>
                 break;
             }
         }
-        UIManager.Instance.OpenUI(EUITYPE.Loading);
-
-        Debug.Log("GameManager: proxies made: " + ProxyPlayer.Instance.ProxyType + ", " + ProxyGame.Instance.ProxyType + ", " + ProxyNetData.Instance.ProxyType);
-        ProxyNetData.Instance.InitNetData();
         yield return new WaitUntil(() => ProxyNetData.Instance.PrivacyTryLoad);
         if (UIPrivacy.IsShowPrivacy())
         {

@@ -54,7 +54,7 @@ namespace UnityFramework
         /// </summary>
         public IEnumerator WaitParseXml(Callback<float> progress)
         {
-            float count = 1;
+            float count = 7;
             int progressVal = 0;
 
             _shapeData = new ShapeXToData();

@@ -21,7 +21,6 @@ namespace UnityEngine
         internal static int _suspended;
         internal static int _frame;
         internal static float _time;
-        static int _phase;
 
         static readonly List<Action> _posted = new List<Action>();
 
@@ -31,11 +30,17 @@ namespace UnityEngine
         /// <summary>Runs when each frame's updates are done; the tween replacement hooks in here.</summary>
         internal static event Action onUpdate;
 
-        /// <summary>Runs frames of FrameTime seconds until the given time has passed.</summary>
+        /// <summary>Runs frames of FrameTime seconds, in step with the clock, until the given time has passed.</summary>
         public static void Run(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
-            for (int i = 0; i < frames; i++) Step();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; i <= frames; i++)
+            {
+                Step();
+                int ahead = (int)(i * FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
         }
 
         /// <summary>Runs one frame.</summary>
@@ -54,10 +59,8 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
-            _phase = 1;
             foreach (var b in _behaviours.ToArray()) if (b._started && b.isActiveAndEnabled) Send(b, "FixedUpdate");
             Resume(c => c._wait is WaitForFixedUpdate);
-            _phase = 2;
             foreach (var b in _behaviours.ToArray()) if (b._started && b.isActiveAndEnabled) Send(b, "Update");
             Resume(c => !(c._wait is WaitForFixedUpdate) && !(c._wait is WaitForEndOfFrame));
             foreach (var inv in _invokes.ToArray())
@@ -67,9 +70,7 @@ namespace UnityEngine
                 if (inv.owner != null) Call(inv.owner, inv.method);
             }
             onUpdate?.Invoke();
-            _phase = 3;
             Resume(c => c._wait is WaitForEndOfFrame);
-            _phase = 0;
             DestroyQueued();
         }
 

@@ -279,7 +279,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f, bool engineType)
         {
-            if (f.IsInitOnly || f.IsNotSerialized || f.Name.Contains("<")) return false;
+            if (f.IsInitOnly || f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.Name.Contains("<")) return false;
             if (engineType) return f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(f.FieldType);
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
@@ -303,7 +303,7 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(Copy(item, map, depth + 1));
                 return copy;
             }
-            if (value.GetType().IsSerializable && !(value is Delegate))
+            if (value.GetType().Attributes.HasFlag(TypeAttributes.Serializable) && !(value is Delegate))
             {
                 var copy = Activator.CreateInstance(value.GetType(), true);
                 foreach (var f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
