@@ -26,9 +26,15 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>The host's part: puts an asset into the bundle at that path, as if the bundle file held it.</summary>
+        /// <summary>The host's part: puts an asset into the bundle at that path, as if the bundle file held it. A game object
+        /// placed becomes an active prefab asset, outside the scene: it gets no messages, its copies do.</summary>
         public static void Place(string path, string assetName, Object asset)
         {
+            if (asset is GameObject prefab)
+            {
+                prefab._asset = true;
+                prefab._activeSelf = true;
+            }
             path = Path.GetFullPath(path);
             if (!_placed.TryGetValue(path, out var bundle))
             {

@@ -82,7 +82,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Engine.AllObjects().OfType<T>().FirstOrDefault(o => o != null);
+            return Engine.AllObjects().OfType<T>().FirstOrDefault(o => o is Component c ? c.gameObject.activeInHierarchy : o is GameObject g && g.activeInHierarchy);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -113,6 +113,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
+        internal bool _asset;
 
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
@@ -139,7 +140,7 @@ namespace UnityEngine
         {
             get
             {
-                if (_destroyed || !_activeSelf) return false;
+                if (_destroyed || !_activeSelf || _asset) return false;
                 Transform p = transform.parent;
                 return ReferenceEquals(p, null) || p.gameObject.activeInHierarchy;
             }
