@@ -115,6 +115,7 @@ namespace Game.Tests
             Engine.Run(0.1f);
             UIManager.Instance.CloseUI(EUITYPE.Rest);
             Engine.Step();
+            BroadcastManager.Broadcast(1021, -1);
             rest.OnGameDestroy();
         }
     }
