@@ -95,7 +95,7 @@ public class CmdNetStageWarring
         DeviceEventHandle.Instance.CallFunction("MakeToast", toastWord);
     }
     /// <summary>
-    /// Toasts only for two transitions: from no network straight to the _3G4G type, and from any
+    /// Toasts only for two transitions: from no network straight to mobile data, and from any
     /// connected type to none; every other change is silent.
     /// </summary>
     public static void NetworkStageChangedToast(ENETWORKTYPE lastStage, ENETWORKTYPE currentType)

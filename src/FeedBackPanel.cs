@@ -185,12 +185,12 @@ public class FeedBackPanel : SettingChildPanelBase {
             // version.
             string text = "\r逛超市\n\n\r联系方式：" + Address.text + "\n\r反馈：" + Message.text + "\n\r手机标识："+DeviceManager.Instance.CurrentDevice.Brand+  " "+DeviceManager.Instance.CurrentDevice.Model + "\n\r操作系统："+ DeviceManager.Instance.CurrentDevice.OSVersion +"\n\rapp版本号："+ GetAppVersion();  
             //创建实例SmtpClient对象，以指明SMTP服务器的域名和端口号
-            SmtpClient client = new SmtpClient("smtp.exmail.qq.com")
+            SmtpClient client = new SmtpClient(ConfigManager.Instance.SmtpHost)
             {
-                Port = 25,
+                Port = ConfigManager.Instance.SmtpPort,
                 EnableSsl = true,
                 UseDefaultCredentials = false,
-                Timeout = 1,
+                Timeout = 30000,
                 Credentials = new NetworkCredential("sender@feedback.example", "<SMTP_PASSWORD>"),
             };
             MailMessage mm = new MailMessage(new MailAddress("sender@feedback.example"), new MailAddress("receiver@feedback.example"));
@@ -202,8 +202,8 @@ public class FeedBackPanel : SettingChildPanelBase {
             // Process-wide setting: certificates are accepted only when the SSL policy check
             // reports no errors.
             ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-            client.SendAsync(mm, "sender@feedback.example");
             client.SendCompleted += new SendCompletedEventHandler(SendCompletedCallback);
+            client.SendAsync(mm, "sender@feedback.example");
         }
     }
 

@@ -1,6 +1,7 @@
 /*
  * The scene's start object. Awake makes what the scene holds: the main camera (with its camera
- * animation), the UI root, the coroutine runner, the share tool and one object per game step.
+ * animation), the UI root, the coroutine runner, the device bridge that the phone's messages
+ * reach, the share tool and one object per game step.
  * Start runs the boot: Loading, the proxies and the content fetch, the permission tip when a
  * must-have permission is missing, privacy consent, the start ad, the version check, the data
  * tables, score, guide and rest timer, each step's Init, the caches, and then the Outside step.
@@ -37,6 +38,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         UIManager.Instance.UICamera();
         CoroutineManager.Instance.transform.SetParent(transform);
+        DeviceEventHandle.Instance.transform.SetParent(transform);
         GameObject shareObj = new GameObject("ShareTool");
         shareObj.transform.SetParent(transform);
         shareObj.AddComponent<ShareSDK>();

@@ -1,6 +1,7 @@
 /*
  * The game's settings, read once from the settings file Resources/Config (JSON): the width the UI
- * was built for, the content server's address head and the game's version.
+ * was built for, the content server's address head, the game's version and the feedback mail
+ * server.
  */
 using LitJson;
 using UnityEngine;
@@ -26,6 +27,8 @@ namespace UnityFramework
         public float BuildWidth { get; private set; }
         public string HttpURLHead { get; private set; }
         public string Version { get; private set; }
+        public string SmtpHost { get; private set; }
+        public int SmtpPort { get; private set; }
 
         private ConfigManager()
         {
@@ -33,6 +36,8 @@ namespace UnityFramework
             BuildWidth = (int)config["BuildWidth"];
             HttpURLHead = (string)config["HttpURLHead"];
             Version = (string)config["Version"];
+            SmtpHost = (string)config["SmtpHost"];
+            SmtpPort = (int)config["SmtpPort"];
             Debug.Log("ConfigManager: settings read, content server " + HttpURLHead);
         }
     }

@@ -113,33 +113,44 @@ namespace UnityFramework
                 LoadNext();
                 return;
             }
-            string prefabName = UIConfigData.GetPrefabName(action.UIType);
-            AssetItem item = new AssetItem(UIConfigData.GetBundlePath(action.UIType), prefabName).SetHotUpdate(true).SetFinishCallBack((loadItem) =>
+            AssetItem item = new AssetItem(UIConfigData.GetBundlePath(action.UIType), UIConfigData.GetPrefabName(action.UIType)).SetHotUpdate(true).SetFinishCallBack((loadItem) =>
             {
-                if (loadItem.AssetStage == EASSETSTAGE.Loaded)
+                try
                 {
-                    GameObject prefab = loadItem.AssetObjectDic[prefabName] as GameObject;
-                    UIBase ui = prefab == null ? null : Object.Instantiate(prefab).GetComponent<UIBase>();
-                    if (ui != null)
-                    {
-                        ui.gameObject.ReplaceNameWithoutClone();
-                        ui.UIType = action.UIType;
-                        ui.OnCreate();
-                        Show(ui, action.CallBack);
-                    }
-                    else
-                    {
-                        Debug.LogError("UIManager: " + prefabName + " has no window on it");
-                    }
+                    Create(loadItem, action);
+                }
+                finally
+                {
+                    ResourcesManager.Instance.UnLoad(loadItem);
+                    LoadNext();
+                }
+            });
+            ResourcesManager.Instance.Load(item);
+        }
+
+        private void Create(AssetItem loadItem, WaitLoadUIAction action)
+        {
+            string prefabName = UIConfigData.GetPrefabName(action.UIType);
+            if (loadItem.AssetStage == EASSETSTAGE.Loaded)
+            {
+                GameObject prefab = loadItem.AssetObjectDic[prefabName] as GameObject;
+                UIBase ui = prefab == null ? null : Object.Instantiate(prefab).GetComponent<UIBase>();
+                if (ui != null)
+                {
+                    ui.gameObject.ReplaceNameWithoutClone();
+                    ui.UIType = action.UIType;
+                    ui.OnCreate();
+                    Show(ui, action.CallBack);
                 }
                 else
                 {
-                    Debug.LogError("UIManager: window " + action.UIType + " could not be opened");
+                    Debug.LogError("UIManager: " + prefabName + " has no window on it");
                 }
-                ResourcesManager.Instance.UnLoad(loadItem);
-                LoadNext();
-            });
-            ResourcesManager.Instance.Load(item);
+            }
+            else
+            {
+                Debug.LogError("UIManager: window " + action.UIType + " could not be opened");
+            }
         }
 
         private void Show(UIBase ui, Callback<UIBase> onOpened)

@@ -199,7 +199,7 @@ namespace UnityEngine
         {
             var method = FindMethod(b.GetType(), message, args.Length) ?? (args.Length > 0 ? FindMethod(b.GetType(), message, 0) : null);
             if (method == null) return;
-            object result = Invoke(b, method, method.GetParameters().Length == args.Length ? args : null);
+            object result = Invoke(b, method, method.GetParameters().Length == args.Length ? Convert(method, args) : null);
             if (result is IEnumerator routine && b is MonoBehaviour mb) StartCoroutine(mb, routine, null);
         }
 
@@ -208,6 +208,18 @@ namespace UnityEngine
             var m = FindMethod(owner.GetType(), method, 0);
             if (m == null) Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
             else Invoke(owner, m, null);
+        }
+
+        /// <summary>Converts each argument to its parameter's type, as the engine does for a value passed by method name.</summary>
+        internal static object[] Convert(MethodInfo method, object[] args)
+        {
+            var parameters = method.GetParameters();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] is IConvertible && !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+                    args[i] = System.Convert.ChangeType(args[i], parameters[i].ParameterType);
+            }
+            return args;
         }
 
         static object Invoke(object target, MethodInfo method, object[] args)

@@ -60,7 +60,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var routine = (IEnumerator)method.Invoke(this, value == null ? null : new[] { value });
+            var routine = (IEnumerator)method.Invoke(this, value == null ? null : Engine.Convert(method, new[] { value }));
             if (!gameObject.activeInHierarchy) return null;
             return Engine.StartCoroutine(this, routine, methodName);
         }
