@@ -86,6 +86,8 @@ namespace Game.Tests
         public void RestTimerCountsOnlyWhileFocusedAndUnpausedThenOpensRestAndRestartsAfterItCloses()
         {
             TestHost.PlaceWindow<UIRest>(EUITYPE.Rest);
+            GameManager game = Object.FindObjectOfType<GameManager>();
+            if (game != null) game._isIgnoreRestTime = true;
             GameRest rest = GameRest.Instance;
             rest.Init();
             BroadcastManager.Broadcast(1021, 3);
@@ -117,6 +119,7 @@ namespace Game.Tests
             Engine.Step();
             BroadcastManager.Broadcast(1021, -1);
             rest.OnGameDestroy();
+            if (game != null) game._isIgnoreRestTime = false;
         }
     }
 }

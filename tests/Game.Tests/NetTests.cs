@@ -18,11 +18,13 @@ namespace Game.Tests
         [Fact]
         public void InitNetDataFetchesEveryListFromTheContentServer()
         {
+            TestHost.Game();
             using (ContentServer.Server.Start())
             {
                 ProxyNetData net = ProxyNetData.Instance;
                 net.InitNetData();
-                RunUntil(() => net.PrivacyInfo != null && net.Navigation != null && net.AppRecommend != null && net.ShareData != null && net.ParentCenterAd != null);
+                RunUntil(() => net.PrivacyInfo != null && net.Navigation != null && net.AppRecommend != null && net.ShareData != null && net.ParentCenterAd != null
+                    && net.StartAd != null && net.DiscoveryHot != null && net.PopAdInfo != null && net.VerUpInfo != null && net.AboutusInfo != null);
 
                 Assert.Equal("Spring fair", net.StartAd.Title);
                 Assert.Single(net.DiscoveryAd);
@@ -35,13 +37,13 @@ namespace Game.Tests
                 Assert.Equal(2, net.AppRecommend.Apps.Count);
                 Assert.True(net.Navigation.DiscoveryShow);
                 Assert.True(net.PrivacyInfo.Popup);
-                net.Dispose();
             }
         }
 
         [Fact]
         public void NewsRequestAddsItsPagesOfSixAndTellsTheNewsList()
         {
+            TestHost.Game();
             using (ContentServer.Server.Start())
             {
                 ProxyNetData net = ProxyNetData.Instance;
@@ -56,7 +58,6 @@ namespace Game.Tests
                 Assert.Equal(6, net.DiscoveryValue[0].Count);
                 Assert.Equal(new[] { 7, 8 }, net.DiscoveryValue[1].Select(d => d.Id));
                 Assert.False(net.DiscoveryValue.ContainsKey(2));
-                net.Dispose();
             }
         }
 
