@@ -41,6 +41,7 @@ public class AboutUsPanel : SettingChildPanelBase
         {
             VersionText.text = "V" + strVer.Substring(0, 3) + ".0";
         }
+        RefreshTips();
         base.Open();
     }
     //刷新

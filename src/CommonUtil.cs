@@ -23,7 +23,7 @@ public class CommonUtil
             }
             else
             {
-                if (Physics.Raycast(ray, out hit, 1400f, layerMask))
+                if (Physics.Raycast(ray, out hit, 1400f, 1 << layerMask))
                 {
                     Debug.DrawLine(ray.origin, hit.point, Color.blue);
                     hitPoint = hit.point;

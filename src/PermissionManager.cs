@@ -3,6 +3,7 @@
  * callback, whether the user ticked "don't ask again", and opening the phone's settings.
  */
 using System.Collections;
+using System.Collections.Generic;
 using Device;
 
 public class PermissionManager
@@ -21,6 +22,8 @@ public class PermissionManager
         }
     }
 
+    private readonly HashSet<string> _asked = new HashSet<string>();
+
     public bool CheckPermission(string permission)
     {
         return (bool)Phone.Call("CheckPermission", permission);
@@ -28,6 +31,7 @@ public class PermissionManager
 
     public IEnumerator RequestPermission(string permission, Callback<PermissionData> onDone)
     {
+        _asked.Add(permission);
         bool granted = (bool)Phone.Call("RequestPermission", permission);
         yield return null;
         if (onDone != null)
@@ -37,11 +41,13 @@ public class PermissionManager
     }
 
     /// <summary>
-    /// Answers as the phone's "should show request rationale" does: true while the app may still ask.
+    /// True when the user ticked "don't ask again": the permission was asked for, is not granted,
+    /// and the phone no longer gives a reason to ask.
     /// </summary>
     public bool isPermissionNeverAsked(string permission)
     {
-        return (bool)Phone.Call("ShouldShowRequestPermissionRationale", permission);
+        return _asked.Contains(permission) && !CheckPermission(permission)
+            && !(bool)Phone.Call("ShouldShowRequestPermissionRationale", permission);
     }
 
     public void OpenPermissionSetting()

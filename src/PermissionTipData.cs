@@ -90,6 +90,6 @@ public class PermissionTipData : PermissionData
     /// <returns></returns>
     public bool IsNeverAsked()
     {
-        return !PermissionManager.Instance.isPermissionNeverAsked(permission);
+        return PermissionManager.Instance.isPermissionNeverAsked(permission);
     }
 }

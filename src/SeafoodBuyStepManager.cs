@@ -109,7 +109,7 @@ public class SeafoodBuyStepManager : BuyStepManager
 
         if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetDiscard, EGUIDETYPE.Click, -1, netScreenPos);
+            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click, -1, netScreenPos);
         }
         else
         {

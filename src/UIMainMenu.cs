@@ -110,6 +110,7 @@ public class UIMainMenu : UIBase
             AppRecommendBtn.gameObject.SetActive(false);
             NewsBtn.gameObject.SetActive(false);
         }
+        ShowTipWindow();
     }
 
     private void OnSettingClick()
