@@ -10,9 +10,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return Engine.FrameTime; } }
-        public static float time { get { return Engine._time; } }
         public static float realtimeSinceStartup { get { return Engine._time; } }
-        public static int frameCount { get { return Engine._frame; } }
     }
 
     public static class Debug
@@ -87,8 +85,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string persistentDataPath { get; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+        public static string streamingAssetsPath { get; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string productName { get { return "Supermarket"; } }
         public static string version { get { return "1.0.0"; } }
         public static void Quit()
