@@ -16,7 +16,6 @@ namespace UnityFramework
         public EASSETSTAGE AssetStage = EASSETSTAGE.None;
         public bool HotUpdate;
         public Callback<AssetItem> FinishCallBack;
-        public Callback<AssetItem> ProgressCallBack;
         public Callback<AssetItem> ErrorCallBack;
 
         public AssetItem(string path, params string[] names)
@@ -34,7 +33,6 @@ namespace UnityFramework
         public AssetItem SetFinishCallBack(Callback<AssetItem> done, Callback<AssetItem> progress = null, Callback<AssetItem> error = null)
         {
             FinishCallBack = done;
-            ProgressCallBack = progress;
             ErrorCallBack = error;
             return this;
         }

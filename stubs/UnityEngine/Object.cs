@@ -84,10 +84,6 @@ namespace UnityEngine
         {
             return Engine.AllObjects().OfType<T>().FirstOrDefault(o => o is Component c ? c.gameObject.activeInHierarchy : o is GameObject g && g.activeInHierarchy);
         }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
     }
 
     public class Component : Object
