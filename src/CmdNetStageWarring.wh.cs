@@ -1,6 +1,6 @@
 /*
  * Shows a no-network tip window whose confirm button rechecks connectivity: if the network is
- * back, it runs the stored refresh callback and closes. If not, the first failed retry reopens the
+ * back, it closes and then runs the stored refresh callback. If not, the first failed retry reopens the
  * window and the second runs the stored no-network callback and closes. The two callbacks and the
  * retry counter are static and shared, so a new ShowNoneNetWorkTipWindow call replaces the
  * callbacks of any window already open. It also raises device toasts, including one on certain
@@ -79,14 +79,11 @@ public class CmdNetStageWarring
         }
         else
         {
-            if (_freshCallback != null)
-            {
-                _freshCallback();
-            }
+            Callback freshCallback = _freshCallback;
             _clickTime = 0;
             _noNetCallback = null;
             _freshCallback = null;
-            UIManager.Instance.CloseUI(EUITYPE.TipWindow, null);
+            UIManager.Instance.CloseUI(EUITYPE.TipWindow, freshCallback);
         }
     }
 

@@ -18,6 +18,7 @@ public static class CmdRequestData
     /// <param name="handle">Handle.</param>
     public static void DecodeStartAd(HttpHandle handle)
     {
+        ProxyNetData.Instance.StartAdTryLoad = true;
         if (handle != null)
         {
             Debug.Log("启动广告：" + handle.Result);
@@ -38,7 +39,6 @@ public static class CmdRequestData
                 ProxyNetData.Instance.StartAd = startAd;
             }
         }
-        ProxyNetData.Instance.StartAdTryLoad = true;
     }
 
     /// <summary>

@@ -164,7 +164,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     {
         for (int i = 0; i < dataList.Count; i++)
         {
-            if (_goodsCacheDic[dataList[i]] != null)
+            if (_goodsCacheDic.ContainsKey(dataList[i]) && _goodsCacheDic[dataList[i]] != null)
             {
                 Destroy(_goodsCacheDic[dataList[i]].gameObject);
                 _goodsCacheDic[dataList[i]] = null;

@@ -86,12 +86,12 @@ public class PersonCenterPanel : SettingChildPanelBase
 
     void SetName(string name)
     {
-        NameBtn.GetComponentInChildren<Text>().text = "小宝贝";
+        NameBtn.GetComponentInChildren<Text>(true).text = "小宝贝";
     }
 
     void SetAge(string birth)
     {
-        Text ageText = AgeBtn.GetComponentInChildren<Text>();
+        Text ageText = AgeBtn.GetComponentInChildren<Text>(true);
         if (birth!="")
         {
             DateTime dt = DateTime.Parse(birth);

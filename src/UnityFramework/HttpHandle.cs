@@ -1,6 +1,7 @@
 /*
  * One HTTP request: a text request whose body lands in Result, or a file download into a folder
- * under FileName that counts its TotalLength and ReadLength. Close stops it.
+ * under FileName that counts its TotalLength and ReadLength. Close stops it, and a closed handle
+ * reports nothing.
  */
 using System;
 using System.IO;
@@ -23,6 +24,7 @@ namespace UnityFramework
         public long TotalLength { get; private set; }
         public long ReadLength { get; private set; }
         public EHTTPHANDLESTATE State { get; private set; }
+        public bool Closed { get { return _cancel.IsCancellationRequested; } }
 
         public HttpHandle(string url, Callback<HttpHandle> onDone, string saveDir = null, string fileName = null)
         {

@@ -1,7 +1,7 @@
 /*
  * Makes HTTP requests: HttpStrAction builds a text request and HttpLoadFileAction a file download,
  * and HttpAction runs one. Its callback runs on the game's frame once the request is over, done or
- * failed.
+ * failed, unless it was closed.
  */
 using System.Collections;
 using System.Threading.Tasks;
@@ -51,7 +51,7 @@ namespace UnityFramework
             {
                 Debug.LogError("NetworkManager: " + handle.Url + " failed: " + handle.Result);
             }
-            if (handle.OnDone != null)
+            if (handle.OnDone != null && !handle.Closed)
             {
                 handle.OnDone(handle);
             }

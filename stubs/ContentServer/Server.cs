@@ -1,6 +1,7 @@
 // Plain stand-in for the game's content and ad server (not that server): it serves on 127.0.0.1 and answers each request
-// the game sends (ac=<name>, and ctl=Init&func=getPrivacy) with the JSON file of that name kept in data/, and any /pic/
-// path with a blank picture. A request it has no file for gets 404.
+// the game sends (ac=<name>, and ctl=Init&func=getPrivacy) with the JSON file of that name kept in data/, any /pic/ path
+// with the blank placeholder picture data/pic.png, and /page/<name> and /apk/<name> with that file in data/page/ and
+// data/apk/, each with its length. A request it has no file for gets 404.
 using System;
 using System.IO;
 using System.Net;
@@ -12,9 +13,6 @@ namespace ContentServer
     public sealed class Server : IDisposable
     {
         public const int DefaultPort = 18080;
-
-        static readonly byte[] BlankPng = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
 
         readonly HttpListener _listener = new HttpListener();
         readonly string _dataDir = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
@@ -56,11 +54,13 @@ namespace ContentServer
             var request = context.Request;
             string name = request.QueryString["ac"] ?? request.QueryString["func"];
             string file = name == null ? null : Path.Combine(_dataDir, Path.GetFileName(name) + ".json");
+            string path = request.Url.AbsolutePath;
+            string served = path.StartsWith("/pic/") ? Path.Combine(_dataDir, "pic.png")
+                : path.StartsWith("/page/") || path.StartsWith("/apk/") ? Path.Combine(_dataDir, path.Split('/')[1], Path.GetFileName(path)) : null;
             byte[] body = null;
-            if (request.Url.AbsolutePath.StartsWith("/pic/"))
+            if (served != null && File.Exists(served))
             {
-                body = BlankPng;
-                context.Response.ContentType = "image/png";
+                body = File.ReadAllBytes(served);
             }
             else if (file != null && File.Exists(file))
             {
@@ -71,7 +71,11 @@ namespace ContentServer
             {
                 context.Response.StatusCode = 404;
             }
-            if (body != null) context.Response.OutputStream.Write(body, 0, body.Length);
+            if (body != null)
+            {
+                context.Response.ContentLength64 = body.Length;
+                context.Response.OutputStream.Write(body, 0, body.Length);
+            }
             context.Response.Close();
         }
 

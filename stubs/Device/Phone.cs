@@ -19,6 +19,12 @@ namespace Device
         /// <summary>Permissions the user grants when asked; one absent here is refused.</summary>
         public static readonly HashSet<string> GrantedWhenAsked = new HashSet<string>();
 
+        /// <summary>Permissions the user refused with "don't ask again": the phone gives no more reason to ask for them.</summary>
+        public static readonly HashSet<string> RefusedForGood = new HashSet<string>();
+
+        /// <summary>Permissions the user turns on in the settings page that OpenPermissionSetting shows.</summary>
+        public static readonly HashSet<string> GrantedInSettings = new HashSet<string>();
+
         static readonly HashSet<string> _granted = new HashSet<string>();
         static readonly HashSet<string> _asked = new HashSet<string>();
         static readonly string _uuid = Guid.NewGuid().ToString("N");
@@ -45,7 +51,7 @@ namespace Device
                     return "android";
                 case "SettingAvaterFormMobile":
                     File.WriteAllBytes(Path.Combine(Application.persistentDataPath, (string)args[2]), BlankPng);
-                    Later((string)args[0], (string)args[1], (string)args[2]);
+                    Later((string)args[0], (string)args[1], "eResult_Success");
                     return null;
                 case "GetNetworkState":
                     return Network;
@@ -58,7 +64,10 @@ namespace Device
                     if (GrantedWhenAsked.Contains((string)args[0])) _granted.Add((string)args[0]);
                     return _granted.Contains((string)args[0]);
                 case "ShouldShowRequestPermissionRationale":
-                    return _asked.Contains((string)args[0]) && !_granted.Contains((string)args[0]);
+                    return _asked.Contains((string)args[0]) && !_granted.Contains((string)args[0]) && !RefusedForGood.Contains((string)args[0]);
+                case "OpenPermissionSetting":
+                    _granted.UnionWith(GrantedInSettings);
+                    return null;
                 default:
                     return null;
             }

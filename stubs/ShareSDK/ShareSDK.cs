@@ -1,5 +1,6 @@
-// Plain stand-in for the share SDK (cn.sharesdk.unity3d), not the SDK: no network and no phone apps. Every client counts
-// as installed, and a share request answers Success through the game's share handler on the next frame, as the SDK would.
+// Plain stand-in for the share SDK (cn.sharesdk.unity3d), not the SDK: no network. A client counts as installed when the
+// phone stand-in lists its package, and a share request answers Success through the game's share handler on the next
+// frame, as the SDK would.
 using System.Collections;
 using UnityEngine;
 
@@ -58,7 +59,7 @@ namespace cn.sharesdk.unity3d
 
         public bool IsClientValid(PlatformType platform)
         {
-            return true;
+            return Device.Phone.InstalledPackages.Contains(platform == PlatformType.WeChat || platform == PlatformType.WeChatMoments ? "com.tencent.mm" : "com.tencent.mobileqq");
         }
 
         public int ShareContent(PlatformType platform, ShareContent content)

@@ -276,7 +276,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f, bool engineType)
         {
-            if (f.IsInitOnly || f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.Name.Contains("<")) return false;
+            if (f.IsInitOnly || f.Attributes.HasFlag(FieldAttributes.NotSerialized) || (!engineType && f.Name.Contains("<"))) return false;
             if (engineType) return f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(f.FieldType);
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }

@@ -129,12 +129,15 @@ namespace Game.Tests
             Callback<bool> onShare = b => answers++;
             BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.ShareBackKey, onShare);
 
-            tool.ShareWebToWeChat(new ShareInfo { Info = "Supermarket game", Title = "Play", URL = "http://127.0.0.1/page" });
-            Assert.Equal(0, answers);
-            Engine.Run(0.1f);
+            var info = new ShareInfo { Info = "Supermarket game", Title = "Play", URL = "http://127.0.0.1/page" };
+            tool.ShareWebToWeChat(info);
             Assert.Equal(1, answers);
-            tool.ShareWebToQQ(new ShareInfo());
+            Phone.InstalledPackages.Add("com.tencent.mm");
+            tool.ShareWebToWeChat(info);
+            Assert.Equal(1, answers);
+            Engine.Run(0.1f);
             Assert.Equal(2, answers);
+            Phone.InstalledPackages.Remove("com.tencent.mm");
             BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.ShareBackKey, onShare);
             UnityEngine.Object.Destroy(shareObj);
             Engine.Step();
