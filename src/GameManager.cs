@@ -129,7 +129,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         yield return StartCoroutine(ShelvesCache.Instance.LoadResouces(XmlManager.Instance.ShelvesData.ShelvesDataList, true));
         yield return StartCoroutine(CharacterCache.Instance.LoadResouces(XmlManager.Instance.CharData.CharDataList, true));
-        yield return StartCoroutine(MedalCache.Instance.LoadResouces(ScoreManager.Instance.GetFullCustomerName(), true));
+        yield return StartCoroutine(MedalCache.Instance.LoadResouces(XmlManager.Instance.CharData.CharDataList.ConvertAll(c => c.Name).ToArray(), true));
         yield return StartCoroutine(PackageCache.Instance.LoadResouces(XmlManager.Instance.PackageData.PackageDataList, true));
 
         GoStep(EGAMESTEP.Outside, null);
@@ -159,7 +159,7 @@ public class GameManager : MonoSingleton<GameManager>
 
     /// <summary>
     /// The far view goes to a shelf's tidy step, the near view to its buy step; shoes and hats share
-    /// the clothes steps. A shelf with no step gives None.
+    /// the clothes steps, and the daily-use shelf has the Daily steps. A shelf with no step gives None.
     /// </summary>
     public static EGAMESTEP ShelvesTypeToGameStep(ESHELVESTYPE type, EINSIDETYPE insideType)
     {
@@ -167,7 +167,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             type = ESHELVESTYPE.Clothes;
         }
-        string stepName = type + (insideType == EINSIDETYPE.Far ? "Tidy" : "Buy");
+        string stepName = (type == ESHELVESTYPE.DailyUse ? "Daily" : type.ToString()) + (insideType == EINSIDETYPE.Far ? "Tidy" : "Buy");
         return Enum.TryParse(stepName, out EGAMESTEP step) ? step : EGAMESTEP.None;
     }
 

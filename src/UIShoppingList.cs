@@ -1,8 +1,9 @@
 /*
  * The shopping list shown while a customer shops: the customer's score and one item per line of
- * the list. Tapping an item sends the customer to that item's shelf (2013). It hears 1006 (clear
- * the list), 1007 (show only the lines of the shelf being shopped, None for all) and 1008 (a line
- * is bought in full). Bought goods fly into their item.
+ * the list; the parts of a cake or an ice make one item under their combined name, as its buy
+ * step names it. Tapping an item sends the customer to that item's shelf (2013). It hears 1006
+ * (clear the list), 1007 (show only the lines of the shelf being shopped, None for all) and 1008
+ * (an item is bought in full). Bought goods fly into their item.
  */
 using System.Collections.Generic;
 using DG.Tweening;
@@ -20,6 +21,7 @@ public class UIShoppingList : UIBase
 
     private readonly List<ShoppingListData> _lists = new List<ShoppingListData>();
     private readonly Dictionary<string, UISingleGoodsItem> _items = new Dictionary<string, UISingleGoodsItem>();
+    private readonly Dictionary<string, List<string>> _combineParts = new Dictionary<string, List<string>>();
     private Transform _flyTarget;
 
     public override void OnCreate()
@@ -54,11 +56,43 @@ public class UIShoppingList : UIBase
         {
             ShoppingListData data = lists[i];
             UISingleGoodsItem item = Instantiate(_itemPfb, _itemRoot);
-            item.Init(MonoSingleton<GoodsCache>.Instance.GetGoodsRes(data.GoodsName), data.Done);
+            string itemName = data.GoodsName;
+            if (data.ShelvesType == ESHELVESTYPE.Cake || data.ShelvesType == ESHELVESTYPE.Ice)
+            {
+                List<string> parts = new List<string>();
+                for (; i < lists.Length && lists[i].ShelvesType == data.ShelvesType; i++)
+                {
+                    parts.Add(lists[i].GoodsName);
+                    _lists.Add(lists[i]);
+                    _items[lists[i].GoodsName] = item;
+                }
+                i--;
+                itemName = string.Concat(parts);
+                _combineParts[itemName] = parts;
+            }
+            else
+            {
+                _lists.Add(data);
+            }
+            ShowItem(item, itemName, data.Done);
             item.GetComponent<Button>().onClick.AddListener(() => OnItemClick(data));
-            _lists.Add(data);
-            _items[data.GoodsName] = item;
+            _items[itemName] = item;
         }
+    }
+
+    private void ShowItem(UISingleGoodsItem item, string itemName, bool isDone)
+    {
+        if (!_combineParts.TryGetValue(itemName, out List<string> parts))
+        {
+            item.Init(MonoSingleton<GoodsCache>.Instance.GetGoodsRes(itemName), isDone);
+            return;
+        }
+        Transform combine = new GameObject(itemName).transform;
+        for (int i = 0; i < parts.Count; i++)
+        {
+            MonoSingleton<GoodsCache>.Instance.GetGoodsRes(parts[i]).transform.SetParent(combine, false);
+        }
+        item.Init(combine, isDone, itemName);
     }
 
     public Transform GetShoppingListTargetTrans(string goodsName)
@@ -93,7 +127,7 @@ public class UIShoppingList : UIBase
 
     private void OnItemClick(ShoppingListData data)
     {
-        if (!_handelAble || data.Done)
+        if (data.Done)
         {
             return;
         }
@@ -112,6 +146,7 @@ public class UIShoppingList : UIBase
             Destroy(item.gameObject);
         }
         _items.Clear();
+        _combineParts.Clear();
         _lists.Clear();
     }
 
@@ -128,7 +163,7 @@ public class UIShoppingList : UIBase
     {
         if (_items.TryGetValue(goodsName, out UISingleGoodsItem item))
         {
-            item.Init(MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goodsName), true);
+            ShowItem(item, goodsName, true);
         }
     }
 }

@@ -2,7 +2,8 @@
  * Plays the background music and the sound effects. Music loops on one source; PushMusic pauses
  * it and PlayMusic with no clip resumes it. A sound either plays alone (stopping the sounds that
  * play) or overlays them, the given number of times, and its done-callback runs once the clip's
- * length times that number has passed. Sounds named by bundle and name are loaded first.
+ * length times that number has passed, or when a sound that plays alone cuts it; a sound stopped
+ * on purpose (StopSound) calls back nothing. Sounds named by bundle and name are loaded first.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +15,7 @@ namespace UnityFramework
     {
         private AudioSource _music;
         private readonly List<AudioSource> _sounds = new List<AudioSource>();
+        private readonly Dictionary<AudioSource, Callback> _playDone = new Dictionary<AudioSource, Callback>();
 
         public override void OnSingletonInit()
         {
@@ -51,6 +53,7 @@ namespace UnityFramework
             {
                 _sounds[i].Stop();
             }
+            _playDone.Clear();
         }
 
         public void StopSound(string soundName)
@@ -60,6 +63,7 @@ namespace UnityFramework
                 if (_sounds[i].clip != null && _sounds[i].clip.name == soundName)
                 {
                     _sounds[i].Stop();
+                    _playDone.Remove(_sounds[i]);
                 }
             }
         }
@@ -89,7 +93,9 @@ namespace UnityFramework
             }
             if (!overlay)
             {
+                List<Callback> cut = new List<Callback>(_playDone.Values);
                 StopSound();
+                cut.ForEach(done => done());
             }
             AudioSource source = _sounds.Find(s => !s.isPlaying);
             if (source == null)
@@ -99,6 +105,7 @@ namespace UnityFramework
             }
             source.clip = clip;
             source.Play();
+            _playDone[source] = () => playDone?.Invoke(clip);
             StartCoroutine(WaitSoundDone(source, clip, Mathf.Clamp(playTimes, 1, int.MaxValue), playDone));
         }
 
@@ -108,6 +115,7 @@ namespace UnityFramework
             if (source.clip == clip && source.isPlaying)
             {
                 source.Stop();
+                _playDone.Remove(source);
                 if (playDone != null)
                 {
                     playDone(clip);

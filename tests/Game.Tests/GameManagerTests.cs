@@ -74,6 +74,8 @@ namespace Game.Tests
             Assert.Equal(EGAMESTEP.FruitTidy, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.Fruit, EINSIDETYPE.Far));
             Assert.Equal(EGAMESTEP.ToyBuy, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.Toy, EINSIDETYPE.Near));
             Assert.Equal(EGAMESTEP.ClothesBuy, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.Shoeshats, EINSIDETYPE.Near));
+            Assert.Equal(EGAMESTEP.DailyTidy, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.DailyUse, EINSIDETYPE.Far));
+            Assert.Equal(EGAMESTEP.DailyBuy, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.DailyUse, EINSIDETYPE.Near));
             Assert.Equal(EGAMESTEP.None, GameManager.ShelvesTypeToGameStep(ESHELVESTYPE.Meat, EINSIDETYPE.Far));
         }
 
