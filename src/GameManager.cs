@@ -129,7 +129,9 @@ public class GameManager : MonoSingleton<GameManager>
 
         yield return StartCoroutine(ShelvesCache.Instance.LoadResouces(XmlManager.Instance.ShelvesData.ShelvesDataList, true));
         yield return StartCoroutine(CharacterCache.Instance.LoadResouces(XmlManager.Instance.CharData.CharDataList, true));
-        yield return StartCoroutine(MedalCache.Instance.LoadResouces(XmlManager.Instance.CharData.CharDataList.ConvertAll(c => c.Name).ToArray(), true));
+        // Every customer can earn a medal; the shopowner, whom ScoreManager skips, earns none.
+        List<CharacterData> customers = XmlManager.Instance.CharData.CharDataList.FindAll(c => !c.Name.Equals("maoxiaoshuai"));
+        yield return StartCoroutine(MedalCache.Instance.LoadResouces(customers.ConvertAll(c => c.Name).ToArray(), true));
         yield return StartCoroutine(PackageCache.Instance.LoadResouces(XmlManager.Instance.PackageData.PackageDataList, true));
 
         GoStep(EGAMESTEP.Outside, null);

@@ -9,10 +9,11 @@ namespace Game.Tests
     /// <summary>The data tables as the game reads them: score bands and shelf unlocks, shopping lists, learning cards.</summary>
     public class DataTests
     {
-        static ScoreManager FreshScore(int ashanScore)
+        public static ScoreManager FreshScore(int ashanScore, int othersScore = 0)
         {
             TestHost.Game();
-            foreach (var c in XmlManager.Instance.CharData.CharDataList) PlayerPrefs.SetInt(c.Name, 0);
+            foreach (var c in XmlManager.Instance.CharData.CharDataList) PlayerPrefs.SetInt(c.Name, othersScore);
+            for (int i = 0; PlayerPrefs.HasKey("GotMedalCustomer" + i); i++) PlayerPrefs.DeleteKey("GotMedalCustomer" + i);
             PlayerPrefs.SetInt("ashan", ashanScore);
             Object.Destroy(ScoreManager.Instance.gameObject);
             Engine.Step();
@@ -48,6 +49,26 @@ namespace Game.Tests
                 Assert.InRange(list.Length, score.MinShoppingListCnt, score.MaxShoppingListCnt);
                 Assert.All(list, line => Assert.Equal(ESHELVESSTATE.Unlock, score.GetShelvesState(line.ShelvesType)));
                 Assert.All(list, line => Assert.NotNull(XmlManager.Instance.GoodsData.GetGoodsData(line.GoodsName)));
+            }
+            FreshScore(0);
+        }
+
+        [Fact]
+        public void EveryListedItemStandsOnItsShelfAndEveryDrinkInItsTemperature()
+        {
+            FreshScore(9, 9);
+            for (int i = 0; i < 200; i++)
+            {
+                foreach (var lines in new CustomerData().GetShoppingList().GroupBy(l => l.GoodsName.Contains("head") || l.GoodsName.Contains("foot") ? ESHELVESTYPE.Shoeshats : l.ShelvesType))
+                {
+                    if (lines.Key == ESHELVESTYPE.Cake || lines.Key == ESHELVESTYPE.Ice) continue;
+                    ShelvesData data = XmlManager.Instance.ShelvesData.GetShelvesData(lines.Key);
+                    Shelves shelves = lines.Key == ESHELVESTYPE.Drink ? new DrinkShelves(data) : new Shelves(data);
+                    shelves.SetRandomGoodsList(lines.ToArray());
+                    shelves.SetBuyGoodsList(lines.ToArray());
+                    var bought = (System.Collections.Generic.List<Goods>)TestHost.Get(shelves, "_buyGoodsList");
+                    Assert.All(lines, line => Assert.Contains(bought, g => g.GoodsName == line.GoodsName));
+                }
             }
             FreshScore(0);
         }
