@@ -8,6 +8,66 @@ namespace Game.Tests
     /// <summary>The store: shelf steps, the shopping list and the reward, with their scenes placed as the steps load them.</summary>
     public class StoreTests
     {
+        /// <summary>A customer whose list has a line of that shelf, as the store makes customers.</summary>
+        static Customer CustomerBuying(ESHELVESTYPE type)
+        {
+            while (true)
+            {
+                var customer = new Customer(CharacterCache.Instance.GetCustomer("ashan"));
+                if (customer.GetShoppingList(type) != null) return customer;
+            }
+        }
+
+        /// <summary>Loads the customer's goods and opens their shopping list, as the store does once the customer is taken.</summary>
+        static UIShoppingList OpenShoppingList(Customer customer)
+        {
+            UIShoppingList prefab = TestHost.PlaceWindow<UIShoppingList>(EUITYPE.ShoppingList);
+            ((Component)TestHost.Get(prefab, "_itemPfb")).gameObject.AddComponent<UnityEngine.UI.Button>();
+            CoroutineManager.Instance.StartCoroutine(GoodsCache.Instance.LoadResouces(GoodsCache.Instance.MakeResourcePath(customer.GetGoodsDataList())));
+            Engine.Run(0.1f);
+            UIShoppingList list = null;
+            UIManager.Instance.OpenUI(EUITYPE.ShoppingList, ui => (list = (UIShoppingList)ui).SetMesh(customer.GetShoppingList()));
+            Engine.Run(0.1f);
+            return list;
+        }
+
+        [Fact]
+        public void CakeAndIceFlyToTheirOneItemOfTheListAndTheStepReturnsToTheStore()
+        {
+            DataTests.FreshScore(9, 1);
+            TestHost.PlaceSounds("sound/effect", "common_click");
+            TestHost.PlaceSounds("sound/customer", "ashan_buy");
+            foreach (var (type, step, scene) in new[] { (ESHELVESTYPE.Cake, EGAMESTEP.CakeBuy, "Cake"), (ESHELVESTYPE.Ice, EGAMESTEP.IceBuy, "Ice") })
+            {
+                StepScreenArchor archor = TestHost.PlaceScene("gameobject/" + scene.ToLower(), scene, "BuyCamera");
+                foreach (string cell in new[] { "BigCake1", "BigCake2", "BigCake3", "CupCake1", "CupCake2", "CupCake3", "CupCake4", "CupCake5", "Dough1", "Dough2", "Dough3", "Dough4", "Dough5" })
+                {
+                    var cellObj = new GameObject(cell);
+                    cellObj.transform.SetParent(archor.transform);
+                    cellObj.AddComponent<BoxCollider>();
+                    cellObj.AddComponent<CombineGoodsCell>();
+                }
+                Customer customer = CustomerBuying(type);
+                UIShoppingList list = OpenShoppingList(customer);
+                string combined = string.Concat(System.Array.ConvertAll(customer.GetShoppingList(type), l => l.GoodsName));
+                var item = (UISingleGoodsItem)TestHost.Get(list, "_items").GetType().GetProperty("Item").GetValue(TestHost.Get(list, "_items"), new object[] { combined });
+
+                TestHost.GoStep(step, customer);
+                GameStepBase buy = GameManager.Instance.GetGameStep(step);
+                var cells = new List<CombineGoodsCell>(((Component)TestHost.Get(buy, "_shelvesScene")).GetComponentsInChildren<CombineGoodsCell>());
+                TestHost.Set(buy, "_curCakeAnchor", cells.Find(c => c.GoodsName == combined));
+                buy.GetType().GetMethod("DoBuy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, System.Type.EmptyTypes, null).Invoke(buy, null);
+                Engine.Run(1.5f);
+
+                Assert.True(((GameObject)TestHost.Get(item, "_doneFlag")).activeSelf);
+                Assert.Equal(EGAMESTEP.Inside, ProxyGame.Instance.CurrentGameStep);
+                UIManager.Instance.CloseUI(list);
+                Engine.Step();
+            }
+            TestHost.GoStep(EGAMESTEP.Outside);
+            DataTests.FreshScore(0);
+        }
+
         [Fact]
         public void FinishedCustomersHeartIsSavedAndTheLastHeartShowsTheirFirstMedal()
         {
@@ -22,6 +82,7 @@ namespace Game.Tests
             CustomerMotion ashan = CharacterCache.Instance.GetCustomer("ashan");
 
             TestHost.GoStep(EGAMESTEP.ShoppingDone, ashan);
+            Engine.Run(0.1f);
             var done = (UIShoppingDone)UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingDone);
             Assert.Equal(10, PlayerPrefs.GetInt("ashan"));
             Assert.Equal("ashan", score.NewMedal);
