@@ -32,6 +32,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FarViewShowsTheScoreAndTheLocksAndAHeartVoiceCutByAnotherLetsTheHeartBeTappedAgain()
+        {
+            DataTests.FreshScore(9, 1);
+            TestHost.PlaceWindow<UISupermarketFar>(EUITYPE.SupermarketFar);
+            TestHost.PlaceSounds("sound/maoxiaoshuai", "get_heart_way", "no_open_shelve");
+            TestHost.GoStep(EGAMESTEP.Inside);
+            Engine.Run(0.5f);
+            var far = (UISupermarketFar)UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketFar);
+            var shelves = (Dictionary<ESHELVESTYPE, ShelvesMotion>)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.Inside), "_shelves");
+            Assert.Equal("16", ((UnityEngine.UI.Text)TestHost.Get(far, "_scoreTxt")).text);
+            Assert.False(((Component)TestHost.Get(shelves[ESHELVESTYPE.Clothes], "_shelvesLock")).gameObject.activeSelf);
+            Assert.True(((Component)TestHost.Get(shelves[ESHELVESTYPE.Meat], "_shelvesLock")).gameObject.activeSelf);
+
+            int heartVoices = 0;
+            Callback onHeartVoice = () => heartVoices++;
+            BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, onHeartVoice);
+            var heart = (UnityEngine.UI.Button)TestHost.Get(far, "_scoreBtn");
+            heart.onClick.Invoke();
+            GameStepBase.PlaySound("sound/maoxiaoshuai", "no_open_shelve", false);
+            Engine.Run(0.1f);
+            heart.onClick.Invoke();
+            Assert.Equal(2, heartVoices);
+            BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, onHeartVoice);
+
+            ((UnityEngine.UI.Button)TestHost.Get(far, "_returnBtn")).onClick.Invoke();
+            Engine.Run(0.3f);
+            Assert.Equal(EGAMESTEP.Outside, ProxyGame.Instance.CurrentGameStep);
+            DataTests.FreshScore(0);
+        }
+
+        [Fact]
         public void CakeAndIceFlyToTheirOneItemOfTheListAndTheStepReturnsToTheStore()
         {
             DataTests.FreshScore(9, 1);
