@@ -62,10 +62,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithTheNetworkOffTheTipWindowRetriesOnceThenTakesTheNoNetworkPath()
+        public void WithTheNetworkOffTheTipWindowRetriesOnceThenTakesTheNoNetworkPathAndWithItBackRefreshOpensTheNews()
         {
             TestHost.Game();
             TestHost.PlaceWindow<UITipWindow>(EUITYPE.TipWindow);
+            TestHost.PlaceWindow<UIMainMenu>(EUITYPE.MainMenu);
+            TestHost.PlaceNews();
+            UIMainMenu menu = null;
+            UIManager.Instance.OpenUI(EUITYPE.MainMenu, ui => menu = (UIMainMenu)ui);
+            Engine.Run(0.3f);
             Phone.SetNetwork("none");
             Engine.Step();
             try
@@ -83,11 +88,25 @@ namespace Game.Tests
                 Assert.True(noNet);
                 Assert.False(fresh);
                 Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.TipWindow));
+
+                ((UnityEngine.UI.Button)TestHost.Get(menu, "NewsBtn")).onClick.Invoke();
+                Engine.Run(0.1f);
+                using (ContentServer.Server.Start())
+                {
+                    Phone.SetNetwork("wifi");
+                    Engine.Step();
+                    RunUntil(() => ProxyNetData.Instance.DiscoveryAd != null);
+                    ((UITipWindow)UIManager.Instance.GetLoadedUI(EUITYPE.TipWindow)).BtnOK.onClick.Invoke();
+                    Engine.Run(0.3f);
+                }
+                Assert.NotNull(UIManager.Instance.GetLoadedUI(EUITYPE.Discovery));
             }
             finally
             {
                 Phone.SetNetwork("wifi");
-                Engine.Step();
+                UIManager.Instance.CloseUI(EUITYPE.Discovery);
+                UIManager.Instance.CloseUI(EUITYPE.MainMenu);
+                Engine.Run(0.1f);
             }
         }
 
