@@ -31,13 +31,22 @@ namespace Device
 
         public static string Clipboard { get; private set; }
 
+        /// <summary>The page the web view shows, null while it is closed; the user (the host) closes it with CloseWebView.</summary>
+        public static string WebView { get; private set; }
+
+        /// <summary>The other app last brought to the front.</summary>
+        public static string OpenedApp { get; private set; }
+
         public static object Call(string function, params object[] args)
         {
             Debug.Log("Phone stand-in: " + function + "(" + string.Join(", ", args) + ")");
             switch (function)
             {
                 case "ShowWebView":
-                    Later("DeviceEventHandle", "OnWebViewClosed", "");
+                    WebView = (string)args[0];
+                    return null;
+                case "JumpToOtherPackage":
+                    OpenedApp = (string)args[0];
                     return null;
                 case "IsInstalledPackage":
                     return InstalledPackages.Contains((string)args[0]);
@@ -78,6 +87,13 @@ namespace Device
         {
             Network = state;
             Later("DeviceEventHandle", "OnNetworkStateChanged", state);
+        }
+
+        /// <summary>The host's part: the user closes the web view; the game hears of it on the next frame.</summary>
+        public static void CloseWebView()
+        {
+            WebView = null;
+            Later("DeviceEventHandle", "OnWebViewClosed", "");
         }
 
         static void Later(string objectName, string method, string arg)

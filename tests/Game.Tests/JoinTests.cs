@@ -29,18 +29,9 @@ namespace Game.Tests
         public void ParentLockAsksForOneShapeAndItsAnswerReachesTheRestScreenAndTheMainMenu()
         {
             TestHost.Game();
-            UIParentLock prefab = TestHost.PlaceWindow<UIParentLock>(EUITYPE.ParentLock);
-            for (int i = 0; i < 3; i++)
-            {
-                var image = new GameObject("image").AddComponent<Image>();
-                image.transform.SetParent(prefab.transform);
-                prefab.ImageList.Add(image);
-            }
-            var sprite = new GameObject("shape_circle").AddComponent<SpriteRenderer>();
-            sprite.transform.SetParent(prefab.transform);
-            prefab.SpriteList.Add(sprite.gameObject);
+            TestHost.PlaceParentLock();
             TestHost.PlaceWindow<UIRest>(EUITYPE.Rest);
-            TestHost.PlaceWindow<UIMainMenu>(EUITYPE.MainMenu);
+            TestHost.PlaceMainMenu();
             int stopOutsideAudio = 0;
             Callback onStop = () => stopOutsideAudio++;
             BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio, onStop);

@@ -66,7 +66,7 @@ namespace Game.Tests
         {
             TestHost.Game();
             TestHost.PlaceWindow<UITipWindow>(EUITYPE.TipWindow);
-            TestHost.PlaceWindow<UIMainMenu>(EUITYPE.MainMenu);
+            TestHost.PlaceMainMenu();
             TestHost.PlaceNews();
             UIMainMenu menu = null;
             UIManager.Instance.OpenUI(EUITYPE.MainMenu, ui => menu = (UIMainMenu)ui);
