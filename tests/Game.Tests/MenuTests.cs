@@ -79,6 +79,59 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CartoonCityHoldsTheRestTimerWhileItsPageIsOpenMoreAppsOpensAnAppOrItsPageAndThePopUpAdCountsItsShowsADay()
+        {
+            GameManager game = TestHost.Game();
+            TestHost.PlaceMainMenu();
+            TestHost.PlaceWindow<UIAnimaCity>(EUITYPE.AnimaCity);
+            PlaceMoreApps();
+            TestHost.PlaceWindow<UITipAd>(EUITYPE.TipAd);
+            PlayerPrefs.DeleteKey("tipAdShowTimesKey" + System.DateTime.Now.ToShortDateString());
+            using (ContentServer.Server.Start())
+            {
+                ProxyNetData.Instance.InitNetData();
+                for (int i = 0; i < 100 && (ProxyNetData.Instance.AppRecommend == null || ProxyNetData.Instance.PopAdInfo == null); i++) Engine.Run(0.05f);
+                var launch = System.Array.ConvertAll(new[] { "_tipAdShowed", "_isMoreAppShowed" }, f => typeof(UIMainMenu).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
+                foreach (int shown in new[] { 1, 2, 2 })
+                {
+                    foreach (var flag in launch) flag.SetValue(null, false);
+                    UIManager.Instance.OpenUI(EUITYPE.MainMenu);
+                    Engine.Run(0.3f);
+                    Assert.Equal(shown, UITipAd.TodayShowedTimes());
+                    UIManager.Instance.CloseUI(EUITYPE.TipAd);
+                    UIManager.Instance.CloseUI(EUITYPE.MoreApp);
+                    UIManager.Instance.CloseUI(EUITYPE.MainMenu);
+                    Engine.Run(0.1f);
+                }
+                UIManager.Instance.OpenUI(EUITYPE.MainMenu);
+                Engine.Run(0.3f);
+                var menu = Window<UIMainMenu>(EUITYPE.MainMenu);
+
+                Tap(menu, "AnimaCityBtn");
+                Assert.Equal(UIAnimaCity.URL, Device.Phone.WebView);
+                Assert.True(game._isIgnoreRestTime);
+                Device.Phone.CloseWebView();
+                Engine.Run(0.1f);
+                Assert.Null(Window<UIAnimaCity>(EUITYPE.AnimaCity));
+                Assert.False(game._isIgnoreRestTime);
+
+                Device.Phone.InstalledPackages.Add("example.counting");
+                Tap(menu, "AppRecommendBtn");
+                var icons = Window<UIMoreApp>(EUITYPE.MoreApp).GetComponentsInChildren<UIMoreAppRecIcon>();
+                var click = typeof(UIMoreAppRecIcon).GetMethod("OnButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                click.Invoke(System.Array.Find(icons, i => i.PackageName == "example.counting"), null);
+                Assert.Equal("example.counting", Device.Phone.OpenedApp);
+                click.Invoke(System.Array.Find(icons, i => i.PackageName == "example.colour"), null);
+                Assert.EndsWith("/page/colour", Device.Phone.WebView);
+                Device.Phone.InstalledPackages.Remove("example.counting");
+                Device.Phone.CloseWebView();
+                UIManager.Instance.CloseUI(EUITYPE.MoreApp);
+                UIManager.Instance.CloseUI(EUITYPE.MainMenu);
+                Engine.Run(0.1f);
+            }
+        }
+
+        [Fact]
         public void StreetOpensTheMainMenuOnceTheWelcomeHasPlayedAndPlayWalksIntoTheStore()
         {
             GameManager game = TestHost.Game();

@@ -5,9 +5,56 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The parent area's panels: the child profile.</summary>
+    /// <summary>The parent area's panels: the child profile, the rest time, about us and the recommended apps.</summary>
     public class ParentTests
     {
+        static T Panel<T>() where T : Component
+        {
+            var panel = new GameObject(typeof(T).Name);
+            panel.SetActive(false);
+            T component = panel.AddComponent<T>();
+            TestHost.Fill(component);
+            return component;
+        }
+
+        [Fact]
+        public void RestTimeChoiceReachesTheRestTimerAndAboutUsAndRecommendedAppsShowWhatTheServerSent()
+        {
+            TestHost.Game();
+            var rest = Panel<SettingRestTimePanel>();
+            rest.TimeList.AddRange(new[] { 10, 20, 30, 60, -1 });
+            for (int i = 0; i < rest.TimeList.Count; i++)
+            {
+                rest.ToggleList.Add(new GameObject("time" + i).AddComponent<Toggle>());
+                rest.ChoosedImg.Add(new GameObject("chosen" + i).AddComponent<Image>());
+                rest.NumTextList.Add(new GameObject("number" + i).AddComponent<Text>());
+                rest.TextList.Add(new GameObject("text" + i).AddComponent<Text>());
+            }
+            int restTime = ProxyPlayer.Instance.RestTime;
+            rest.Open();
+            rest.ToggleList[1].isOn = true;
+            Assert.Equal(20 * 60, TestHost.Get(GameRest.Instance, "_waitRestTime"));
+            ProxyPlayer.Instance.Savetime(restTime);
+
+            var about = Panel<AboutUsPanel>();
+            var apps = Panel<RecAppPanel>();
+            TestHost.Set(apps.RecAppView, "ParentCenterAdObj", new System.Collections.Generic.List<SongRecommendUI> { (SongRecommendUI)TestHost.Get(apps.RecAppView, "AdTemplate") });
+            using (ContentServer.Server.Start())
+            {
+                ProxyNetData.Instance.InitNetData();
+                for (int i = 0; i < 100 && (ProxyNetData.Instance.AboutusInfo == null || ProxyNetData.Instance.ParentCenterValue == null); i++) Engine.Run(0.05f);
+                about.Open();
+                apps.Open();
+                for (int i = 0; i < 100 && ((RawImage)TestHost.Get(about, "page1Image")).texture == null; i++) Engine.Run(0.05f);
+            }
+            Assert.Equal(640, ((RawImage)TestHost.Get(about, "page1Image")).texture.width);
+            Assert.Equal("Parents' tips", ((SongRecommendUI)TestHost.Get(apps.RecAppView, "AdTemplate")).Name.text);
+            Assert.Equal("Counting game", ((RectTransform)TestHost.Get(apps.RecAppView, "AppContent")).GetComponentInChildren<SongRecommendUI>().Name.text);
+            Object.Destroy(rest.gameObject);
+            Object.Destroy(about.gameObject);
+            Object.Destroy(apps.gameObject);
+        }
+
         [Fact]
         public void ChildProfileSavesABirthdayAndAHeadAndShowsTheAgeTheHeadAndAChosenPhoto()
         {
