@@ -134,6 +134,7 @@ namespace Game.Tests
         [Fact]
         public void StreetOpensTheMainMenuOnceTheWelcomeHasPlayedAndPlayWalksIntoTheStore()
         {
+            DataTests.FreshScore(9, 1);
             GameManager game = TestHost.Game();
             TestHost.PlaceWindow<UIMainMenu>(EUITYPE.MainMenu);
             TestHost.Set(game.GetGameStep(EGAMESTEP.Outside), "_isFirstEnter", true);
@@ -147,6 +148,7 @@ namespace Game.Tests
             Assert.Equal(EGAMESTEP.Outside, ProxyGame.Instance.CurrentGameStep);
             Engine.Run(3f);
             Assert.Equal(EGAMESTEP.Inside, ProxyGame.Instance.CurrentGameStep);
+            Engine.Run(0.5f);
             TestHost.GoStep(EGAMESTEP.Outside);
             UIManager.Instance.CloseUI(EUITYPE.MainMenu);
             Engine.Step();

@@ -5,7 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The store: shelf steps, the shopping list and the reward, with their scenes placed as the steps load them.</summary>
+    /// <summary>The store: shelf steps, the shopping list and the reward, with their scenes placed as the steps load them.
+    /// The store builds its shelves once, at the score of its first entry, so every test that enters it sets the same score.</summary>
     public class StoreTests
     {
         /// <summary>A customer whose list has a line of that shelf, as the store makes customers.</summary>
@@ -29,6 +30,48 @@ namespace Game.Tests
             UIManager.Instance.OpenUI(EUITYPE.ShoppingList, ui => (list = (UIShoppingList)ui).SetMesh(customer.GetShoppingList()));
             Engine.Run(0.1f);
             return list;
+        }
+
+        /// <summary>Places the fruit shelf's scene with the anchors its steps look for.</summary>
+        static void PlaceFruitScene()
+        {
+            TestHost.PlaceScene("gameobject/fruit", "Fruit", "BuyCamera", "TidyCamera", "ShelvesAnchor", "CharacterPos", "TrashPos", "BarrowPos", "InPos", "OutPos", "Recover");
+            TestHost.PlaceSounds("sound/effect", "common_click");
+        }
+
+        [Fact]
+        public void TakenCustomersListAndNearViewOpenAndAListTapUnderTheNearViewWalksThemToTheShelfsBuyStep()
+        {
+            DataTests.FreshScore(9, 1);
+            TestHost.PlaceWindow<UISupermarketFar>(EUITYPE.SupermarketFar);
+            TestHost.PlaceWindow<UIShoppingListWin>(EUITYPE.ShoppingListWin);
+            TestHost.PlaceWindow<UISupermarketNear>(EUITYPE.SupermarketNear);
+            ((Component)TestHost.Get(TestHost.PlaceWindow<UIShoppingList>(EUITYPE.ShoppingList), "_itemPfb")).gameObject.AddComponent<UnityEngine.UI.Button>();
+            PlaceFruitScene();
+            TestHost.GoStep(EGAMESTEP.Inside);
+            GameStepBase inside = GameManager.Instance.GetGameStep(EGAMESTEP.Inside);
+            var customers = (Dictionary<string, Customer>)TestHost.Get(inside, "_customerDic");
+            for (int i = 0; i < 100 && customers.Count == 0; i++) Engine.Run(0.05f);
+            Customer customer = new List<Customer>(customers.Values)[0];
+            while (customer.GetShoppingList(ESHELVESTYPE.Fruit) == null) customer.ResetShoppingList();
+
+            inside.GetType().GetMethod("SelectCustomer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(inside, new object[] { customer });
+            Engine.Run(0.3f);
+            ((UnityEngine.UI.Button)TestHost.Get(UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingListWin), "_okBtn")).onClick.Invoke();
+            Engine.Run(0.3f);
+            var list = (UIShoppingList)UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingList);
+            Assert.NotNull(UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketNear));
+            Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingListWin));
+
+            var items = (Dictionary<string, UISingleGoodsItem>)TestHost.Get(list, "_items");
+            items[customer.GetShoppingList(ESHELVESTYPE.Fruit)[0].GoodsName].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            GameStepBase fruit = GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy);
+            for (int i = 0; i < 100 && TestHost.Get(GameManager.Instance, "_curStep") != fruit; i++) Engine.Run(0.05f);
+            Assert.Same(customer, TestHost.Get(fruit, "_curCustomer"));
+            TestHost.GoStep(EGAMESTEP.Inside);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick);
+            TestHost.GoStep(EGAMESTEP.Outside);
+            DataTests.FreshScore(0);
         }
 
         [Fact]
