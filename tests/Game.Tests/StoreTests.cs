@@ -75,6 +75,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FruitBuyTakesTheListedCountFromTheRightCellsTicksTheLineAndReturnsWithTheGoodsBought()
+        {
+            DataTests.FreshScore(9, 1);
+            PlaceFruitScene();
+            TestHost.PlaceSounds("sound/maoxiaoshuai", "select_error_1", "select_error_2");
+            Customer customer = CustomerBuying(ESHELVESTYPE.Fruit);
+            UIShoppingList list = OpenShoppingList(customer);
+            TestHost.GoStep(EGAMESTEP.FruitBuy, customer);
+            var shelves = (Shelves)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_shelves");
+            var cells = (List<Goods>)TestHost.Get(shelves, "_allGoods");
+            var motion = (ShelvesMotion)TestHost.Get(shelves, "_shelvesMotion");
+
+            motion.OnCellClick(cells.FindIndex(g => g.GoodsState != EGOODSSTATE.Buy));
+            Engine.Run(1f);
+            Assert.Empty(customer.GetCurrentBuyList());
+            ShoppingListData[] lines = customer.GetShoppingList(ESHELVESTYPE.Fruit);
+            foreach (ShoppingListData line in lines)
+            {
+                for (int i = 0; i < line.NeedCnt; i++)
+                {
+                    motion.OnCellClick(cells.FindIndex(g => g.GoodsName == line.GoodsName && g.GoodsState == EGOODSSTATE.Buy));
+                    Engine.Run(1f);
+                }
+                var item = ((Dictionary<string, UISingleGoodsItem>)TestHost.Get(list, "_items"))[line.GoodsName];
+                Assert.True(((GameObject)TestHost.Get(item, "_doneFlag")).activeSelf);
+            }
+            Engine.Run(0.5f);
+            Assert.Equal(EGAMESTEP.Inside, ProxyGame.Instance.CurrentGameStep);
+            Assert.All(lines, line => Assert.Contains(customer.GetCurrentBuyList(), b => b.GoodsName == line.GoodsName && b.CurCnt == line.NeedCnt));
+            Engine.Run(0.5f);
+            UIManager.Instance.CloseUI(list);
+            TestHost.GoStep(EGAMESTEP.Outside);
+            DataTests.FreshScore(0);
+        }
+
+        [Fact]
         public void FarViewShowsTheScoreAndTheLocksAndAHeartVoiceCutByAnotherLetsTheHeartBeTappedAgain()
         {
             DataTests.FreshScore(9, 1);
