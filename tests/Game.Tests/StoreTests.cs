@@ -111,6 +111,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstTimeGuideIsMarkedDoneByItsActionAndNotShownAgain()
+        {
+            DataTests.FreshScore(9, 1);
+            PlaceFruitScene();
+            TestHost.PlaceWindow<UIGuide>(EUITYPE.Guide);
+            GuideManager guide = GuideManager.Instance;
+            guide.OpenGuide();
+            Engine.Run(0.1f);
+            guide.SetGuideState(EGUIDENAME.Guide_ClickFruitBuy, false);
+            Customer customer = CustomerBuying(ESHELVESTYPE.Fruit);
+            UIShoppingList list = OpenShoppingList(customer);
+            TestHost.GoStep(EGAMESTEP.FruitBuy, customer);
+            Assert.True(guide.GuideShow);
+            Assert.Equal(EGUIDENAME.Guide_ClickFruitBuy, guide.CurGuideName);
+
+            var shelves = (Shelves)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_shelves");
+            ((ShelvesMotion)TestHost.Get(shelves, "_shelvesMotion")).OnCellClick(((List<Goods>)TestHost.Get(shelves, "_allGoods")).FindIndex(g => g.GoodsState == EGOODSSTATE.Buy));
+            Engine.Run(1f);
+            Assert.True(guide.GetGuideState(EGUIDENAME.Guide_ClickFruitBuy));
+            Assert.False(guide.GuideShow);
+
+            TestHost.GoStep(EGAMESTEP.FruitBuy, customer);
+            Assert.False(guide.GuideShow);
+            UIManager.Instance.CloseUI(list);
+            TestHost.GoStep(EGAMESTEP.Outside);
+            DataTests.FreshScore(0);
+        }
+
+        [Fact]
         public void FarViewShowsTheScoreAndTheLocksAndAHeartVoiceCutByAnotherLetsTheHeartBeTappedAgain()
         {
             DataTests.FreshScore(9, 1);
