@@ -25,7 +25,9 @@ namespace Device
         /// <summary>Permissions the user turns on in the settings page that OpenPermissionSetting shows.</summary>
         public static readonly HashSet<string> GrantedInSettings = new HashSet<string>();
 
-        static readonly HashSet<string> _granted = new HashSet<string>();
+        /// <summary>Permissions the phone has granted; a new phone has none.</summary>
+        public static readonly HashSet<string> Granted = new HashSet<string>();
+
         static readonly HashSet<string> _asked = new HashSet<string>();
         static readonly string _uuid = Guid.NewGuid().ToString("N");
 
@@ -37,6 +39,9 @@ namespace Device
         /// <summary>The other app last brought to the front.</summary>
         public static string OpenedApp { get; private set; }
 
+        /// <summary>The APK the phone was last asked to install.</summary>
+        public static string InstalledApk { get; private set; }
+
         public static object Call(string function, params object[] args)
         {
             Debug.Log("Phone stand-in: " + function + "(" + string.Join(", ", args) + ")");
@@ -44,6 +49,9 @@ namespace Device
             {
                 case "ShowWebView":
                     WebView = (string)args[0];
+                    return null;
+                case "InstallApk":
+                    InstalledApk = (string)args[0];
                     return null;
                 case "JumpToOtherPackage":
                     OpenedApp = (string)args[0];
@@ -67,15 +75,15 @@ namespace Device
                 case "GetDeviceInfo":
                     return new[] { "StandIn", "Phone", "Android 10" };
                 case "CheckPermission":
-                    return _granted.Contains((string)args[0]);
+                    return Granted.Contains((string)args[0]);
                 case "RequestPermission":
                     _asked.Add((string)args[0]);
-                    if (GrantedWhenAsked.Contains((string)args[0])) _granted.Add((string)args[0]);
-                    return _granted.Contains((string)args[0]);
+                    if (GrantedWhenAsked.Contains((string)args[0])) Granted.Add((string)args[0]);
+                    return Granted.Contains((string)args[0]);
                 case "ShouldShowRequestPermissionRationale":
-                    return _asked.Contains((string)args[0]) && !_granted.Contains((string)args[0]) && !RefusedForGood.Contains((string)args[0]);
+                    return _asked.Contains((string)args[0]) && !Granted.Contains((string)args[0]) && !RefusedForGood.Contains((string)args[0]);
                 case "OpenPermissionSetting":
-                    _granted.UnionWith(GrantedInSettings);
+                    Granted.UnionWith(GrantedInSettings);
                     return null;
                 default:
                     return null;

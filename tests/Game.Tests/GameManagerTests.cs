@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Device;
 using UnityEngine;
 using UnityFramework;
 using Xunit;
@@ -29,6 +30,81 @@ namespace Game.Tests
                 Assert.Same(game.MainCamera, TestHost.Get(stepBase, "_gameCamera"));
                 Assert.NotNull(TestHost.Get(stepBase, "_audioEffectDic"));
             }
+        }
+
+        static T Window<T>(EUITYPE type) where T : UIBase
+        {
+            for (int i = 0; i < 100 && UIManager.Instance.GetLoadedUI(type) == null; i++) Engine.Run(0.05f);
+            return (T)UIManager.Instance.GetLoadedUI(type);
+        }
+
+        static void Tap(UIBase window, string button)
+        {
+            ((UnityEngine.UI.Button)TestHost.Get(window, button)).onClick.Invoke();
+            Engine.Run(0.1f);
+        }
+
+        [Fact]
+        public void NewPhoneGrantsStoragePastAFailTipAndTheSettingsGuideAgreesToPrivacySeesTheStartAdAndInstallsAnOfferedUpdateBeforeTheDataTables()
+        {
+            const string storage = "android.permission.WRITE_EXTERNAL_STORAGE";
+            GameManager game = TestHost.Game();
+            TestHost.PlaceWindow<UIPermitTip>(EUITYPE.PermitTip);
+            UIPermitFailTip failTip = TestHost.PlaceWindow<UIPermitFailTip>(EUITYPE.PermitFailTip);
+            new GameObject("label").AddComponent<UnityEngine.UI.Text>().transform.SetParent(((Component)TestHost.Get(failTip, "close_btn")).transform);
+            TestHost.PlaceWindow<UIPermitGuideTip>(EUITYPE.PermitGuideTip);
+            TestHost.PlaceWindow<UIPrivacy>(EUITYPE.Privacy);
+            UIStartAd startAd = TestHost.PlaceWindow<UIStartAd>(EUITYPE.StartAd);
+            new GameObject("countdown").AddComponent<UnityEngine.UI.Text>().transform.SetParent(((Component)TestHost.Get(startAd, "CloseAdBtn")).transform);
+            TestHost.PlaceWindow<UITipWindow>(EUITYPE.TipWindow);
+            TestHost.PlaceWindow<UIDownloadApk>(EUITYPE.DownloadApk);
+            Phone.Granted.Remove(storage);
+            Phone.GrantedWhenAsked.Remove(storage);
+            Phone.RefusedForGood.Add(storage);
+            Phone.GrantedInSettings.Add(storage);
+            PlayerPrefs.SetInt("Privacy", 0);
+            PlayerPrefs.DeleteKey("showDownLoadTimesKey" + System.DateTime.Now.ToShortDateString());
+            System.IO.File.Delete(System.IO.Path.Combine(Define_Path.ApkPath, "9.0.0.apk"));
+            object tables = XmlManager.Instance.ShapeData;
+            using (ContentServer.Server.Start())
+            {
+                ProxyNetData net = ProxyNetData.Instance;
+                net.InitNetData();
+                for (int i = 0; i < 100 && (net.StartAd == null || net.VerUpInfo == null || net.PrivacyInfo == null); i++) Engine.Run(0.05f);
+                net.StartAd.GetPic(net.StartAd.BigPicURL);
+                Engine.Run(0.3f);
+                Coroutine boot = game.StartCoroutine((System.Collections.IEnumerator)typeof(GameManager).GetMethod("Boot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game, null));
+
+                Tap(Window<UIPermitTip>(EUITYPE.PermitTip), "open_btn");
+                Tap(Window<UIPermitFailTip>(EUITYPE.PermitFailTip), "ok_btn");
+                Tap(Window<UIPermitGuideTip>(EUITYPE.PermitGuideTip), "ok_btn");
+                Engine.ApplicationFocus(true);
+                Engine.Run(0.2f);
+                Assert.True(PermissionManager.Instance.CheckPermission(storage));
+                Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.PermitTip));
+
+                Tap(Window<UIPrivacy>(EUITYPE.Privacy), "AgreeBtn");
+                Assert.Equal(1, PlayerPrefs.GetInt("Privacy"));
+                UIStartAd ad = Window<UIStartAd>(EUITYPE.StartAd);
+                string version = net.VerUpInfo.Version;
+                net.VerUpInfo.Version = "9.0.0";
+                Engine.Run(1f);
+                Assert.True(((GameObject)TestHost.Get(ad, "AdRoot")).activeSelf);
+                Assert.Equal("跳过:4秒", ((Component)TestHost.Get(ad, "CloseAdBtn")).GetComponentInChildren<UnityEngine.UI.Text>().text);
+                Engine.Run(4.2f);
+                Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.StartAd));
+
+                UITipWindow offer = Window<UITipWindow>(EUITYPE.TipWindow);
+                Assert.Same(tables, XmlManager.Instance.ShapeData);
+                offer.BtnOK.onClick.Invoke();
+                for (int i = 0; i < 200 && Phone.InstalledApk == null; i++) Engine.Step();
+                game.StopCoroutine(boot);
+                net.VerUpInfo.Version = version;
+            }
+            Assert.EndsWith("9.0.0.apk", Phone.InstalledApk);
+            Phone.RefusedForGood.Remove(storage);
+            Phone.GrantedWhenAsked.Add(storage);
+            Engine.Run(0.1f);
         }
 
         [Fact]
