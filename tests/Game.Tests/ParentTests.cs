@@ -32,8 +32,9 @@ namespace Game.Tests
             }
             int restTime = ProxyPlayer.Instance.RestTime;
             rest.Open();
-            rest.ToggleList[1].isOn = true;
-            Assert.Equal(20 * 60, TestHost.Get(GameRest.Instance, "_waitRestTime"));
+            int choice = rest.TimeList.FindIndex(t => t > 0 && t != restTime);
+            rest.ToggleList[choice].isOn = true;
+            Assert.Equal(rest.TimeList[choice] * 60, TestHost.Get(GameRest.Instance, "_waitRestTime"));
             ProxyPlayer.Instance.Savetime(restTime);
 
             var about = Panel<AboutUsPanel>();
