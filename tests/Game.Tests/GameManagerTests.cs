@@ -64,7 +64,7 @@ namespace Game.Tests
             Phone.GrantedInSettings.Add(storage);
             PlayerPrefs.SetInt("Privacy", 0);
             PlayerPrefs.DeleteKey("showDownLoadTimesKey" + System.DateTime.Now.ToShortDateString());
-            System.IO.File.Delete(System.IO.Path.Combine(Define_Path.ApkPath, "9.0.0.apk"));
+            FileTool.DeleteFile(Define_Path.ApkPath, "9.0.0.apk");
             object tables = XmlManager.Instance.ShapeData;
             using (ContentServer.Server.Start())
             {
