@@ -39,6 +39,14 @@ namespace Game.Tests
             TestHost.PlaceSounds("sound/effect", "common_click");
         }
 
+        /// <summary>The fruit buy step's shelf: its goods in cell order, and the motion whose cells the child taps.</summary>
+        static ShelvesMotion FruitShelf(out List<Goods> cells)
+        {
+            var shelves = (Shelves)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_shelves");
+            cells = (List<Goods>)TestHost.Get(shelves, "_allGoods");
+            return (ShelvesMotion)TestHost.Get(shelves, "_shelvesMotion");
+        }
+
         [Fact]
         public void TakenCustomersListAndNearViewOpenAndAListTapUnderTheNearViewWalksThemToTheShelfsBuyStep()
         {
@@ -65,9 +73,8 @@ namespace Game.Tests
 
             var items = (Dictionary<string, UISingleGoodsItem>)TestHost.Get(list, "_items");
             items[customer.GetShoppingList(ESHELVESTYPE.Fruit)[0].GoodsName].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            GameStepBase fruit = GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy);
-            for (int i = 0; i < 100 && TestHost.Get(GameManager.Instance, "_curStep") != fruit; i++) Engine.Run(0.05f);
-            Assert.Same(customer, TestHost.Get(fruit, "_curCustomer"));
+            TestHost.WaitStep(EGAMESTEP.FruitBuy);
+            Assert.Same(customer, TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_curCustomer"));
             TestHost.GoStep(EGAMESTEP.Inside);
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick);
             TestHost.GoStep(EGAMESTEP.Outside);
@@ -83,9 +90,7 @@ namespace Game.Tests
             Customer customer = CustomerBuying(ESHELVESTYPE.Fruit);
             UIShoppingList list = OpenShoppingList(customer);
             TestHost.GoStep(EGAMESTEP.FruitBuy, customer);
-            var shelves = (Shelves)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_shelves");
-            var cells = (List<Goods>)TestHost.Get(shelves, "_allGoods");
-            var motion = (ShelvesMotion)TestHost.Get(shelves, "_shelvesMotion");
+            ShelvesMotion motion = FruitShelf(out List<Goods> cells);
 
             motion.OnCellClick(cells.FindIndex(g => g.GoodsState != EGOODSSTATE.Buy));
             Engine.Run(1f);
@@ -126,8 +131,7 @@ namespace Game.Tests
             Assert.True(guide.GuideShow);
             Assert.Equal(EGUIDENAME.Guide_ClickFruitBuy, guide.CurGuideName);
 
-            var shelves = (Shelves)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_shelves");
-            ((ShelvesMotion)TestHost.Get(shelves, "_shelvesMotion")).OnCellClick(((List<Goods>)TestHost.Get(shelves, "_allGoods")).FindIndex(g => g.GoodsState == EGOODSSTATE.Buy));
+            FruitShelf(out List<Goods> cells).OnCellClick(cells.FindIndex(g => g.GoodsState == EGOODSSTATE.Buy));
             Engine.Run(1f);
             Assert.True(guide.GetGuideState(EGUIDENAME.Guide_ClickFruitBuy));
             Assert.False(guide.GuideShow);
