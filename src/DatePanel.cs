@@ -100,6 +100,7 @@ public class DatePanel : MonoBehaviour
         _initYearLocal = new List<int>();
         _initMonthLocal = new List<int>();
         _initDayLocal = new List<int>();
+        _currentYearY = _currentMonthY = _currentDayY = int.MinValue;
         EndYear = DateTime.Now.Year;
         if (StartYear >= EndYear)
             StartYear = EndYear - 8;

@@ -32,6 +32,7 @@ public class InsideManager : GameStepBase
     bool _press;
     bool _drag;
     bool _canClickCustomer;
+    Vector3 _guideCustomerPos;
     float _pressTime;
     Vector2 _beginPoint;
     Vector2 _lastPoint;
@@ -161,7 +162,7 @@ public class InsideManager : GameStepBase
         _active = true;
         _curTime = 0;
         _insideScene.gameObject.SetActive(true);
-        _canClickCustomer = MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer);
+        _canClickCustomer |= MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer);
 
         if (_curCustomer != null)
         {
@@ -230,6 +231,10 @@ public class InsideManager : GameStepBase
                 {
                     _customerDic[_charNames[i]].SetCustomerState(ECUSTOMERSTATE.AIWalking, _insideScene.transform);
                 }
+            }
+            if (_canClickCustomer && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+            {
+                CustomerArriveGuidePoint(_guideCustomerPos);
             }
 
             bool needResetCamera = false;
@@ -456,6 +461,7 @@ public class InsideManager : GameStepBase
     void CustomerArriveGuidePoint(Vector3 customerPos)
     {
         _canClickCustomer = true;
+        _guideCustomerPos = customerPos;
         Vector3 guidePos = _gameCamera.WorldToScreenPoint(customerPos);
         MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCustomer, EGUIDETYPE.Click, -1, guidePos);
         MonoSingleton<GuideManager>.Instance.ShowEffect(EGUIDETYPE.Click, guidePos);

@@ -105,7 +105,11 @@ namespace UnityFramework
             }
             source.clip = clip;
             source.Play();
-            _playDone[source] = () => playDone?.Invoke(clip);
+            _playDone.Remove(source);
+            if (playDone != null)
+            {
+                _playDone[source] = () => playDone(clip);
+            }
             StartCoroutine(WaitSoundDone(source, clip, Mathf.Clamp(playTimes, 1, int.MaxValue), playDone));
         }
 

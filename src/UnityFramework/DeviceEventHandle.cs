@@ -25,9 +25,9 @@ namespace UnityFramework
             return CallFunction<bool>("IsInstalledPackage", packageName);
         }
 
-        public void OnAvaterCallBack(string fileName)
+        public void OnAvaterCallBack(string result)
         {
-            BroadcastManager.Broadcast<string>((ushort)EBROADCASTEVENT_DEVICE.AvatarCallback, fileName);
+            BroadcastManager.Broadcast<string>((ushort)EBROADCASTEVENT_DEVICE.AvatarCallback, result);
         }
 
         public void OnWebViewClosed(string unused)

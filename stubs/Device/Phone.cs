@@ -42,6 +42,9 @@ namespace Device
         /// <summary>The APK the phone was last asked to install.</summary>
         public static string InstalledApk { get; private set; }
 
+        /// <summary>The last short message shown over the game.</summary>
+        public static string Toast { get; private set; }
+
         public static object Call(string function, params object[] args)
         {
             Debug.Log("Phone stand-in: " + function + "(" + string.Join(", ", args) + ")");
@@ -49,6 +52,9 @@ namespace Device
             {
                 case "ShowWebView":
                     WebView = (string)args[0];
+                    return null;
+                case "MakeToast":
+                    Toast = (string)args[0];
                     return null;
                 case "InstallApk":
                     InstalledApk = (string)args[0];

@@ -249,6 +249,11 @@ namespace UnityEngine
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
             copy.transform.localScale = source.transform.localScale;
+            var rect = (RectTransform)source.transform;
+            var copyRect = (RectTransform)copy.transform;
+            copyRect.sizeDelta = rect.sizeDelta;
+            copyRect.anchorMin = rect.anchorMin;
+            copyRect.anchorMax = rect.anchorMax;
             foreach (Transform child in source.transform._children.ToArray())
             {
                 if (child.gameObject._destroyed) continue;

@@ -161,19 +161,32 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 offsetMax { get; set; }
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect { get { return new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y); } }
 
+        /// <summary>The point of the parent's rect the anchors name, midway between them; anchoredPosition is the centre's offset from it.</summary>
+        Vector2 AnchorPoint
+        {
+            get
+            {
+                if (!(parent is RectTransform p)) return Vector2.zero;
+                Rect r = p.rect;
+                return new Vector2(r.x + r.width * (anchorMin.x + anchorMax.x) / 2f, r.y + r.height * (anchorMin.y + anchorMax.y) / 2f);
+            }
+        }
+
         public Vector2 anchoredPosition
         {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+            get { return (Vector2)localPosition - AnchorPoint; }
+            set { Vector2 anchor = AnchorPoint; localPosition = new Vector3(value.x + anchor.x, value.y + anchor.y, localPosition.z); }
         }
 
         public Vector3 anchoredPosition3D
         {
-            get { return localPosition; }
-            set { localPosition = value; }
+            get { return localPosition - (Vector3)AnchorPoint; }
+            set { localPosition = value + (Vector3)AnchorPoint; }
         }
     }
 

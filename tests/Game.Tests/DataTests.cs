@@ -1,6 +1,6 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityFramework;
 using Xunit;
 
@@ -9,22 +9,10 @@ namespace Game.Tests
     /// <summary>The data tables as the game reads them: score bands and shelf unlocks, shopping lists, learning cards.</summary>
     public class DataTests
     {
-        public static ScoreManager FreshScore(int ashanScore, int othersScore = 0)
-        {
-            TestHost.Game();
-            foreach (var c in XmlManager.Instance.CharData.CharDataList) PlayerPrefs.SetInt(c.Name, othersScore);
-            for (int i = 0; PlayerPrefs.HasKey("GotMedalCustomer" + i); i++) PlayerPrefs.DeleteKey("GotMedalCustomer" + i);
-            PlayerPrefs.SetInt("ashan", ashanScore);
-            Object.Destroy(ScoreManager.Instance.gameObject);
-            Engine.Step();
-            ScoreManager.Instance.Init();
-            return ScoreManager.Instance;
-        }
-
         [Fact]
         public void ScoreBandSetsCustomersAndListLengthsAndScoreUnlocksShelves()
         {
-            ScoreManager score = FreshScore(6);
+            ScoreManager score = TestHost.FreshScore(6);
             Assert.Equal(6, score.TotalScore);
             Assert.Equal(2, score.MaxCustomerCnt);
             Assert.Equal(2, score.MinShoppingListCnt);
@@ -33,7 +21,7 @@ namespace Game.Tests
             Assert.Equal(ESHELVESSTATE.Lock, score.GetShelvesState(ESHELVESTYPE.Seafood));
             Assert.Equal(ESHELVESSTATE.Lock, score.GetShelvesState(ESHELVESTYPE.Meat));
 
-            score = FreshScore(0);
+            score = TestHost.FreshScore(0);
             Assert.Equal(1, score.MaxCustomerCnt);
             Assert.Equal(ESHELVESSTATE.Unlock, score.GetShelvesState(ESHELVESTYPE.Fruit));
             Assert.Equal(ESHELVESSTATE.Lock, score.GetShelvesState(ESHELVESTYPE.DailyUse));
@@ -42,7 +30,7 @@ namespace Game.Tests
         [Fact]
         public void ShoppingListTakesGoodsOfUnlockedShelvesOnlyWithinTheBandsLength()
         {
-            ScoreManager score = FreshScore(6);
+            ScoreManager score = TestHost.FreshScore(6);
             for (int i = 0; i < 20; i++)
             {
                 ShoppingListData[] list = new CustomerData().GetShoppingList();
@@ -50,27 +38,27 @@ namespace Game.Tests
                 Assert.All(list, line => Assert.Equal(ESHELVESSTATE.Unlock, score.GetShelvesState(line.ShelvesType)));
                 Assert.All(list, line => Assert.NotNull(XmlManager.Instance.GoodsData.GetGoodsData(line.GoodsName)));
             }
-            FreshScore(0);
         }
 
         [Fact]
-        public void EveryListedItemStandsOnItsShelfAndEveryDrinkInItsTemperature()
+        public void EveryListedItemCanBeBoughtOnTheShelfItsGoodsAreLoadedFor()
         {
-            FreshScore(9, 9);
+            TestHost.FreshScore(9, 9);
             for (int i = 0; i < 200; i++)
             {
-                foreach (var lines in new CustomerData().GetShoppingList().GroupBy(l => l.GoodsName.Contains("head") || l.GoodsName.Contains("foot") ? ESHELVESTYPE.Shoeshats : l.ShelvesType))
+                var customer = new CustomerData();
+                foreach (var shelf in GoodsCache.Instance.MakeResourcePath(customer.GetGoodsDataList()))
                 {
-                    if (lines.Key == ESHELVESTYPE.Cake || lines.Key == ESHELVESTYPE.Ice) continue;
-                    ShelvesData data = XmlManager.Instance.ShelvesData.GetShelvesData(lines.Key);
-                    Shelves shelves = lines.Key == ESHELVESTYPE.Drink ? new DrinkShelves(data) : new Shelves(data);
-                    shelves.SetRandomGoodsList(lines.ToArray());
-                    shelves.SetBuyGoodsList(lines.ToArray());
+                    if (shelf.Key == ESHELVESTYPE.Cake || shelf.Key == ESHELVESTYPE.Ice) continue;
+                    ShoppingListData[] lines = customer.GetShoppingList().Where(l => shelf.Value.Contains(l.GoodsName)).ToArray();
+                    ShelvesData data = XmlManager.Instance.ShelvesData.GetShelvesData(shelf.Key);
+                    Shelves shelves = shelf.Key == ESHELVESTYPE.Drink ? new DrinkShelves(data) : new Shelves(data);
+                    shelves.SetRandomGoodsList(lines);
+                    shelves.SetBuyGoodsList(lines);
                     var bought = (System.Collections.Generic.List<Goods>)TestHost.Get(shelves, "_buyGoodsList");
                     Assert.All(lines, line => Assert.Contains(bought, g => g.GoodsName == line.GoodsName));
                 }
             }
-            FreshScore(0);
         }
 
         [Fact]
@@ -78,15 +66,13 @@ namespace Game.Tests
         {
             TestHost.Game();
             CardData apple = XmlManager.Instance.CardData.GetCardData("apple");
-            foreach (string language in new[] { "chinese", "english" })
-            {
-                AssetBundle.Place(Path.Combine(Define_Path.BundlePath, "sound/" + language), apple.AudioName, new AudioClip { name = apple.AudioName, length = 0.2f });
-            }
+            TestHost.PlaceSounds("sound/chinese", apple.AudioName);
+            TestHost.PlaceSounds("sound/english", apple.AudioName);
             var item = TestHost.PlacePrefab<UILearningCardItem>("test/card", "card").GetComponent<UILearningCardItem>();
             item = Object.Instantiate(item);
             item.Init(apple);
-            Assert.Equal("苹果", ((UnityEngine.UI.Text)TestHost.Get(item, "_chineseText")).text);
-            Assert.Equal("apple", ((UnityEngine.UI.Text)TestHost.Get(item, "_englishText")).text);
+            Assert.Equal("苹果", ((Text)TestHost.Get(item, "_chineseText")).text);
+            Assert.Equal("apple", ((Text)TestHost.Get(item, "_englishText")).text);
 
             bool done = false;
             item.PlayAudio(() => done = true);

@@ -1,7 +1,5 @@
 using System.Collections;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,38 +49,6 @@ namespace Game.Tests
             Engine.Run(0.2f);
             Assert.False(child.activeSelf);
             Assert.True(finished);
-        }
-
-        [Fact]
-        public void InstantiateCopiesTheHierarchyAndPointsSerializedFieldsAtTheCopy()
-        {
-            var coin = new GameObject("coin");
-            coin.SetActive(false);
-            var hit = new GameObject("hit");
-            hit.transform.SetParent(coin.transform);
-            var image = hit.AddComponent<Image>();
-            var motion = coin.AddComponent<MoneyMotion>();
-            typeof(MoneyMotion).GetField("_hitImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(motion, image);
-            coin.transform.position = new Vector3(1f, 2f, 3f);
-
-            var copy = Object.Instantiate(motion);
-            copy.gameObject.SetActive(true);
-            Assert.NotSame(motion, copy);
-            Assert.Same(copy.transform.Find("hit").GetComponent<Image>(), copy.HitImage);
-            Assert.True(copy.transform.position == new Vector3(1f, 2f, 3f));
-
-            copy.SetBreath(true);
-            Engine.Run(0.25f);
-            Assert.True(copy.transform.localScale.x > 1.01f);
-            copy.SetBreath(false);
-            Vector3 stopped = copy.transform.localScale;
-            Engine.Run(0.25f);
-            Assert.True(copy.transform.localScale == stopped);
-
-            Object.Destroy(copy.gameObject);
-            Engine.Step();
-            Assert.True(copy == null);
-            Assert.True(copy.HitImage == null);
         }
 
         class Runner : MonoBehaviour

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Device;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityFramework;
 using Xunit;
 
@@ -32,36 +33,24 @@ namespace Game.Tests
             }
         }
 
-        static T Window<T>(EUITYPE type) where T : UIBase
-        {
-            for (int i = 0; i < 100 && UIManager.Instance.GetLoadedUI(type) == null; i++) Engine.Run(0.05f);
-            return (T)UIManager.Instance.GetLoadedUI(type);
-        }
-
-        static void Tap(UIBase window, string button)
-        {
-            ((UnityEngine.UI.Button)TestHost.Get(window, button)).onClick.Invoke();
-            Engine.Run(0.1f);
-        }
-
         [Fact]
         public void NewPhoneGrantsStoragePastAFailTipAndTheSettingsGuideAgreesToPrivacySeesTheStartAdAndInstallsAnOfferedUpdateBeforeTheDataTables()
         {
-            const string storage = "android.permission.WRITE_EXTERNAL_STORAGE";
             GameManager game = TestHost.Game();
             TestHost.PlaceWindow<UIPermitTip>(EUITYPE.PermitTip);
             UIPermitFailTip failTip = TestHost.PlaceWindow<UIPermitFailTip>(EUITYPE.PermitFailTip);
-            new GameObject("label").AddComponent<UnityEngine.UI.Text>().transform.SetParent(((Component)TestHost.Get(failTip, "close_btn")).transform);
-            TestHost.PlaceWindow<UIPermitGuideTip>(EUITYPE.PermitGuideTip);
+            new GameObject("label").AddComponent<Text>().transform.SetParent(((Component)TestHost.Get(failTip, "close_btn")).transform);
+            var buttonRow = (GridLayoutGroup)TestHost.Get(TestHost.PlaceWindow<UIPermitGuideTip>(EUITYPE.PermitGuideTip), "btnPanel_group");
+            ((RectTransform)buttonRow.transform).sizeDelta = new Vector2(600f, 120f);
             TestHost.PlaceWindow<UIPrivacy>(EUITYPE.Privacy);
             UIStartAd startAd = TestHost.PlaceWindow<UIStartAd>(EUITYPE.StartAd);
-            new GameObject("countdown").AddComponent<UnityEngine.UI.Text>().transform.SetParent(((Component)TestHost.Get(startAd, "CloseAdBtn")).transform);
+            new GameObject("countdown").AddComponent<Text>().transform.SetParent(((Component)TestHost.Get(startAd, "CloseAdBtn")).transform);
             TestHost.PlaceWindow<UITipWindow>(EUITYPE.TipWindow);
             TestHost.PlaceWindow<UIDownloadApk>(EUITYPE.DownloadApk);
-            Phone.Granted.Remove(storage);
-            Phone.GrantedWhenAsked.Remove(storage);
-            Phone.RefusedForGood.Add(storage);
-            Phone.GrantedInSettings.Add(storage);
+            Phone.Granted.Remove(TestHost.Storage);
+            Phone.GrantedWhenAsked.Remove(TestHost.Storage);
+            Phone.RefusedForGood.Add(TestHost.Storage);
+            Phone.GrantedInSettings.Add(TestHost.Storage);
             PlayerPrefs.SetInt("Privacy", 0);
             PlayerPrefs.DeleteKey("showDownLoadTimesKey" + System.DateTime.Now.ToShortDateString());
             FileTool.DeleteFile(Define_Path.ApkPath, "9.0.0.apk");
@@ -70,40 +59,42 @@ namespace Game.Tests
             {
                 ProxyNetData net = ProxyNetData.Instance;
                 net.InitNetData();
-                for (int i = 0; i < 100 && (net.StartAd == null || net.VerUpInfo == null || net.PrivacyInfo == null); i++) Engine.Run(0.05f);
+                TestHost.RunUntil(() => net.StartAd != null && net.VerUpInfo != null && net.PrivacyInfo != null);
                 net.StartAd.GetPic(net.StartAd.BigPicURL);
                 Engine.Run(0.3f);
-                Coroutine boot = game.StartCoroutine((System.Collections.IEnumerator)typeof(GameManager).GetMethod("Boot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game, null));
+                Coroutine boot = game.StartCoroutine((IEnumerator)TestHost.Call(game, "Boot"));
 
-                Tap(Window<UIPermitTip>(EUITYPE.PermitTip), "open_btn");
-                Tap(Window<UIPermitFailTip>(EUITYPE.PermitFailTip), "ok_btn");
-                Tap(Window<UIPermitGuideTip>(EUITYPE.PermitGuideTip), "ok_btn");
+                TestHost.Tap(TestHost.Window<UIPermitTip>(EUITYPE.PermitTip), "open_btn");
+                TestHost.Tap(TestHost.Window<UIPermitFailTip>(EUITYPE.PermitFailTip), "ok_btn");
+                UIPermitGuideTip guideTip = TestHost.Window<UIPermitGuideTip>(EUITYPE.PermitGuideTip);
+                Assert.Equal(600f, ((GridLayoutGroup)TestHost.Get(guideTip, "btnPanel_group")).cellSize.x);
+                TestHost.Tap(guideTip, "ok_btn");
                 Engine.ApplicationFocus(true);
                 Engine.Run(0.2f);
-                Assert.True(PermissionManager.Instance.CheckPermission(storage));
+                Assert.True(PermissionManager.Instance.CheckPermission(TestHost.Storage));
                 Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.PermitTip));
 
-                Tap(Window<UIPrivacy>(EUITYPE.Privacy), "AgreeBtn");
+                TestHost.Tap(TestHost.Window<UIPrivacy>(EUITYPE.Privacy), "AgreeBtn");
                 Assert.Equal(1, PlayerPrefs.GetInt("Privacy"));
-                UIStartAd ad = Window<UIStartAd>(EUITYPE.StartAd);
+                UIStartAd ad = TestHost.Window<UIStartAd>(EUITYPE.StartAd);
                 string version = net.VerUpInfo.Version;
                 net.VerUpInfo.Version = "9.0.0";
                 Engine.Run(1f);
                 Assert.True(((GameObject)TestHost.Get(ad, "AdRoot")).activeSelf);
-                Assert.Equal("跳过:4秒", ((Component)TestHost.Get(ad, "CloseAdBtn")).GetComponentInChildren<UnityEngine.UI.Text>().text);
+                Assert.Equal("跳过:4秒", ((Component)TestHost.Get(ad, "CloseAdBtn")).GetComponentInChildren<Text>().text);
                 Engine.Run(4.2f);
                 Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.StartAd));
 
-                UITipWindow offer = Window<UITipWindow>(EUITYPE.TipWindow);
+                UITipWindow offer = TestHost.Window<UITipWindow>(EUITYPE.TipWindow);
                 Assert.Same(tables, XmlManager.Instance.ShapeData);
                 offer.BtnOK.onClick.Invoke();
-                for (int i = 0; i < 200 && Phone.InstalledApk == null; i++) Engine.Step();
+                TestHost.RunUntil(() => Phone.InstalledApk != null);
                 game.StopCoroutine(boot);
                 net.VerUpInfo.Version = version;
             }
             Assert.EndsWith("9.0.0.apk", Phone.InstalledApk);
-            Phone.RefusedForGood.Remove(storage);
-            Phone.GrantedWhenAsked.Add(storage);
+            Phone.RefusedForGood.Remove(TestHost.Storage);
+            Phone.GrantedWhenAsked.Add(TestHost.Storage);
             Engine.Run(0.1f);
         }
 

@@ -11,10 +11,8 @@ namespace Game.Tests
     {
         static UIParentLock OpenParentLock()
         {
-            UIParentLock shapeLock = null;
-            UIManager.Instance.OpenUI(EUITYPE.ParentLock, ui => shapeLock = (UIParentLock)ui);
-            Engine.Run(0.1f);
-            return shapeLock;
+            UIManager.Instance.OpenUI(EUITYPE.ParentLock);
+            return TestHost.Window<UIParentLock>(EUITYPE.ParentLock);
         }
 
         static void Tap(UIParentLock shapeLock, bool right)
@@ -56,8 +54,6 @@ namespace Game.Tests
             Assert.Equal(1, stopOutsideAudio);
             Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.ParentLock));
             BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio, onStop);
-            UIManager.Instance.CloseUI(EUITYPE.MainMenu);
-            Engine.Step();
         }
 
         [Fact]
@@ -84,9 +80,6 @@ namespace Game.Tests
             Assert.Equal(2, ((List<MoneyMotion>)TestHost.Get(window, "_moneyList")).Count);
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, true);
             Assert.True(((GameObject)TestHost.Get(window, "_moneyPosEff")).activeSelf);
-
-            UIManager.Instance.CloseUI(window);
-            Engine.Step();
         }
 
         [Fact]

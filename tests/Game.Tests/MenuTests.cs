@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -8,61 +9,50 @@ namespace Game.Tests
     /// <summary>The street and the main menu with the windows it opens.</summary>
     public class MenuTests
     {
-        static T Window<T>(EUITYPE type) where T : UIBase
-        {
-            return (T)UIManager.Instance.GetLoadedUI(type);
-        }
-
-        static void Tap(UIBase window, string button)
-        {
-            ((Button)TestHost.Get(window, button)).onClick.Invoke();
-            Engine.Run(0.2f);
-        }
-
-        /// <summary>Places the more-apps window with an app icon in each of its two templates.</summary>
-        static void PlaceMoreApps()
-        {
-            UIMoreApp moreApp = TestHost.PlaceWindow<UIMoreApp>(EUITYPE.MoreApp);
-            foreach (string template in new[] { "AppTemp1", "AppTemp2" })
-            {
-                TestHost.Fill(((Component)TestHost.Get(moreApp, template)).gameObject.AddComponent<UIMoreAppRecIcon>());
-            }
-        }
-
         [Fact]
         public void MainMenuButtonsOpenTheirWindowsTheCardsGoHomeAtOnceAndOfflineTheNetworkItemsHide()
         {
             TestHost.Game();
             TestHost.PlaceMainMenu();
-            TestHost.PlaceLearningCards();
+            var view = (LearningCardScrollView)TestHost.Get(TestHost.PlaceWindow<UILearningCard>(EUITYPE.LearningCard), "_scrollView");
+            var content = new GameObject("content");
+            content.AddComponent<GridLayoutGroup>();
+            content.transform.SetParent(view.transform, false);
+            view.gameObject.AddComponent<ScrollRect>().content = (RectTransform)content.transform;
+            var items = new UILearningCardItem[3];
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i] = new GameObject("card" + i).AddComponent<UILearningCardItem>();
+                TestHost.Fill(items[i]);
+                items[i].transform.SetParent(((Component)TestHost.Get(view, "_template")).transform, false);
+                items[i].gameObject.SetActive(false);
+            }
+            TestHost.Set(TestHost.Get(view, "_template"), "_items", items);
             TestHost.PlaceNews();
-            TestHost.PlaceWindow<UIAnimaCity>(EUITYPE.AnimaCity);
-            PlaceMoreApps();
             TestHost.PlaceParentLock();
             using (ContentServer.Server.Start())
             {
                 ProxyNetData.Instance.InitNetData();
-                for (int i = 0; i < 100 && ProxyNetData.Instance.DiscoveryAd == null; i++) Engine.Run(0.05f);
+                TestHost.RunUntil(() => ProxyNetData.Instance.DiscoveryAd != null);
                 UIManager.Instance.OpenUI(EUITYPE.MainMenu);
                 Engine.Run(0.3f);
-                var menu = Window<UIMainMenu>(EUITYPE.MainMenu);
-                foreach (var (button, window) in new[] { ("NewsBtn", EUITYPE.Discovery), ("AnimaCityBtn", EUITYPE.AnimaCity), ("AppRecommendBtn", EUITYPE.MoreApp),
-                    ("SettingBtn", EUITYPE.ParentLock), ("CardBtn", EUITYPE.LearningCard) })
+                var menu = TestHost.Window<UIMainMenu>(EUITYPE.MainMenu);
+                foreach (var (button, window) in new[] { ("NewsBtn", EUITYPE.Discovery), ("SettingBtn", EUITYPE.ParentLock), ("CardBtn", EUITYPE.LearningCard) })
                 {
                     Assert.True(((Button)TestHost.Get(menu, button)).gameObject.activeSelf);
-                    Tap(menu, button);
-                    UIBase opened = UIManager.Instance.GetLoadedUI(window);
+                    TestHost.Tap(menu, button);
+                    UIBase opened = TestHost.Window<UIBase>(window);
                     Assert.NotNull(opened);
                     UIManager.Instance.CloseUI(opened);
                     Engine.Run(0.3f);
                 }
             }
 
-            ((Button)TestHost.Get(Window<UIMainMenu>(EUITYPE.MainMenu), "CardBtn")).onClick.Invoke();
+            ((Button)TestHost.Get(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), "CardBtn")).onClick.Invoke();
             Engine.Step();
-            Tap(Window<UILearningCard>(EUITYPE.LearningCard), "_homeBtn");
-            Assert.Null(Window<UILearningCard>(EUITYPE.LearningCard));
-            Assert.True((bool)TestHost.Get(Window<UIMainMenu>(EUITYPE.MainMenu), "_handelAble"));
+            TestHost.Tap(TestHost.Window<UILearningCard>(EUITYPE.LearningCard), "_homeBtn");
+            Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.LearningCard));
+            Assert.True((bool)TestHost.Get(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), "_handelAble"));
 
             UIManager.Instance.CloseUI(EUITYPE.MainMenu);
             Device.Phone.SetNetwork("none");
@@ -71,11 +61,9 @@ namespace Game.Tests
             Engine.Run(0.3f);
             foreach (string button in new[] { "NewsBtn", "AnimaCityBtn", "AppRecommendBtn" })
             {
-                Assert.False(((Button)TestHost.Get(Window<UIMainMenu>(EUITYPE.MainMenu), button)).gameObject.activeSelf);
+                Assert.False(((Button)TestHost.Get(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), button)).gameObject.activeSelf);
             }
             Device.Phone.SetNetwork("wifi");
-            UIManager.Instance.CloseUI(EUITYPE.MainMenu);
-            Engine.Run(0.1f);
         }
 
         [Fact]
@@ -84,13 +72,17 @@ namespace Game.Tests
             GameManager game = TestHost.Game();
             TestHost.PlaceMainMenu();
             TestHost.PlaceWindow<UIAnimaCity>(EUITYPE.AnimaCity);
-            PlaceMoreApps();
+            UIMoreApp moreApp = TestHost.PlaceWindow<UIMoreApp>(EUITYPE.MoreApp);
+            foreach (string template in new[] { "AppTemp1", "AppTemp2" })
+            {
+                TestHost.Fill(((Component)TestHost.Get(moreApp, template)).gameObject.AddComponent<UIMoreAppRecIcon>());
+            }
             TestHost.PlaceWindow<UITipAd>(EUITYPE.TipAd);
             PlayerPrefs.DeleteKey("tipAdShowTimesKey" + System.DateTime.Now.ToShortDateString());
             using (ContentServer.Server.Start())
             {
                 ProxyNetData.Instance.InitNetData();
-                for (int i = 0; i < 100 && (ProxyNetData.Instance.AppRecommend == null || ProxyNetData.Instance.PopAdInfo == null); i++) Engine.Run(0.05f);
+                TestHost.RunUntil(() => ProxyNetData.Instance.AppRecommend != null && ProxyNetData.Instance.PopAdInfo != null);
                 var launch = System.Array.ConvertAll(new[] { "_tipAdShowed", "_isMoreAppShowed" }, f => typeof(UIMainMenu).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
                 foreach (int shown in new[] { 1, 2, 2 })
                 {
@@ -105,53 +97,69 @@ namespace Game.Tests
                 }
                 UIManager.Instance.OpenUI(EUITYPE.MainMenu);
                 Engine.Run(0.3f);
-                var menu = Window<UIMainMenu>(EUITYPE.MainMenu);
+                var menu = TestHost.Window<UIMainMenu>(EUITYPE.MainMenu);
 
-                Tap(menu, "AnimaCityBtn");
+                TestHost.Tap(menu, "AnimaCityBtn");
                 Assert.Equal(UIAnimaCity.URL, Device.Phone.WebView);
                 Assert.True(game._isIgnoreRestTime);
                 Device.Phone.CloseWebView();
                 Engine.Run(0.1f);
-                Assert.Null(Window<UIAnimaCity>(EUITYPE.AnimaCity));
+                Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.AnimaCity));
                 Assert.False(game._isIgnoreRestTime);
 
                 Device.Phone.InstalledPackages.Add("example.counting");
-                Tap(menu, "AppRecommendBtn");
-                var icons = Window<UIMoreApp>(EUITYPE.MoreApp).GetComponentsInChildren<UIMoreAppRecIcon>();
-                var click = typeof(UIMoreAppRecIcon).GetMethod("OnButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                click.Invoke(System.Array.Find(icons, i => i.PackageName == "example.counting"), null);
+                TestHost.Tap(menu, "AppRecommendBtn");
+                var icons = TestHost.Window<UIMoreApp>(EUITYPE.MoreApp).GetComponentsInChildren<UIMoreAppRecIcon>();
+                TestHost.Call(System.Array.Find(icons, i => i.PackageName == "example.counting"), "OnButtonClick");
                 Assert.Equal("example.counting", Device.Phone.OpenedApp);
-                click.Invoke(System.Array.Find(icons, i => i.PackageName == "example.colour"), null);
+                TestHost.Call(System.Array.Find(icons, i => i.PackageName == "example.colour"), "OnButtonClick");
                 Assert.EndsWith("/page/colour", Device.Phone.WebView);
                 Device.Phone.InstalledPackages.Remove("example.counting");
                 Device.Phone.CloseWebView();
-                UIManager.Instance.CloseUI(EUITYPE.MoreApp);
-                UIManager.Instance.CloseUI(EUITYPE.MainMenu);
-                Engine.Run(0.1f);
             }
         }
 
         [Fact]
-        public void StreetOpensTheMainMenuOnceTheWelcomeHasPlayedAndPlayWalksIntoTheStore()
+        public void StreetOpensTheMainMenuOnceTheWelcomeHasPlayedAndPlayWalksIntoTheStoreWhereTheFirstCustomerWaitsAcrossALeave()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             GameManager game = TestHost.Game();
             TestHost.PlaceWindow<UIMainMenu>(EUITYPE.MainMenu);
+            TestHost.PlaceWindow<UISupermarketFar>(EUITYPE.SupermarketFar);
+            TestHost.PlaceWindow<UIShoppingListWin>(EUITYPE.ShoppingListWin);
+            TestHost.PlaceWindow<UIGuide>(EUITYPE.Guide);
+            GuideManager guide = GuideManager.Instance;
+            guide.SetGuideState(EGUIDENAME.Guide_ClickCustomer, false);
             TestHost.Set(game.GetGameStep(EGAMESTEP.Outside), "_isFirstEnter", true);
             TestHost.GoStep(EGAMESTEP.Outside);
             Engine.Run(4f);
-            Assert.Null(Window<UIMainMenu>(EUITYPE.MainMenu));
+            Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu));
             Engine.Run(0.5f);
 
-            Tap(Window<UIMainMenu>(EUITYPE.MainMenu), "PlayGameBtn");
-            Assert.Null(Window<UIMainMenu>(EUITYPE.MainMenu));
+            TestHost.Tap(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), "PlayGameBtn");
+            Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu));
             Assert.Equal(EGAMESTEP.Outside, ProxyGame.Instance.CurrentGameStep);
             Engine.Run(3f);
             Assert.Equal(EGAMESTEP.Inside, ProxyGame.Instance.CurrentGameStep);
+            var inside = (InsideManager)game.GetGameStep(EGAMESTEP.Inside);
+            var customers = (Dictionary<string, Customer>)TestHost.Get(inside, "_customerDic");
+            inside.Reset(); // as on a new phone, no customer has come in yet
+            TestHost.RunUntil(() => customers.Count > 0 && guide.GuideShow);
+            Engine.Run(0.5f); // the store finishes building its shelves
+
+            TestHost.Tap(TestHost.Window<UISupermarketFar>(EUITYPE.SupermarketFar), "_returnBtn");
+            TestHost.WaitStep(EGAMESTEP.Outside);
+            TestHost.Tap(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), "PlayGameBtn");
+            TestHost.WaitStep(EGAMESTEP.Inside);
             Engine.Run(0.5f);
+            Assert.True(guide.GuideShow);
+            Assert.Equal(EGUIDENAME.Guide_ClickCustomer, guide.CurGuideName);
+            Assert.True((bool)TestHost.Get(inside, "_canClickCustomer"));
+            TestHost.Call(inside, "SelectCustomer", System.Linq.Enumerable.Single(customers.Values));
+            TestHost.Tap(TestHost.Window<UIShoppingListWin>(EUITYPE.ShoppingListWin), "_cancelBtn");
+
+            guide.SetGuideState(EGUIDENAME.Guide_ClickCustomer, true);
             TestHost.GoStep(EGAMESTEP.Outside);
-            UIManager.Instance.CloseUI(EUITYPE.MainMenu);
-            Engine.Step();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Device;
 using UnityEngine;
@@ -10,11 +9,6 @@ namespace Game.Tests
     /// <summary>The phone and the servers the game reaches: content fetches, news pages, no network, feedback mail, sharing.</summary>
     public class NetTests
     {
-        static void RunUntil(Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++) Engine.Run(0.05f);
-        }
-
         [Fact]
         public void InitNetDataFetchesEveryListFromTheContentServer()
         {
@@ -23,7 +17,7 @@ namespace Game.Tests
             {
                 ProxyNetData net = ProxyNetData.Instance;
                 net.InitNetData();
-                RunUntil(() => net.PrivacyInfo != null && net.Navigation != null && net.AppRecommend != null && net.ShareData != null && net.ParentCenterAd != null
+                TestHost.RunUntil(() => net.PrivacyInfo != null && net.Navigation != null && net.AppRecommend != null && net.ShareData != null && net.ParentCenterAd != null
                     && net.StartAd != null && net.DiscoveryHot != null && net.PopAdInfo != null && net.VerUpInfo != null && net.AboutusInfo != null);
 
                 Assert.Equal("Spring fair", net.StartAd.Title);
@@ -52,7 +46,7 @@ namespace Game.Tests
                 Callback onPage = () => told++;
                 BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, onPage);
                 net.InitDiscover();
-                RunUntil(() => told > 0);
+                TestHost.RunUntil(() => told > 0);
                 BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.Discovery_TablePage, onPage);
 
                 Assert.Equal(6, net.DiscoveryValue[0].Count);
@@ -89,13 +83,12 @@ namespace Game.Tests
                 Assert.False(fresh);
                 Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.TipWindow));
 
-                ((UnityEngine.UI.Button)TestHost.Get(menu, "NewsBtn")).onClick.Invoke();
-                Engine.Run(0.1f);
+                TestHost.Tap(menu, "NewsBtn");
                 using (ContentServer.Server.Start())
                 {
                     Phone.SetNetwork("wifi");
                     Engine.Step();
-                    RunUntil(() => ProxyNetData.Instance.DiscoveryAd != null);
+                    TestHost.RunUntil(() => ProxyNetData.Instance.DiscoveryAd != null);
                     ((UITipWindow)UIManager.Instance.GetLoadedUI(EUITYPE.TipWindow)).BtnOK.onClick.Invoke();
                     Engine.Run(0.3f);
                 }
@@ -104,9 +97,6 @@ namespace Game.Tests
             finally
             {
                 Phone.SetNetwork("wifi");
-                UIManager.Instance.CloseUI(EUITYPE.Discovery);
-                UIManager.Instance.CloseUI(EUITYPE.MainMenu);
-                Engine.Run(0.1f);
             }
         }
 
@@ -115,16 +105,13 @@ namespace Game.Tests
         {
             using (var receiver = MailServer.Receiver.Start())
             {
-                var panel = new GameObject("feedback");
-                panel.SetActive(false);
-                var feedback = panel.AddComponent<FeedBackPanel>();
-                TestHost.Fill(feedback);
-                panel.SetActive(true);
+                var feedback = TestHost.Panel<FeedBackPanel>();
+                feedback.gameObject.SetActive(true);
                 feedback.Open();
                 feedback.Address.text = "parent@home.example";
                 feedback.Message.text = "More fruit please";
                 feedback.SubmitBtn.onClick.Invoke();
-                RunUntil(() => !feedback.MailSent);
+                TestHost.RunUntil(() => !feedback.MailSent);
 
                 MailServer.Mail mail = receiver.Mails.Single();
                 Assert.Contains("parent@home.example", mail.Body);
@@ -133,7 +120,7 @@ namespace Game.Tests
                 Assert.Contains(device.Brand + " " + device.Model, mail.Body);
                 Assert.Contains(device.OSVersion, mail.Body);
                 Assert.Equal("", feedback.Message.text);
-                UnityEngine.Object.Destroy(panel);
+                UnityEngine.Object.Destroy(feedback.gameObject);
             }
         }
 
@@ -144,18 +131,19 @@ namespace Game.Tests
             shareObj.AddComponent<cn.sharesdk.unity3d.ShareSDK>();
             var tool = shareObj.AddComponent<ShareTool>();
             Engine.Step();
-            int answers = 0;
-            Callback<bool> onShare = b => answers++;
+            var answers = new System.Collections.Generic.List<bool>();
+            Callback<bool> onShare = answers.Add;
             BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.ShareBackKey, onShare);
 
             var info = new ShareInfo { Info = "Supermarket game", Title = "Play", URL = "http://127.0.0.1/page" };
             tool.ShareWebToWeChat(info);
-            Assert.Equal(1, answers);
+            Assert.Equal(new[] { true }, answers);
+            Assert.Equal("请安装微信", Phone.Toast);
             Phone.InstalledPackages.Add("com.tencent.mm");
             tool.ShareWebToWeChat(info);
-            Assert.Equal(1, answers);
+            Assert.Equal(new[] { true }, answers);
             Engine.Run(0.1f);
-            Assert.Equal(2, answers);
+            Assert.Equal(new[] { true, true }, answers);
             Phone.InstalledPackages.Remove("com.tencent.mm");
             BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.ShareBackKey, onShare);
             UnityEngine.Object.Destroy(shareObj);

@@ -8,20 +8,11 @@ namespace Game.Tests
     /// <summary>The parent area's panels: the child profile, the rest time, about us and the recommended apps.</summary>
     public class ParentTests
     {
-        static T Panel<T>() where T : Component
-        {
-            var panel = new GameObject(typeof(T).Name);
-            panel.SetActive(false);
-            T component = panel.AddComponent<T>();
-            TestHost.Fill(component);
-            return component;
-        }
-
         [Fact]
         public void RestTimeChoiceReachesTheRestTimerAndAboutUsAndRecommendedAppsShowWhatTheServerSent()
         {
             TestHost.Game();
-            var rest = Panel<SettingRestTimePanel>();
+            var rest = TestHost.Panel<SettingRestTimePanel>();
             rest.TimeList.AddRange(new[] { 10, 20, 30, 60, -1 });
             for (int i = 0; i < rest.TimeList.Count; i++)
             {
@@ -37,16 +28,16 @@ namespace Game.Tests
             Assert.Equal(rest.TimeList[choice] * 60, TestHost.Get(GameRest.Instance, "_waitRestTime"));
             ProxyPlayer.Instance.Savetime(restTime);
 
-            var about = Panel<AboutUsPanel>();
-            var apps = Panel<RecAppPanel>();
+            var about = TestHost.Panel<AboutUsPanel>();
+            var apps = TestHost.Panel<RecAppPanel>();
             TestHost.Set(apps.RecAppView, "ParentCenterAdObj", new System.Collections.Generic.List<SongRecommendUI> { (SongRecommendUI)TestHost.Get(apps.RecAppView, "AdTemplate") });
             using (ContentServer.Server.Start())
             {
                 ProxyNetData.Instance.InitNetData();
-                for (int i = 0; i < 100 && (ProxyNetData.Instance.AboutusInfo == null || ProxyNetData.Instance.ParentCenterValue == null); i++) Engine.Run(0.05f);
+                TestHost.RunUntil(() => ProxyNetData.Instance.AboutusInfo != null && ProxyNetData.Instance.ParentCenterValue != null);
                 about.Open();
                 apps.Open();
-                for (int i = 0; i < 100 && ((RawImage)TestHost.Get(about, "page1Image")).texture == null; i++) Engine.Run(0.05f);
+                TestHost.RunUntil(() => ((RawImage)TestHost.Get(about, "page1Image")).texture != null);
             }
             Assert.Equal(640, ((RawImage)TestHost.Get(about, "page1Image")).texture.width);
             Assert.Equal("Parents' tips", ((SongRecommendUI)TestHost.Get(apps.RecAppView, "AdTemplate")).Name.text);
@@ -56,15 +47,10 @@ namespace Game.Tests
             Object.Destroy(apps.gameObject);
         }
 
-        [Fact]
-        public void ChildProfileSavesABirthdayAndAHeadAndShowsTheAgeTheHeadAndAChosenPhoto()
+        /// <summary>Opens a new parent area's child profile; the date columns hang from the top of the picker.</summary>
+        static PersonCenterPanel OpenProfile()
         {
-            TestHost.Game();
-            PlayerPrefs.DeleteKey("BabyData");
-            var panel = new GameObject("person");
-            panel.SetActive(false);
-            var person = panel.AddComponent<PersonCenterPanel>();
-            TestHost.Fill(person);
+            var person = TestHost.Panel<PersonCenterPanel>();
             person.HeadList = person.BabyPanel.HeadList = new[] { new Sprite(), new Sprite(), new Sprite() };
             for (int i = 1; i <= 3; i++)
             {
@@ -77,25 +63,53 @@ namespace Game.Tests
             {
                 new GameObject("label").AddComponent<Text>().transform.SetParent(label.transform);
             }
-            person.BabyPanel.DateP._textPatten.AddComponent<Text>();
-            panel.SetActive(true);
+            DatePanel date = person.BabyPanel.DateP;
+            date._textPatten.AddComponent<Text>();
+            ((RectTransform)date.transform).sizeDelta = new Vector2(600f, 200f);
+            foreach (GridLayoutGroup column in new[] { date.YearGrid, date.MonthGrid, date.DayGrid })
+            {
+                ((RectTransform)column.transform).anchorMin = ((RectTransform)column.transform).anchorMax = new Vector2(0.5f, 1f);
+            }
+            person.gameObject.SetActive(true);
             Engine.Step();
-
             person.Open();
+            return person;
+        }
+
+        /// <summary>Opens the date picker, scrolls to 1 January of the year if one is given, and taps OK.</summary>
+        static BabyDataPanel PickDate(PersonCenterPanel person, int year = 0)
+        {
             person.PortraitBtn.onClick.Invoke();
             Engine.Step();
-            BabyDataPanel baby = person.BabyPanel;
-            baby.ChooseDate();
+            DatePanel date = person.BabyPanel.DateP;
+            person.BabyPanel.ChooseDate();
             Engine.Run(0.1f);
-            baby.DateP.OkBtn.onClick.Invoke();
+            if (year > 0)
+            {
+                foreach (var (column, row) in new[] { (date.YearGrid, year - date.StartYear), (date.MonthGrid, 0), (date.DayGrid, 0) })
+                {
+                    ((RectTransform)column.transform).anchoredPosition = new Vector2(0f, row * 80f);
+                }
+                Engine.Run(0.1f);
+            }
+            date.OkBtn.onClick.Invoke();
+            return person.BabyPanel;
+        }
+
+        [Fact]
+        public void ChildProfileSavesABirthdayAndAHeadAndShowsTheAgeTheHeadAndAChosenPhoto()
+        {
+            TestHost.Game();
+            PlayerPrefs.DeleteKey("BabyData");
+            PersonCenterPanel person = OpenProfile();
+            BabyDataPanel baby = PickDate(person, 2023);
             baby.PortraitBtn.onClick.Invoke();
             baby.HeadPanel.transform.GetChild(2).GetComponent<Toggle>().isOn = true;
             baby.SaveHeadBtn.onClick.Invoke();
             baby.SaveBtn.onClick.Invoke();
 
-            Assert.NotEqual("", ProxyPlayer.Instance.BabyDataList[1]);
-            Assert.Matches("^(\\d+岁)?(\\d+个月)?$", person.AgeBtn.GetComponentInChildren<Text>(true).text);
-            Assert.NotEqual("", person.AgeBtn.GetComponentInChildren<Text>(true).text);
+            Assert.Equal("2023-1-1", ProxyPlayer.Instance.BabyDataList[1]);
+            Assert.Matches("^\\d+岁(\\d+个月)?$", person.AgeBtn.GetComponentInChildren<Text>(true).text);
             Assert.True(person.AgeBtn.gameObject.activeSelf);
             Assert.Same(person.HeadList[2], person.PortraitImg.sprite);
 
@@ -103,7 +117,13 @@ namespace Game.Tests
             baby.GetPicBtn.onClick.Invoke();
             Engine.Run(0.1f);
             Assert.Equal(1, baby.Head.sprite.texture.width);
-            Object.Destroy(panel);
+            Object.Destroy(person.gameObject);
+
+            person = OpenProfile();
+            Assert.Matches("^\\d+岁(\\d+个月)?$", person.AgeBtn.GetComponentInChildren<Text>(true).text);
+            PickDate(person).SaveBtn.onClick.Invoke();
+            Assert.Equal("2023-1-1", ProxyPlayer.Instance.BabyDataList[1]);
+            Object.Destroy(person.gameObject);
         }
     }
 }

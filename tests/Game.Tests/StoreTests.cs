@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityFramework;
 using Xunit;
 
@@ -19,11 +20,15 @@ namespace Game.Tests
             }
         }
 
+        static void PlaceShoppingList()
+        {
+            ((Component)TestHost.Get(TestHost.PlaceWindow<UIShoppingList>(EUITYPE.ShoppingList), "_itemPfb")).gameObject.AddComponent<Button>();
+        }
+
         /// <summary>Loads the customer's goods and opens their shopping list, as the store does once the customer is taken.</summary>
         static UIShoppingList OpenShoppingList(Customer customer)
         {
-            UIShoppingList prefab = TestHost.PlaceWindow<UIShoppingList>(EUITYPE.ShoppingList);
-            ((Component)TestHost.Get(prefab, "_itemPfb")).gameObject.AddComponent<UnityEngine.UI.Button>();
+            PlaceShoppingList();
             CoroutineManager.Instance.StartCoroutine(GoodsCache.Instance.LoadResouces(GoodsCache.Instance.MakeResourcePath(customer.GetGoodsDataList())));
             Engine.Run(0.1f);
             UIShoppingList list = null;
@@ -50,41 +55,39 @@ namespace Game.Tests
         [Fact]
         public void TakenCustomersListAndNearViewOpenAndAListTapUnderTheNearViewWalksThemToTheShelfsBuyStep()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             TestHost.PlaceWindow<UISupermarketFar>(EUITYPE.SupermarketFar);
             TestHost.PlaceWindow<UIShoppingListWin>(EUITYPE.ShoppingListWin);
             TestHost.PlaceWindow<UISupermarketNear>(EUITYPE.SupermarketNear);
-            ((Component)TestHost.Get(TestHost.PlaceWindow<UIShoppingList>(EUITYPE.ShoppingList), "_itemPfb")).gameObject.AddComponent<UnityEngine.UI.Button>();
+            PlaceShoppingList();
             PlaceFruitScene();
             TestHost.GoStep(EGAMESTEP.Inside);
             GameStepBase inside = GameManager.Instance.GetGameStep(EGAMESTEP.Inside);
             var customers = (Dictionary<string, Customer>)TestHost.Get(inside, "_customerDic");
-            for (int i = 0; i < 100 && customers.Count == 0; i++) Engine.Run(0.05f);
+            TestHost.RunUntil(() => customers.Count > 0);
             Customer customer = new List<Customer>(customers.Values)[0];
             while (customer.GetShoppingList(ESHELVESTYPE.Fruit) == null) customer.ResetShoppingList();
 
-            inside.GetType().GetMethod("SelectCustomer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(inside, new object[] { customer });
-            Engine.Run(0.3f);
-            ((UnityEngine.UI.Button)TestHost.Get(UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingListWin), "_okBtn")).onClick.Invoke();
-            Engine.Run(0.3f);
+            TestHost.Call(inside, "SelectCustomer", customer);
+            TestHost.Tap(TestHost.Window<UIShoppingListWin>(EUITYPE.ShoppingListWin), "_okBtn");
+            Engine.Run(0.2f);
             var list = (UIShoppingList)UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingList);
             Assert.NotNull(UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketNear));
             Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingListWin));
 
             var items = (Dictionary<string, UISingleGoodsItem>)TestHost.Get(list, "_items");
-            items[customer.GetShoppingList(ESHELVESTYPE.Fruit)[0].GoodsName].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            items[customer.GetShoppingList(ESHELVESTYPE.Fruit)[0].GoodsName].GetComponent<Button>().onClick.Invoke();
             TestHost.WaitStep(EGAMESTEP.FruitBuy);
             Assert.Same(customer, TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.FruitBuy), "_curCustomer"));
             TestHost.GoStep(EGAMESTEP.Inside);
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick);
             TestHost.GoStep(EGAMESTEP.Outside);
-            DataTests.FreshScore(0);
         }
 
         [Fact]
         public void FruitBuyTakesTheListedCountFromTheRightCellsTicksTheLineAndReturnsWithTheGoodsBought()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             PlaceFruitScene();
             TestHost.PlaceSounds("sound/maoxiaoshuai", "select_error_1", "select_error_2");
             Customer customer = CustomerBuying(ESHELVESTYPE.Fruit);
@@ -110,15 +113,13 @@ namespace Game.Tests
             Assert.Equal(EGAMESTEP.Inside, ProxyGame.Instance.CurrentGameStep);
             Assert.All(lines, line => Assert.Contains(customer.GetCurrentBuyList(), b => b.GoodsName == line.GoodsName && b.CurCnt == line.NeedCnt));
             Engine.Run(0.5f);
-            UIManager.Instance.CloseUI(list);
             TestHost.GoStep(EGAMESTEP.Outside);
-            DataTests.FreshScore(0);
         }
 
         [Fact]
         public void AFirstTimeGuideIsMarkedDoneByItsActionAndNotShownAgain()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             PlaceFruitScene();
             TestHost.PlaceWindow<UIGuide>(EUITYPE.Guide);
             GuideManager guide = GuideManager.Instance;
@@ -138,29 +139,27 @@ namespace Game.Tests
 
             TestHost.GoStep(EGAMESTEP.FruitBuy, customer);
             Assert.False(guide.GuideShow);
-            UIManager.Instance.CloseUI(list);
             TestHost.GoStep(EGAMESTEP.Outside);
-            DataTests.FreshScore(0);
         }
 
         [Fact]
         public void FarViewShowsTheScoreAndTheLocksAndAHeartVoiceCutByAnotherLetsTheHeartBeTappedAgain()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             TestHost.PlaceWindow<UISupermarketFar>(EUITYPE.SupermarketFar);
             TestHost.PlaceSounds("sound/maoxiaoshuai", "get_heart_way", "no_open_shelve");
             TestHost.GoStep(EGAMESTEP.Inside);
             Engine.Run(0.5f);
             var far = (UISupermarketFar)UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketFar);
             var shelves = (Dictionary<ESHELVESTYPE, ShelvesMotion>)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.Inside), "_shelves");
-            Assert.Equal("16", ((UnityEngine.UI.Text)TestHost.Get(far, "_scoreTxt")).text);
+            Assert.Equal("16", ((Text)TestHost.Get(far, "_scoreTxt")).text);
             Assert.False(((Component)TestHost.Get(shelves[ESHELVESTYPE.Clothes], "_shelvesLock")).gameObject.activeSelf);
             Assert.True(((Component)TestHost.Get(shelves[ESHELVESTYPE.Meat], "_shelvesLock")).gameObject.activeSelf);
 
             int heartVoices = 0;
             Callback onHeartVoice = () => heartVoices++;
             BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, onHeartVoice);
-            var heart = (UnityEngine.UI.Button)TestHost.Get(far, "_scoreBtn");
+            var heart = (Button)TestHost.Get(far, "_scoreBtn");
             heart.onClick.Invoke();
             GameStepBase.PlaySound("sound/maoxiaoshuai", "no_open_shelve", false);
             Engine.Run(0.1f);
@@ -168,16 +167,15 @@ namespace Game.Tests
             Assert.Equal(2, heartVoices);
             BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, onHeartVoice);
 
-            ((UnityEngine.UI.Button)TestHost.Get(far, "_returnBtn")).onClick.Invoke();
-            Engine.Run(0.3f);
+            TestHost.Tap(far, "_returnBtn");
+            Engine.Run(0.2f);
             Assert.Equal(EGAMESTEP.Outside, ProxyGame.Instance.CurrentGameStep);
-            DataTests.FreshScore(0);
         }
 
         [Fact]
         public void CakeAndIceFlyToTheirOneItemOfTheListAndTheStepReturnsToTheStore()
         {
-            DataTests.FreshScore(9, 1);
+            TestHost.FreshScore(9, 1);
             TestHost.PlaceSounds("sound/effect", "common_click");
             TestHost.PlaceSounds("sound/customer", "ashan_buy");
             foreach (var (type, step, scene) in new[] { (ESHELVESTYPE.Cake, EGAMESTEP.CakeBuy, "Cake"), (ESHELVESTYPE.Ice, EGAMESTEP.IceBuy, "Ice") })
@@ -193,13 +191,13 @@ namespace Game.Tests
                 Customer customer = CustomerBuying(type);
                 UIShoppingList list = OpenShoppingList(customer);
                 string combined = string.Concat(System.Array.ConvertAll(customer.GetShoppingList(type), l => l.GoodsName));
-                var item = (UISingleGoodsItem)TestHost.Get(list, "_items").GetType().GetProperty("Item").GetValue(TestHost.Get(list, "_items"), new object[] { combined });
+                var item = ((Dictionary<string, UISingleGoodsItem>)TestHost.Get(list, "_items"))[combined];
 
                 TestHost.GoStep(step, customer);
                 GameStepBase buy = GameManager.Instance.GetGameStep(step);
                 var cells = new List<CombineGoodsCell>(((Component)TestHost.Get(buy, "_shelvesScene")).GetComponentsInChildren<CombineGoodsCell>());
                 TestHost.Set(buy, "_curCakeAnchor", cells.Find(c => c.GoodsName == combined));
-                buy.GetType().GetMethod("DoBuy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, System.Type.EmptyTypes, null).Invoke(buy, null);
+                TestHost.Call(buy, "DoBuy");
                 Engine.Run(1.5f);
 
                 Assert.True(((GameObject)TestHost.Get(item, "_doneFlag")).activeSelf);
@@ -208,13 +206,12 @@ namespace Game.Tests
                 Engine.Step();
             }
             TestHost.GoStep(EGAMESTEP.Outside);
-            DataTests.FreshScore(0);
         }
 
         [Fact]
         public void FinishedCustomersHeartIsSavedAndTheLastHeartShowsTheirFirstMedal()
         {
-            ScoreManager score = DataTests.FreshScore(9, 1);
+            ScoreManager score = TestHost.FreshScore(9, 1);
             StepScreenArchor scene = TestHost.PlaceScene("gameobject/shoppingdone", "shoppingdone", "Camera", "CharacterPos", "BarrowPos", "MedalFarPos", "Recover");
             var board = new GameObject("board").AddComponent<MedalBoardMotion>();
             board.transform.SetParent(scene.transform);
@@ -230,12 +227,11 @@ namespace Game.Tests
             Assert.Equal(10, PlayerPrefs.GetInt("ashan"));
             Assert.Equal("ashan", score.NewMedal);
 
-            ((UnityEngine.UI.Button)TestHost.Get(done, "_heart")).onClick.Invoke();
-            Engine.Run(2.2f);
+            TestHost.Tap(done, "_heart");
+            Engine.Run(2.1f);
             var medal = ((Transform)TestHost.Get(done, "_medalAnchor")).GetComponentInChildren<MedalGameObj>();
             Assert.StartsWith("ashan", medal.name);
             TestHost.GoStep(EGAMESTEP.Outside);
-            DataTests.FreshScore(0);
         }
     }
 }
