@@ -40,8 +40,7 @@ namespace Game.Tests
             TestHost.PlaceWindow<UIPermitTip>(EUITYPE.PermitTip);
             UIPermitFailTip failTip = TestHost.PlaceWindow<UIPermitFailTip>(EUITYPE.PermitFailTip);
             new GameObject("label").AddComponent<Text>().transform.SetParent(((Component)TestHost.Get(failTip, "close_btn")).transform);
-            var buttonRow = (GridLayoutGroup)TestHost.Get(TestHost.PlaceWindow<UIPermitGuideTip>(EUITYPE.PermitGuideTip), "btnPanel_group");
-            ((RectTransform)buttonRow.transform).sizeDelta = new Vector2(600f, 120f);
+            ((RectTransform)((Component)TestHost.Get(TestHost.PlaceWindow<UIPermitGuideTip>(EUITYPE.PermitGuideTip), "btnPanel_group")).transform).sizeDelta = new Vector2(600f, 120f);
             TestHost.PlaceWindow<UIPrivacy>(EUITYPE.Privacy);
             UIStartAd startAd = TestHost.PlaceWindow<UIStartAd>(EUITYPE.StartAd);
             new GameObject("countdown").AddComponent<Text>().transform.SetParent(((Component)TestHost.Get(startAd, "CloseAdBtn")).transform);

@@ -145,7 +145,7 @@ namespace Game.Tests
             var customers = (Dictionary<string, Customer>)TestHost.Get(inside, "_customerDic");
             inside.Reset(); // as on a new phone, no customer has come in yet
             TestHost.RunUntil(() => customers.Count > 0 && guide.GuideShow);
-            Engine.Run(0.5f); // the store finishes building its shelves
+            Engine.Run(0.5f); // the shelves finish building
 
             TestHost.Tap(TestHost.Window<UISupermarketFar>(EUITYPE.SupermarketFar), "_returnBtn");
             TestHost.WaitStep(EGAMESTEP.Outside);

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The store: shelf steps, the shopping list and the reward, with their scenes placed as the steps load them.
-    /// The store builds its shelves once, at the score of its first entry, so every test that enters it sets the same score.</summary>
+    /// The store builds its shelves once, at its first entry's score, so every test entering it sets the same score.</summary>
     public class StoreTests
     {
         /// <summary>A customer whose list has a line of that shelf, as the store makes customers.</summary>
