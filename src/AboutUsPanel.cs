@@ -33,16 +33,17 @@ public class AboutUsPanel : SettingChildPanelBase
     public override void Open(Callback callback = null)
     {
         string strVer = Application.version;
-        if (strVer.Length >= 5)
+        string[] parts = strVer.Split('.');
+        if (parts.Length >= 3)
         {
-            VersionText.text = "V" + strVer.Substring(0, 5);
+            VersionText.text = "V" + string.Join(".", parts, 0, 3);
         }
         else
         {
-            VersionText.text = "V" + strVer.Substring(0, 3) + ".0";
+            VersionText.text = "V" + strVer + ".0";
         }
         RefreshTips();
-        base.Open();
+        base.Open(callback);
     }
     //刷新
     private void RefreshTips()

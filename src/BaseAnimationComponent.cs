@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 //处理一个节点的动作(不做任何组合内容)
@@ -74,7 +75,7 @@ public abstract class BaseAnimationComponent : MonoBehaviour
         {
             if (table.ContainsKey("delay"))
             {
-                float delay = float.Parse((string)table["delay"]);
+                float delay = float.Parse((string)table["delay"], CultureInfo.InvariantCulture);
                 yield return new WaitForSeconds(delay);
             }
 

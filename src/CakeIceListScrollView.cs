@@ -72,7 +72,7 @@ public class CakeIceListScrollView : UIScrollView
                 randIndx.Add(i);
             }
         }
-        int randIndex = randIndx[Random.Range(0, randIndx.Count)];
+        int randIndex = randIndx.Count > 0 ? randIndx[Random.Range(0, randIndx.Count)] : maxIndx - 1;
         return _itemList[randIndex].transform.position;
     }
 

@@ -17,6 +17,8 @@ public class CardData
 
     public CardData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("chineseName") != null)
             chineseName = vXml.SelectSingleNode("chineseName").InnerText;
         if (vXml.SelectSingleNode("englishName") != null)

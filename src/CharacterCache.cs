@@ -55,6 +55,7 @@ public class CharacterCache : MonoSingleton<CharacterCache>
         else
         {
             Debug.LogError("加载角色 失败");
+            _inited = true;
         }
     }
 
@@ -133,6 +134,7 @@ public class CharacterCache : MonoSingleton<CharacterCache>
         if(cached == null)
         {
             Debug.LogError("未找到顾客：" + customerName);
+            return null;
         }
 
         var instance =  Instantiate(cached);

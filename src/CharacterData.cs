@@ -16,6 +16,8 @@ public class CharacterData
 
     public CharacterData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("name") != null)
             name = vXml.SelectSingleNode("name").InnerText;
         if (vXml.SelectSingleNode("maxScore") != null)

@@ -236,11 +236,13 @@ public static class CmdRequestData
             popAdInfo.VideoURL = table["video"] as string;
             string show_time = table["show_time"] as string;
 			float resetshowtime = 1;
-			float.TryParse(show_time, out resetshowtime);
+			if (!float.TryParse(show_time, out resetshowtime))
+				resetshowtime = 1;
             popAdInfo.time = resetshowtime;
             string daily_show_number = table["daily_show_number"] as string;
             int num = 1;
-			int.TryParse(daily_show_number, out num);
+			if (!int.TryParse(daily_show_number, out num))
+				num = 1;
             popAdInfo.number = num;
             ProxyNetData.Instance.PopAdInfo = popAdInfo;
             popAdInfo.GetPic();
@@ -440,8 +442,12 @@ public static class CmdRequestData
         if (s != null)
         {
             string result = Regex.Replace(s,
-                @"\\u([0-9a-f]{4})", m =>
-                    ((char) Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+                @"\\u([0-9a-fA-F]{4})", m =>
+                {
+                    // A quote, a backslash or a control character stays escaped for the JSON parser.
+                    char c = (char) Convert.ToInt32(m.Groups[1].Value, 16);
+                    return c == '"' || c == '\\' || c < ' ' ? m.Value : c.ToString();
+                });
             Console.WriteLine(result);
             return result;
         }

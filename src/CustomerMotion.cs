@@ -318,6 +318,7 @@ public class CustomerMotion : MonoBehaviour
         PlayCustomerAnim(ECUSTOMERANIMTYPE.Push);
         _curPathPoint.HadCustomer = false;
         DotweenMove(_curPathPoint.NextPathPoint.transform.position, ArriveGuidePoint, _curPathPoint.NextPathPoint.LocalScale);
+        _curPathPoint = _curPathPoint.NextPathPoint;
         _curPathPoint.HadCustomer = true;
     }
 

@@ -90,6 +90,8 @@ public class DatePanel : MonoBehaviour
 
     void EventListener()
     {
+        CancelBtn.onClick.RemoveListener(OnCancelClick);
+        OkBtn.onClick.RemoveListener(OnOkClick);
         CancelBtn.onClick.AddListener(OnCancelClick);
         OkBtn.onClick.AddListener(OnOkClick);
     }
@@ -107,6 +109,10 @@ public class DatePanel : MonoBehaviour
         _yearList = SetList(StartYear, EndYear + 1, _yearList);
         _monthList = SetList(1, 13, _monthList);
         _dayList = SetList(1,32,_dayList);
+        for (int i = 0; i < YearGrid.transform.childCount; i++)
+        {
+            Destroy(YearGrid.transform.GetChild(i).gameObject);
+        }
         Initance(YearGrid, _yearList, _initYearLocal);
         Initance(MonthGrid, _monthList, _initMonthLocal);
         Initance(DayGrid, _dayList, _initDayLocal);
@@ -231,6 +237,7 @@ public class DatePanel : MonoBehaviour
                 Destroy(DayGrid.transform.GetChild(i).gameObject);
             }
         }
+        _initDayLocal.Clear();
         Initance(DayGrid, _dayList, _initDayLocal);
 
         //刷新Month
@@ -241,6 +248,7 @@ public class DatePanel : MonoBehaviour
                 Destroy(MonthGrid.transform.GetChild(i).gameObject);
             }
         }
+        _initMonthLocal.Clear();
         Initance(MonthGrid, _monthList,_initMonthLocal);
     }
 
@@ -304,7 +312,7 @@ public class DatePanel : MonoBehaviour
     /// </summary>
     void Initance(GridLayoutGroup Grid, List<string> datas,List<int> local)
     {
-        if(_textPatten == null)
+        if(_textPatten != null)
         {
             _textPatten.transform.SetParent(gameObject.GetComponent<RectTransform>());
             _textPatten.name = _textPatten.name.Replace("(Clone)", "");

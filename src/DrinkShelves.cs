@@ -53,7 +53,7 @@ public class DrinkShelves : Shelves
             discardIndexRandomList.RemoveAt(rand);
         }
 
-        for (int i = 0; i < CellCnt; i++)
+        for (int i = 0; i < _allGoods.Count; i++)
         {
             if (discardIndexList.Contains(i))
             {

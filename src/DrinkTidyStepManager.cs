@@ -474,6 +474,7 @@ public class DrinkTidyStepManager : TidyStepManager
         else
         {
             Debug.LogError("加载垃圾桶失败");
+            _needLoadResCount--;
         }
     }
 
@@ -492,6 +493,7 @@ public class DrinkTidyStepManager : TidyStepManager
         else
         {
             Debug.LogError("加载购物车失败");
+            _needLoadResCount--;
         }
     }
 
@@ -509,6 +511,7 @@ public class DrinkTidyStepManager : TidyStepManager
         else
         {
             Debug.LogError("加载扫描仪失败");
+            _needLoadResCount--;
         }
     }
 }

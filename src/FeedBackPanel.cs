@@ -3,7 +3,7 @@
  * connectivity, shows the loading mask, starts a 30-second timeout coroutine, and sends the
  * message asynchronously with brand, model, OS and app version added. The completion handler only
  * records a SendState, and FixedUpdate turns it into UI work. MailSent stops a second send from
- * starting and causes results that arrive after a skip to be ignored.
+ * starting; a result that arrives after a skip, or from an earlier send, is ignored.
  */
 using System.Collections;
 using System.ComponentModel;
@@ -34,6 +34,7 @@ public class FeedBackPanel : SettingChildPanelBase {
 
     private int _length;
     public bool MailSent { get; private set; }
+    private SmtpClient _client;
 
     /// <summary>
     /// Set in Open, so Submit does nothing before the panel has been opened.
@@ -128,7 +129,7 @@ public class FeedBackPanel : SettingChildPanelBase {
     private void SendCompletedCallback(object sender, AsyncCompletedEventArgs e)
     {
         var token = (string)e.UserState;
-        if (MailSent)
+        if (MailSent && sender == _client)
         {
             // A cancelled send without an error sets neither state, so no toast follows.
             if (e.Cancelled == false && e.Error == null)
@@ -167,12 +168,12 @@ public class FeedBackPanel : SettingChildPanelBase {
     private string GetAppVersion()
     {
         string versionVal = Application.version;
-        // For example, 1.2.3 becomes V1.2.3 and 1.2 becomes V1.2.0; at least three characters are
-        // expected.
-        if (versionVal.Length >= 5)
-            versionVal = "V" + versionVal.Substring(0, 5);
+        string[] parts = versionVal.Split('.');
+        // For example, 1.2.3 becomes V1.2.3, 1.10.2 becomes V1.10.2 and 1.2 becomes V1.2.0.
+        if (parts.Length >= 3)
+            versionVal = "V" + string.Join(".", parts, 0, 3);
         else
-            versionVal = "V" + versionVal.Substring(0, 3) + ".0";
+            versionVal = "V" + versionVal + ".0";
         return versionVal;
     }
 
@@ -191,7 +192,7 @@ public class FeedBackPanel : SettingChildPanelBase {
                 EnableSsl = true,
                 UseDefaultCredentials = false,
                 Timeout = 30000,
-                Credentials = new NetworkCredential("sender@feedback.example", "<SMTP_PASSWORD>"),
+                Credentials = new NetworkCredential("sender@feedback.example", ConfigManager.Instance.SmtpPassword),
             };
             MailMessage mm = new MailMessage(new MailAddress("sender@feedback.example"), new MailAddress("receiver@feedback.example"));
             mm.Body = text;
@@ -202,6 +203,7 @@ public class FeedBackPanel : SettingChildPanelBase {
             // Process-wide setting: certificates are accepted only when the SSL policy check
             // reports no errors.
             ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
+            _client = client;
             client.SendCompleted += new SendCompletedEventHandler(SendCompletedCallback);
             client.SendAsync(mm, "sender@feedback.example");
         }
@@ -235,13 +237,14 @@ public class FeedBackPanel : SettingChildPanelBase {
 
     IEnumerator WaitToTimeout(float time)
     {
-        // Hides the mask and shows a timeout toast only if the mask is still visible when the wait
-        // ends.
+        // Hides the mask, shows a timeout toast and lets a new send start, only if the mask is still
+        // visible when the wait ends.
         yield return new WaitForSeconds(time);
         if (LoadingMask.gameObject.activeSelf)
         {
             LoadingMask.gameObject.SetActive(false);
             CmdNetStageWarring.ShowToast("超时");
+            MailSent = false;
         }
     }
 

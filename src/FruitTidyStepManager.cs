@@ -288,6 +288,7 @@ public class FruitTidyStepManager : TidyStepManager {
             ResourcesManager.Instance.UnLoad (loadItem);
         } else {
             Debug.LogError ("加载垃圾桶失败");
+            _needLoadResCount--;
         }
     }
 
@@ -302,6 +303,7 @@ public class FruitTidyStepManager : TidyStepManager {
             ResourcesManager.Instance.UnLoad (loadItem);
         } else {
             Debug.LogError ("加载购物车失败");
+            _needLoadResCount--;
         }
     }
 }

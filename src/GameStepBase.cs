@@ -85,6 +85,7 @@ public class GameStepBase : MonoBehaviour, IGameStep {
             ResourcesManager.Instance.UnLoad (loadItem);
         } else {
             Debug.LogError ("加载音频失败");
+            _needLoadResCount--;
         }
     }
 

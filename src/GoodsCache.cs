@@ -100,6 +100,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
         else
         {
             Debug.LogError("加载商品 失败");
+            _needLoadCnt--;
         }
     }
 
@@ -181,7 +182,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     /// <returns></returns>
     public GoodsMotion GetGoodsRes(string goodsName)
     {
-        if (_goodsCacheDic[goodsName] != null)
+        if (_goodsCacheDic.ContainsKey(goodsName) && _goodsCacheDic[goodsName] != null)
         {
             var motion = Instantiate<GoodsMotion>(_goodsCacheDic[goodsName]);
             motion.gameObject.ReplaceNameWithoutClone();
@@ -199,7 +200,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     /// <returns></returns>
     public GoodsMotion GetGoodsRes(string goodsName, Transform parent)
     {
-        if (_goodsCacheDic[goodsName] != null)
+        if (_goodsCacheDic.ContainsKey(goodsName) && _goodsCacheDic[goodsName] != null)
         {
             var motion = Instantiate<GoodsMotion>(_goodsCacheDic[goodsName], parent);
             motion.gameObject.ReplaceNameWithoutClone();

@@ -23,6 +23,8 @@ public class GoodsData
 
     public GoodsData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("name") != null)
             name = vXml.SelectSingleNode("name").InnerText;
         if (vXml.SelectSingleNode("shelvesType") != null)

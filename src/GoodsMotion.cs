@@ -395,10 +395,10 @@ public class GoodsMotion : MotionComponent
             return;
         }
 
-        // A count of zero or less resets one model per group slot. The loop walks from index
+        // A count of zero or less resets every visible model. The loop walks from index
         // iCount - 1 down to 0, so ResumeNormalShow(1) touches only the front model. Reading
         // .material gives each renderer its own material instance before _Color is set to white.
-        var iCount = count <= 0 ? _group.AllGoodsTrans.Length : count;
+        var iCount = count <= 0 ? _meshList.Count : count;
         //将正在展示的物品改回原有颜色
         for (int a = iCount - 1; a >= 0; a--)
         {

@@ -4,8 +4,9 @@ using UnityEngine.EventSystems;
 
 public class InputFieldWrapper : InputField, ISelectHandler
 {
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         onValueChanged.AddListener(inputEnd);
     }
 

@@ -1029,6 +1029,8 @@ public class InsideManager : GameStepBase
         else
         {
             Debug.LogError("加载室内场景失败");
+            _loadInside = null;
+            _needLoadResCount--;
         }
     }
 
@@ -1067,6 +1069,7 @@ public class InsideManager : GameStepBase
         else
         {
             Debug.LogError("加载购物车失败");
+            _needLoadResCount--;
         }
     }
 
@@ -1081,6 +1084,7 @@ public class InsideManager : GameStepBase
         else
         {
             Debug.LogError("加载室内背景音乐失败");
+            _needLoadResCount--;
         }
     }
 

@@ -182,6 +182,7 @@ public class LearningCardScrollView : UIScrollView
         else
         {
             Debug.Log("加载商品失败");
+            --_loadCnt;
         }
     }
 

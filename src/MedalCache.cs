@@ -66,6 +66,7 @@ public class MedalCache : MonoSingleton<MedalCache>
         if(cached == null)
         {
             Debug.LogError("未找到勋章：" + medalName);
+            return null;
         }
         
         var instance =  Instantiate(cached);
@@ -104,6 +105,7 @@ public class MedalCache : MonoSingleton<MedalCache>
         else
         {
             Debug.LogError("加载勋章 失败");
+            _inited = true;
         }
     }
 }

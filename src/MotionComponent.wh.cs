@@ -104,22 +104,27 @@ public class MotionComponent : MonoBehaviour, IMotionComponent
 						case "move":
 							var moveAnimationComponent = gameObject.AddComponent<MoveAnimationComponent>();
 							moveAnimationComponent.GoStep(hash);
+							result.Add(moveAnimationComponent);
 							break;
 						case "scale":
 							var scaleAnimationComponent = gameObject.AddComponent<ScaleAnimationComponent>();
 							scaleAnimationComponent.GoStep(hash);
+							result.Add(scaleAnimationComponent);
 							break;
 						case "rotate":
 							var rotateAnimationComponent = gameObject.AddComponent<RotateAnimationComponent>();
 							rotateAnimationComponent.GoStep(hash);
+							result.Add(rotateAnimationComponent);
 							break;
 						case "state":
 							var stateAnimationComponent = gameObject.AddComponent<StateAnimationComponent>();
 							stateAnimationComponent.GoStep(hash);
+							result.Add(stateAnimationComponent);
 							break;
 						case "display":
 							var displayAnimationComponent = gameObject.AddComponent<AnimationComponent>();
 							displayAnimationComponent.GoStep(hash);
+							result.Add(displayAnimationComponent);
 							break;
 					}
 				}

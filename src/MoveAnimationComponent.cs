@@ -1,5 +1,6 @@
 using DG.Tweening;
 using System;
+using System.Globalization;
 using System.Collections;
 using UnityEngine;
 
@@ -40,8 +41,8 @@ public class MoveAnimationComponent : BaseAnimationComponent
                 string v = (string)table["value"];
                 string[] paramStrs = v.Split(',');
 
-                var vec3 = new Vector3(float.Parse(paramStrs[0]), float.Parse(paramStrs[1]), float.Parse(paramStrs[2]));
-                var t = float.Parse((string)table["time"]);
+                var vec3 = new Vector3(float.Parse(paramStrs[0], CultureInfo.InvariantCulture), float.Parse(paramStrs[1], CultureInfo.InvariantCulture), float.Parse(paramStrs[2], CultureInfo.InvariantCulture));
+                var t = float.Parse((string)table["time"], CultureInfo.InvariantCulture);
                 transform.DOBlendableMoveBy(vec3 - transform.position, t).OnComplete(OnComplete); 
             }
             else

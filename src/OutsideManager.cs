@@ -143,6 +143,8 @@ public class OutsideManager : GameStepBase
         else
         {
             Debug.LogError("加载室外场景失败");
+            _loadOutside = null;
+            _needLoadResCount--;
         }
     }
 
@@ -157,6 +159,7 @@ public class OutsideManager : GameStepBase
         else
         {
             Debug.LogError("加载室外背景音乐失败");
+            _needLoadResCount--;
         }
     }
 

@@ -45,6 +45,7 @@ public class PackageCache : MonoSingleton<PackageCache>
         else
         {
             Debug.LogError("加载包装 失败");
+            _inited = true;
         }
     }
 
@@ -81,7 +82,7 @@ public class PackageCache : MonoSingleton<PackageCache>
 
     public PackageGameObj GetPackageRes(EPACKAGETYPE packageType)
     {
-        if (_packageDic[packageType] != null)
+        if (_packageDic.ContainsKey(packageType) && _packageDic[packageType] != null)
         {
             PackageGameObj res = GameObject.Instantiate(_packageDic[packageType]);
             GameObjectTool.ReplaceNameWithoutClone(res);

@@ -15,6 +15,8 @@ public class PackageData
 
     public PackageData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("packingBagType") != null)
             packingBagType = int.Parse(vXml.SelectSingleNode("packingBagType").InnerText);
         if (vXml.SelectSingleNode("barrowScale") != null)

@@ -29,11 +29,14 @@ public class PersonCenterPanel : SettingChildPanelBase
         Init();
         Refresh();
         _handleAble = true;
-        base.Open();
+        base.Open(callback);
     }
 
     void EventListener()
     {
+        PortraitBtn.onClick.RemoveListener(OnPortraitClick);
+        AgeBtn.onClick.RemoveListener(OnPortraitClick);
+        NameBtn.onClick.RemoveListener(OnPortraitClick);
         PortraitBtn.onClick.AddListener(OnPortraitClick);
         AgeBtn.onClick.AddListener(OnPortraitClick);
         NameBtn.onClick.AddListener(OnPortraitClick);

@@ -103,6 +103,7 @@ public class ProxyBase : IDisposable
     /// </summary>
     public void Dispose()
     {
+        End();
         GC.SuppressFinalize(this);
     }
 }

@@ -41,8 +41,7 @@ public class RecAppPanel : SettingChildPanelBase
         AddListener();
         Refresh();
         _handleAble = true;
-        // The callback is not forwarded to the base.
-        base.Open();
+        base.Open(callback);
     }
 
     public override void Close()
@@ -177,6 +176,8 @@ public class RecAppPanel : SettingChildPanelBase
 
     private void RemoveListener()
     {
+        CloseBtn.onClick.RemoveListener(OnCloseClick);
+        JumpBtn.onClick.RemoveListener(OnJumpClick);
         BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)EBROADCASTEVENT_DEVICE.NetworkStageChanged, NetworkStageChanged);
     }
 

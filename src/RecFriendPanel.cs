@@ -134,7 +134,7 @@ public class RecFriendPanel : SettingChildPanelBase
                 // the same share method with the refreshed info.
                 if (ProxyNetData.Instance.ShareDataInited)
                 {
-                    ShareTool.Instance.ShareWebToWeChat(_shareInfo);
+                    ShareTool.Instance.ShareWebToWeChat(ProxyNetData.Instance.ShareData);
                 }
                 else
                 {
@@ -167,7 +167,7 @@ public class RecFriendPanel : SettingChildPanelBase
                 }
                 if (ProxyNetData.Instance.ShareDataInited)
                 {
-                    ShareTool.Instance.ShareWebToWeChatMoments(_shareInfo);
+                    ShareTool.Instance.ShareWebToWeChatMoments(ProxyNetData.Instance.ShareData);
                 }
                 else
                 {
@@ -198,7 +198,7 @@ public class RecFriendPanel : SettingChildPanelBase
                 }
                 if (ProxyNetData.Instance.ShareDataInited)
                 {
-                    ShareTool.Instance.ShareWebToQQ(_shareInfo);
+                    ShareTool.Instance.ShareWebToQQ(ProxyNetData.Instance.ShareData);
                 }
                 else
                 {
@@ -230,7 +230,7 @@ public class RecFriendPanel : SettingChildPanelBase
                 }
                 if (ProxyNetData.Instance.ShareDataInited)
                 {
-                    ShareTool.Instance.ShareWebToQZone(_shareInfo);
+                    ShareTool.Instance.ShareWebToQZone(ProxyNetData.Instance.ShareData);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using System;
+using System.Globalization;
 using System.Collections;
 using UnityEngine;
 
@@ -41,8 +42,8 @@ public class RotateAnimationComponent : BaseAnimationComponent
             {
                 string val = (string)table["value"];
                 string[] valStrs = val.Split(',');
-                var euler = new Vector3(float.Parse(valStrs[0]), float.Parse(valStrs[1]), float.Parse(valStrs[2]));
-                var t = float.Parse((string)table["time"]);
+                var euler = new Vector3(float.Parse(valStrs[0], CultureInfo.InvariantCulture), float.Parse(valStrs[1], CultureInfo.InvariantCulture), float.Parse(valStrs[2], CultureInfo.InvariantCulture));
+                var t = float.Parse((string)table["time"], CultureInfo.InvariantCulture);
 
                 var targetRot = Quaternion.Euler(euler);
 

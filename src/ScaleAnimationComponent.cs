@@ -1,5 +1,6 @@
 using DG.Tweening;
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections;
 
@@ -36,8 +37,8 @@ public class ScaleAnimationComponent : BaseAnimationComponent
             {
                 string val = (string)table["value"];
                 string[] valStrs = val.Split(',');
-                var v3 = new Vector3(float.Parse(valStrs[0]), float.Parse(valStrs[1]), float.Parse(valStrs[2]));
-                var t = float.Parse((string)table["time"]);
+                var v3 = new Vector3(float.Parse(valStrs[0], CultureInfo.InvariantCulture), float.Parse(valStrs[1], CultureInfo.InvariantCulture), float.Parse(valStrs[2], CultureInfo.InvariantCulture));
+                var t = float.Parse((string)table["time"], CultureInfo.InvariantCulture);
                 transform.DOScale(v3, t).OnComplete(OnComplete);
             }
             else

@@ -18,6 +18,8 @@ public class ScoreData
 
     public ScoreData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("score") != null)
             score = int.Parse(vXml.SelectSingleNode("score").InnerText);
         if (vXml.SelectSingleNode("customerCnt") != null)

@@ -366,6 +366,7 @@ public class SeafoodBuyStepManager : BuyStepManager
         else
         {
             Debug.LogError("加载渔网失败");
+            _needLoadResCount--;
         }
     }
 }

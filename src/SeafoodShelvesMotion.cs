@@ -55,7 +55,7 @@ public class SeafoodShelvesMotion : ShelvesMotion
                 SetOxyBtnBreath(false);
                 ControlType = ESEAFOODCONTROLTYPE.Tem;
             }
-            return true;
+            return collider.Equals(_oxyBtn) || collider.Equals(_temBtn);
         }
         return false;
     }

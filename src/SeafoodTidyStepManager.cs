@@ -165,24 +165,25 @@ public class SeafoodTidyStepManager : TidyStepManager
             _seafoodShelves.SetOxyBtnBreath(true);
             _seafoodShelves.SetTemBtn(false);
             PlaySound("sound/welteto", "tidy_seafood_o", true);
+            Vector3 worldPos = _seafoodShelves.GetOxyBtnPos();
+            Vector3 screenPos = _gameCamera.WorldToScreenPoint(worldPos);
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodOxyBtn))
+            {
+                GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, -1, screenPos);
+            }
+            else
+            {
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, 8, screenPos);
+            }
         }
         else
         {
+            _netMotion.SetCollider(true);
             ShowClickNetEffect();
         }
 
         PlaySound(_audioEffectDic["bad_drop"], true);
         _curGoods = null;
-        Vector3 worldPos = _seafoodShelves.GetOxyBtnPos();
-        Vector3 screenPos = _gameCamera.WorldToScreenPoint(worldPos);
-        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodOxyBtn))
-        {
-            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, -1, screenPos);
-        }
-        else
-        {
-            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodOxyBtn, EGUIDETYPE.Click, 8, screenPos);
-        }
     }
 
     public override void OnClick(Vector2 clickPos)
@@ -507,7 +508,10 @@ public class SeafoodTidyStepManager : TidyStepManager
             ResourcesManager.Instance.UnLoad(loadItem);
         }
         else
+        {
             Debug.LogError("加载垃圾桶失败");
+            _needLoadResCount--;
+        }
     }
 
     private void LoadNetDone(AssetItem loadItem)
@@ -531,6 +535,9 @@ public class SeafoodTidyStepManager : TidyStepManager
             ResourcesManager.Instance.UnLoad(loadItem);
         }
         else
+        {
             Debug.LogError("加载渔网失败");
+            _needLoadResCount--;
+        }
     }
 }

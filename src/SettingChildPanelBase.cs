@@ -1,5 +1,5 @@
 /*
- * Base for settings sub-panels whose Open and Close only toggle activity, ignoring the callback.
+ * Base for settings sub-panels whose Open and Close toggle activity; Open then runs the callback.
  */
 using UnityEngine;
 
@@ -9,6 +9,10 @@ public abstract  class SettingChildPanelBase : MonoBehaviour
     public virtual void Open(Callback callback = null)
     {
         gameObject.SetActive(true);
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     public virtual void Close()

@@ -39,7 +39,7 @@ public class SettingRestTimePanel : SettingChildPanelBase
 
         _handleAble = true;
 
-        base.Open();
+        base.Open(callback);
     }
     private void OnTimeClick(bool boo)
     {
@@ -98,6 +98,7 @@ public class SettingRestTimePanel : SettingChildPanelBase
         {
             for (int i = 0; i < ToggleList.Count; i++)
             {
+                ToggleList[i].onValueChanged.RemoveListener(OnTimeClick);
                 ToggleList[i].onValueChanged.AddListener(OnTimeClick);
             }
         }

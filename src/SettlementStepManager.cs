@@ -145,9 +145,12 @@ public class SettlementStepManager : GameStepBase
 
         _movingGoodsList.Clear();
         _waitingMovingGoodsList.Clear();
-        for (int i = 0; i < _customer.Barrow.Packages.Count; i++)
+        if (_customer != null)
         {
-            _customer.Barrow.Packages[i].ResetPos();
+            for (int i = 0; i < _customer.Barrow.Packages.Count; i++)
+            {
+                _customer.Barrow.Packages[i].ResetPos();
+            }
         }
 
         Resources.UnloadUnusedAssets();
@@ -514,6 +517,8 @@ public class SettlementStepManager : GameStepBase
         else
         {
             Debug.LogError("加载结算场景失败");
+            _loadSettlement = null;
+            _needLoadResCount--;
         }
     }
     #endregion

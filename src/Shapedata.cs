@@ -16,6 +16,8 @@ public class Shapedata
 
     public Shapedata(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("id") != null)
             id = int.Parse(vXml.SelectSingleNode("id").InnerText);
         if (vXml.SelectSingleNode("shape") != null)

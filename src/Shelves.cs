@@ -340,7 +340,7 @@ public class Shelves
             tmplist.RemoveAt(index);
         }
 
-        for (int a = 0; a < CellCnt; a++)
+        for (int a = 0; a < _allGoods.Count; a++)
         {
             if (cellIndex.Contains(a))
             {                

@@ -45,6 +45,7 @@ public class ShelvesCache : MonoSingleton<ShelvesCache>
         else
         {
             Debug.LogError("加载货架 失败");
+            _inited = true;
         }
     }
     

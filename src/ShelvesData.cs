@@ -26,6 +26,8 @@ public class ShelvesData
 
     public ShelvesData(XmlNode vXml = null)
     {
+        if (vXml == null)
+            return;
         if (vXml.SelectSingleNode("name") != null)
             name = vXml.SelectSingleNode("name").InnerText;
         if (vXml.SelectSingleNode("shelvesType") != null)

@@ -157,6 +157,10 @@ public class ShelvesMotion : MotionComponent
             _unlockEffectInside.SetActive(true);
             StartCoroutine(DeactiveUnlockEffectInside(effectDone));
         }
+        else if (effectDone != null)
+        {
+            effectDone(_shelvesType);
+        }
     }
 
     private IEnumerator DeactiveUnlockEffectInside(Callback<ESHELVESTYPE> effectDone)

@@ -209,7 +209,7 @@ public class ShoppingDoneStepManager : GameStepBase
     private void ClickHeart()
     {
         _clickHeart = true;
-        StopAllCoroutines();
+        StopCoroutine("DelayPlayThankAudio");
     }
 
     private IEnumerator ShowNewShelves()
@@ -301,7 +301,7 @@ public class ShoppingDoneStepManager : GameStepBase
     private void ThankAudioPlayDone(AudioClip clip)
     {
         clip.UnloadAudioData();
-        StartCoroutine(DelayPlayThankAudio());
+        StartCoroutine("DelayPlayThankAudio");
     }
 
     private IEnumerator DelayPlayThankAudio()
@@ -330,6 +330,8 @@ public class ShoppingDoneStepManager : GameStepBase
         else
         {
             Debug.LogError("加载购物完成场景失败");
+            _loadScene = null;
+            _needLoadResCount--;
         }
     }
 }

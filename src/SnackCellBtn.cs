@@ -18,12 +18,13 @@ public class SnackCellBtn : MonoBehaviour
 
     public void PlayAnima(Callback onDone = null)
     {
-        _btnTrans.DOLocalMoveZ(1.6f, 0.5f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo);
-
-        if(onDone != null)
+        _btnTrans.DOLocalMoveZ(1.6f, 0.5f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo).OnComplete(() =>
         {
-            onDone();
-        }
+            if(onDone != null)
+            {
+                onDone();
+            }
+        });
     }	
 
     public Vector3 GetBtnTrans()

@@ -34,7 +34,7 @@ public class StateAnimationComponent : BaseAnimationComponent
     {
         base.Reverse(time, callback);
 
-        if (_initStageNameHash > 0)
+        if (_initStageNameHash != -1)
         {
             Animator animator = GetComponent<Animator>();
             if (animator == null)
@@ -62,7 +62,7 @@ public class StateAnimationComponent : BaseAnimationComponent
             {
                 Debug.LogError("StateGameSceneObjAnimation  Animator 组件获取不到");
             }
-            if (table["name"] != null)
+            else if (table["name"] != null)
             {
                 _initStageNameHash = animator.GetCurrentAnimatorStateInfo(0).fullPathHash;
                 string n = (string)table["name"];

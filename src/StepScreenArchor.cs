@@ -45,7 +45,10 @@ public class StepScreenArchor : MonoBehaviour, ISerializationCallbackReceiver
         ArchorDic = new Dictionary<string, UnityEngine.Object>();
         for (int i = 0; i != Math.Min(_keys.Count, _values.Count); i++)
         {
-            ArchorDic.Add(_keys[i], _values[i]);
+            if (!ArchorDic.ContainsKey(_keys[i]))
+            {
+                ArchorDic.Add(_keys[i], _values[i]);
+            }
         }
     }
 }

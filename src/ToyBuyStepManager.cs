@@ -147,7 +147,7 @@ public class ToyBuyStepManager : BuyStepManager
             Vector3 gesturePos = _toyShelves.GetBtnGuidePos();
             Vector3 gesturePosSP = _gameCamera.WorldToScreenPoint(gesturePos);
 
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickDailyArrangement, EGUIDETYPE.Click, 8f, gesturePosSP);
+            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, 8f, gesturePosSP);
         }
     }
 

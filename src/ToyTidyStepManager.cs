@@ -100,6 +100,7 @@ public class ToyTidyStepManager : TidyStepManager
         else
         {
             Debug.LogError("加载抹布失败");
+            _needLoadResCount--;
         }
     }
 
@@ -358,7 +359,7 @@ public class ToyTidyStepManager : TidyStepManager
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, -1, screenPos);
+            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyGoods, EGUIDETYPE.Click, -1, screenPos);
             _isClickGuideOpen = true;
         }
     }

@@ -69,6 +69,7 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 
 	private void FinishBtnDoBreath()
 	{
+		_finishBtn.transform.DOKill();
 		_finishBtn.transform.DOBlendableScaleBy(new Vector3(0.15f, 0.15f, 0f), 1f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
 	}
 

@@ -43,7 +43,7 @@ public class UIDiscoveryTableCell : MonoBehaviour
             if (image != null) 
             {
                 disInfo.GetPic(getTex=> {
-                    if (getTex != null)
+                    if (getTex != null && _info == disInfo)
                     {
                         image.texture = getTex;
                     }

@@ -269,6 +269,7 @@ public class UIDownloadApk : UIBase
     {
         if (_loadDoneKey)
         {
+            _loadDoneKey = false;
             VerUpInfo verInfo = ProxyNetData.Instance.VerUpInfo;
             string path = FileTool.GetFullPath(Define_Path.ApkPath, verInfo.Version + ".apk");
             InstallApk(path);

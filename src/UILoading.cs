@@ -52,6 +52,7 @@ public class UILoading : UIBase
         Vector3 scale2 = new Vector3(0.15f, 0.15f, 0.15f);
         for (int i = 0; i < _goodsImages2.Length; i++)
         {
+            _goodsImages2[i].DOKill();
             _goodsImages2[i]
                 .DOBlendableScaleBy(scale2, 0.4f + i * 0.1f)
                 .SetEase(Ease.Linear)

@@ -77,6 +77,10 @@ public class UIMainMenu : UIBase
 	public override void OnStop()
 	{
 		base.OnStop();
+		if (_playGameBtnScale != null)
+		{
+			_playGameBtnScale.Kill();
+		}
 		BroadcastManager.RemoveListener<bool, bool>((ushort)EBROADCASTEVENT_UI.ParentLockResult, ParentLockResult);
 	}
 

@@ -104,6 +104,7 @@ public class UIRest : UIBase
         else
         {
             _passedTime += Time.realtimeSinceStartup - _pauseTime;
+            _pauseTime = Time.realtimeSinceStartup;
         }
     }
     
@@ -116,6 +117,7 @@ public class UIRest : UIBase
         else
         {
             _passedTime += Time.realtimeSinceStartup - _pauseTime;
+            _pauseTime = Time.realtimeSinceStartup;
         }
     }
 

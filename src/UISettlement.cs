@@ -134,7 +134,7 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
                 _handelAble = false;
                 _curMoney = _moneyList[i];
                 _curMoney.SetBreath(false);
-                _moneyZ = UIManager.Instance.UICamera().ScreenToWorldPoint(_curMoney.transform.position).z;
+                _moneyZ = UIManager.Instance.UICamera().WorldToScreenPoint(_curMoney.transform.position).z;
 
                 if (MonoSingleton<GuideManager>.Instance.GuideShow)
                 {

@@ -1,7 +1,7 @@
 /*
  * The game's settings, read once from the settings file Resources/Config (JSON): the width the UI
  * was built for, the content server's address head, the game's version and the feedback mail
- * server.
+ * server with its account's password.
  */
 using LitJson;
 using UnityEngine;
@@ -29,6 +29,7 @@ namespace UnityFramework
         public string Version { get; private set; }
         public string SmtpHost { get; private set; }
         public int SmtpPort { get; private set; }
+        public string SmtpPassword { get; private set; }
 
         private ConfigManager()
         {
@@ -38,6 +39,7 @@ namespace UnityFramework
             Version = (string)config["Version"];
             SmtpHost = (string)config["SmtpHost"];
             SmtpPort = (int)config["SmtpPort"];
+            SmtpPassword = (string)config["SmtpPassword"];
             Debug.Log("ConfigManager: settings read, content server " + HttpURLHead);
         }
     }

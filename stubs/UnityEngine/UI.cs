@@ -8,6 +8,7 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
     }
 
     public interface IEventSystemHandler { }

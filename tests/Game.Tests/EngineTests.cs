@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +30,11 @@ namespace Game.Tests
             Engine.Run(1.1f);
             Assert.True(move == null);
             Assert.Null(go.GetComponent<MoveAnimationComponent>());
+
+            var motion = go.AddComponent<MotionComponent>();
+            var back = new List<ParamContanier> { new ParamContanier { key = "value", value = "0,0,0" }, new ParamContanier { key = "time", value = "0.1" } };
+            motion.StepContainerLists = new List<StepContanier> { new StepContanier { StepKey = "back", AnimationType = "move", ParamContanierList = back } };
+            Assert.IsType<MoveAnimationComponent>(Assert.Single(motion.GoAnimation("back")));
         }
 
         [Fact]

@@ -106,6 +106,14 @@ namespace Game.Tests
             Engine.Run(0.1f);
             UIBase restUI = UIManager.Instance.GetLoadedUI(EUITYPE.Rest);
             Assert.IsType<UIRest>(restUI);
+            float shown = (float)TestHost.Get(restUI, "_passedTime");
+            Engine.ApplicationPause(true);
+            Engine.ApplicationFocus(false);
+            Engine.Run(1f);
+            Engine.ApplicationPause(false);
+            Engine.ApplicationFocus(true);
+            // The stand-in's frames ran while away; the time away then counts once, for the pause and the focus together.
+            Assert.InRange((float)TestHost.Get(restUI, "_passedTime") - shown, 1.9f, 2.1f);
 
             UIManager.Instance.CloseUI(restUI);
             Engine.Step();

@@ -89,9 +89,19 @@ namespace Game.Tests
                 offer.BtnOK.onClick.Invoke();
                 TestHost.RunUntil(() => Phone.InstalledApk != null);
                 game.StopCoroutine(boot);
+                Assert.EndsWith("9.0.0.apk", Phone.InstalledApk);
+
+                var installed = typeof(Phone).GetProperty("InstalledApk");
+                installed.SetValue(null, null);
+                UIDownloadApk.AskForUpdate(UIDownloadApk.EAPKUPDATESTATE.forceUpdate);
+                TestHost.Window<UITipWindow>(EUITYPE.TipWindow).BtnOK.onClick.Invoke();
+                TestHost.RunUntil(() => Phone.InstalledApk != null);
+                Assert.NotNull(Phone.InstalledApk);
+                installed.SetValue(null, null);
+                Engine.Run(0.2f);
+                Assert.Null(Phone.InstalledApk);
                 net.VerUpInfo.Version = version;
             }
-            Assert.EndsWith("9.0.0.apk", Phone.InstalledApk);
             Phone.RefusedForGood.Remove(TestHost.Storage);
             Phone.GrantedWhenAsked.Add(TestHost.Storage);
             Engine.Run(0.1f);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityFramework;
 using Xunit;
@@ -71,7 +72,10 @@ namespace Game.Tests
             UISettlement prefab = TestHost.PlaceWindow<UISettlement>(EUITYPE.Settlement);
             var money = (MoneyMotion)TestHost.Get(prefab, "_moneyTemplate");
             new GameObject("mesh").AddComponent<MeshRenderer>().transform.SetParent(money.transform);
-            TestHost.Set(prefab, "_moneyPos", new[] { prefab.transform });
+            var moneyPos = new GameObject("moneyPos").transform;
+            moneyPos.SetParent(prefab.transform, false);
+            moneyPos.localPosition = new Vector3(1f, 2f, 10f);
+            TestHost.Set(prefab, "_moneyPos", new[] { moneyPos });
 
             step.BeginStep();
             Engine.Run(0.1f);
@@ -80,6 +84,17 @@ namespace Game.Tests
             Assert.Equal(2, ((List<MoneyMotion>)TestHost.Get(window, "_moneyList")).Count);
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, true);
             Assert.True(((GameObject)TestHost.Get(window, "_moneyPosEff")).activeSelf);
+
+            Camera camera = UIManager.Instance.UICamera();
+            Vector3 cameraAt = camera.transform.position;
+            camera.transform.position = cameraAt + new Vector3(0f, 0f, -5f);
+            MoneyMotion note = ((List<MoneyMotion>)TestHost.Get(window, "_moneyList"))[0];
+            Vector3 start = note.transform.position;
+            window.OnPointerDown(new PointerEventData { pointerPressRaycast = new RaycastResult { gameObject = note.HitImage.gameObject } });
+            Vector3 held = camera.WorldToScreenPoint(start + (Vector3)TestHost.Get(window, "_offset"));
+            window.OnDrag(new PointerEventData { position = new Vector2(held.x, held.y) });
+            camera.transform.position = cameraAt;
+            Assert.True(Vector3.Distance(start, note.transform.position) < 0.01f);
         }
 
         [Fact]

@@ -54,6 +54,14 @@ namespace Game.Tests
             Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.LearningCard));
             Assert.True((bool)TestHost.Get(TestHost.Window<UIMainMenu>(EUITYPE.MainMenu), "_handelAble"));
 
+            UIManager.Instance.OpenUI(EUITYPE.LearningCard);
+            var cards = (LearningCardScrollView)TestHost.Get(TestHost.Window<UILearningCard>(EUITYPE.LearningCard), "_scrollView");
+            TestHost.Set(cards, "_loadGoodsDic", new Dictionary<string, List<string>> { { "fruit", new List<string> { "fruit_none" } } });
+            cards.LoadCardMesh();
+            Engine.Run(0.2f);
+            Assert.Equal(0, TestHost.Get(cards, "_loadCnt"));
+            UIManager.Instance.CloseUI(EUITYPE.LearningCard);
+
             UIManager.Instance.CloseUI(EUITYPE.MainMenu);
             Device.Phone.SetNetwork("none");
             Engine.Run(0.1f);

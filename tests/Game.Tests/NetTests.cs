@@ -120,6 +120,16 @@ namespace Game.Tests
                 Assert.Contains(device.Brand + " " + device.Model, mail.Body);
                 Assert.Contains(device.OSVersion, mail.Body);
                 Assert.Equal("", feedback.Message.text);
+
+                receiver.Dispose();
+                var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, ConfigManager.Instance.SmtpPort);
+                silent.Start();
+                feedback.Message.text = "Still there?";
+                feedback.SubmitBtn.onClick.Invoke();
+                for (float end = Time.realtimeSinceStartup + 31f; Time.realtimeSinceStartup < end;) Engine.Step();
+                Assert.False(feedback.LoadingMask.gameObject.activeSelf);
+                Assert.False(feedback.MailSent);
+                silent.Stop();
                 UnityEngine.Object.Destroy(feedback.gameObject);
             }
         }
@@ -144,6 +154,18 @@ namespace Game.Tests
             Assert.Equal(new[] { true }, answers);
             Engine.Run(0.1f);
             Assert.Equal(new[] { true, true }, answers);
+
+            ProxyNetData net = ProxyNetData.Instance;
+            (ShareInfo fetched, bool fetchedInited) = (net.ShareData, net.ShareDataInited);
+            (net.ShareData, net.ShareDataInited) = (null, false);
+            var friends = TestHost.Panel<RecFriendPanel>();
+            friends.Open();
+            (net.ShareData, net.ShareDataInited) = (info, true);
+            ((UnityEngine.UI.Button)TestHost.Get(friends, "_btnWeChat")).onClick.Invoke();
+            Engine.Run(0.1f);
+            Assert.Equal(new[] { true, true, true }, answers);
+            (net.ShareData, net.ShareDataInited) = (fetched, fetchedInited);
+            UnityEngine.Object.Destroy(friends.gameObject);
             Phone.InstalledPackages.Remove("com.tencent.mm");
             BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.ShareBackKey, onShare);
             UnityEngine.Object.Destroy(shareObj);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -35,8 +36,10 @@ namespace Game.Tests
             {
                 ProxyNetData.Instance.InitNetData();
                 TestHost.RunUntil(() => ProxyNetData.Instance.AboutusInfo != null && ProxyNetData.Instance.ParentCenterValue != null);
-                about.Open();
-                apps.Open();
+                int opened = 0;
+                about.Open(() => opened++);
+                apps.Open(() => opened++);
+                Assert.Equal(2, opened);
                 TestHost.RunUntil(() => ((RawImage)TestHost.Get(about, "page1Image")).texture != null);
             }
             Assert.Equal(640, ((RawImage)TestHost.Get(about, "page1Image")).texture.width);
@@ -123,6 +126,16 @@ namespace Game.Tests
             Assert.Matches("^\\d+岁(\\d+个月)?$", person.AgeBtn.GetComponentInChildren<Text>(true).text);
             PickDate(person).SaveBtn.onClick.Invoke();
             Assert.Equal("2023-1-1", ProxyPlayer.Instance.BabyDataList[1]);
+
+            DatePanel date = person.BabyPanel.DateP;
+            int results = 0;
+            person.PortraitBtn.onClick.Invoke();
+            date.Open((year, month, day) => results++);
+            Engine.Run(0.1f);
+            Assert.Equal(((List<string>)TestHost.Get(date, "_yearList")).Count, date.YearGrid.transform.childCount);
+            Assert.Equal(((List<string>)TestHost.Get(date, "_monthList")).Count, ((List<int>)TestHost.Get(date, "_initMonthLocal")).Count);
+            date.OkBtn.onClick.Invoke();
+            Assert.Equal(1, results);
             Object.Destroy(person.gameObject);
         }
     }

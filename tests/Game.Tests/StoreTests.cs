@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -208,17 +209,24 @@ namespace Game.Tests
             TestHost.GoStep(EGAMESTEP.Outside);
         }
 
-        [Fact]
-        public void FinishedCustomersHeartIsSavedAndTheLastHeartShowsTheirFirstMedal()
+        /// <summary>Places the shopping-done scene with its medal board and the container of new shelves' goods, and its window.</summary>
+        static GoodsForShowContainer PlaceShoppingDone()
         {
-            ScoreManager score = TestHost.FreshScore(9, 1);
             StepScreenArchor scene = TestHost.PlaceScene("gameobject/shoppingdone", "shoppingdone", "Camera", "CharacterPos", "BarrowPos", "MedalFarPos", "Recover");
             var board = new GameObject("board").AddComponent<MedalBoardMotion>();
             board.transform.SetParent(scene.transform);
             TestHost.Set(board, "_medalAnchors", new[] { board.transform });
             new GameObject("show").AddComponent<GoodsForShowContainer>().transform.SetParent(scene.transform);
             TestHost.Fill(scene.GetComponentInChildren<GoodsForShowContainer>(true));
-            UIShoppingDone window = TestHost.PlaceWindow<UIShoppingDone>(EUITYPE.ShoppingDone);
+            TestHost.PlaceWindow<UIShoppingDone>(EUITYPE.ShoppingDone);
+            return scene.GetComponentInChildren<GoodsForShowContainer>(true);
+        }
+
+        [Fact]
+        public void FinishedCustomersHeartIsSavedAndTheLastHeartShowsTheirFirstMedal()
+        {
+            ScoreManager score = TestHost.FreshScore(9, 1);
+            PlaceShoppingDone();
             CustomerMotion ashan = CharacterCache.Instance.GetCustomer("ashan");
 
             TestHost.GoStep(EGAMESTEP.ShoppingDone, ashan);
@@ -232,6 +240,99 @@ namespace Game.Tests
             var medal = ((Transform)TestHost.Get(done, "_medalAnchor")).GetComponentInChildren<MedalGameObj>();
             Assert.StartsWith("ashan", medal.name);
             TestHost.GoStep(EGAMESTEP.Outside);
+        }
+
+        [Fact]
+        public void AHeartTappedWhileTheNewShelfsGoodsStillLoadLeavesThemOnTheShelf()
+        {
+            TestHost.FreshScore(5);
+            string clothes = GoodsCache.Instance.MakeResourcePath(XmlManager.Instance.GoodsData.GoodsDataList)[ESHELVESTYPE.Clothes][0];
+            PlaceShoppingDone().GoodsForShowValue = new[] { new GoodsForShowValue { ShelveStype = ESHELVESTYPE.Clothes, Goods = new List<string> { clothes } } };
+            BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.ShoppingDone, CharacterCache.Instance.GetCustomer("ashan"));
+            for (int i = 0; i < 100 && UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingDone) == null; i++) Engine.Step();
+            TestHost.Tap(UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingDone), "_heart");
+            Engine.Run(0.2f);
+
+            var shelves = (List<ShelvesMotion>)TestHost.Get(GameManager.Instance.GetGameStep(EGAMESTEP.ShoppingDone), "_shelvesList");
+            Assert.Equal(ESHELVESTYPE.Clothes, shelves[0].ShelvesType);
+            Assert.NotNull(shelves[0].GetComponentInChildren<GoodsMotion>(true));
+            TestHost.GoStep(EGAMESTEP.Outside);
+        }
+
+        [Fact]
+        public void ACacheWhoseAssetsFailToLoadStillEndsItsWaitAndAnUnknownCustomerGivesNoCopy()
+        {
+            TestHost.Game();
+            int done = 0;
+            IEnumerator Then(IEnumerator load)
+            {
+                yield return load;
+                done++;
+            }
+            var character = new CharacterData();
+            TestHost.Set(character, "name", "nobody");
+            var shelf = new ShelvesData();
+            TestHost.Set(shelf, "name", "nobody");
+            foreach (object cache in new object[] { CharacterCache.Instance, ShelvesCache.Instance, MedalCache.Instance }) TestHost.Set(cache, "_inited", false);
+            CoroutineManager.Instance.StartCoroutine(Then(CharacterCache.Instance.LoadResouces(new List<CharacterData> { character }, true)));
+            CoroutineManager.Instance.StartCoroutine(Then(ShelvesCache.Instance.LoadResouces(new List<ShelvesData> { shelf }, true)));
+            CoroutineManager.Instance.StartCoroutine(Then(MedalCache.Instance.LoadResouces(new[] { "nobody" }, true)));
+            CoroutineManager.Instance.StartCoroutine(Then(GoodsCache.Instance.LoadResouces(new Dictionary<ESHELVESTYPE, List<string>> { { ESHELVESTYPE.Fruit, new List<string> { "nobody" } } })));
+            TestHost.RunUntil(() => done == 4);
+            Assert.Equal(4, done);
+            Assert.Null(CharacterCache.Instance.GetCustomer("nobody"));
+        }
+
+        [Fact]
+        public void AGroupWithAModelHiddenResumesTheRestAShelfWithNoUnlockEffectReportsItsUnlockAndTheOnlyListItemJustPickedIsStillShown()
+        {
+            var goods = TestHost.Panel<GoodsMotion>();
+            TestHost.Set(TestHost.Get(goods, "_group"), "_allGoodsTrans", new[] { new GameObject("slot0").transform, new GameObject("slot1").transform });
+            TestHost.Set(goods, "_meshTemplate", new[] { new GameObject("mesh").AddComponent<MeshRenderer>() });
+            goods.gameObject.SetActive(true);
+            goods.BeGroup();
+            goods.GroupHiddenTo(1);
+            goods.ResumeNormalShow();
+            Assert.Equal(1, goods.HideCnt);
+
+            var shelves = TestHost.Panel<ShelvesMotion>();
+            TestHost.Set(shelves, "_shelvesType", ESHELVESTYPE.Toy);
+            TestHost.Set(shelves, "_unlockEffectInside", null);
+            ESHELVESTYPE unlocked = ESHELVESTYPE.None;
+            shelves.ShowInsideUnlock(true, type => unlocked = type);
+            Assert.Equal(ESHELVESTYPE.Toy, unlocked);
+
+            var list = TestHost.Panel<CakeIceListScrollView>();
+            var item = TestHost.Panel<UIGoodsItem>();
+            TestHost.Set(list, "_itemList", new List<UIGoodsItem> { item });
+            TestHost.Set(list, "_lastSelect", 0);
+            Assert.True(item.transform.position == list.GetItemPos());
+            foreach (Component c in new Component[] { goods, shelves, list, item }) Object.Destroy(c.gameObject);
+        }
+
+        [Fact]
+        public void ADiscardedSeafoodWithOthersLeftLetsTheNetBeTappedAgainAndTheOxygenGuideWaits()
+        {
+            GameManager game = TestHost.Game();
+            var step = (SeafoodTidyStepManager)game.GetGameStep(EGAMESTEP.SeafoodTidy);
+            var shelves = new SeafoodShelves(XmlManager.Instance.ShelvesData.GetShelvesData(ESHELVESTYPE.Seafood));
+            var bad = new Goods(new GoodsData()) { GoodsState = EGOODSSTATE.Discard };
+            TestHost.Set(shelves, "_discardGoodsList", new List<Goods> { bad });
+            TestHost.Set(step, "_shelves", shelves);
+            TestHost.Set(step, "_seafoodShelves", shelves);
+            var net = TestHost.Panel<NetMotion>();
+            var collider = (Collider)TestHost.Get(net, "_collider");
+            collider.enabled = false;
+            TestHost.Set(step, "_netMotion", net);
+            ((Dictionary<string, AudioClip>)TestHost.Get(step, "_audioEffectDic"))["bad_drop"] = new AudioClip { name = "bad_drop" };
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSeafoodOxyBtn, false);
+
+            TestHost.Call(step, "DiscardAnimOver");
+            Assert.True(collider.enabled);
+            Assert.NotEqual(EGUIDENAME.Guide_ClickSeafoodOxyBtn, GuideManager.Instance.CurGuideName);
+            GuideManager.Instance.BreakAutoShow(false);
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSeafoodOxyBtn, true);
+            Object.Destroy(net.gameObject);
         }
     }
 }
