@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityFramework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,23 +48,13 @@ namespace Game.Tests
             var table = new Hashtable { { "delay", "0.4" }, { "name", "lamp" }, { "value", "false" } };
 
             bool finished = false;
-            var runner = go.AddComponent<Runner>();
-            runner.StartCoroutine(runner.Wrap(anim.IEGoStep(table), () => finished = true));
+            CoroutineManager.Instance.StartCoroutine(TestHost.Then(anim.IEGoStep(table), () => finished = true));
 
             Engine.Run(0.3f);
             Assert.True(child.activeSelf);
             Engine.Run(0.2f);
             Assert.False(child.activeSelf);
             Assert.True(finished);
-        }
-
-        class Runner : MonoBehaviour
-        {
-            public IEnumerator Wrap(IEnumerator inner, System.Action done)
-            {
-                yield return inner;
-                done();
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -216,10 +215,11 @@ namespace Game.Tests
             var board = new GameObject("board").AddComponent<MedalBoardMotion>();
             board.transform.SetParent(scene.transform);
             TestHost.Set(board, "_medalAnchors", new[] { board.transform });
-            new GameObject("show").AddComponent<GoodsForShowContainer>().transform.SetParent(scene.transform);
-            TestHost.Fill(scene.GetComponentInChildren<GoodsForShowContainer>(true));
+            var show = new GameObject("show").AddComponent<GoodsForShowContainer>();
+            show.transform.SetParent(scene.transform);
+            TestHost.Fill(show);
             TestHost.PlaceWindow<UIShoppingDone>(EUITYPE.ShoppingDone);
-            return scene.GetComponentInChildren<GoodsForShowContainer>(true);
+            return show;
         }
 
         [Fact]
@@ -264,20 +264,15 @@ namespace Game.Tests
         {
             TestHost.Game();
             int done = 0;
-            IEnumerator Then(IEnumerator load)
-            {
-                yield return load;
-                done++;
-            }
             var character = new CharacterData();
             TestHost.Set(character, "name", "nobody");
             var shelf = new ShelvesData();
             TestHost.Set(shelf, "name", "nobody");
             foreach (object cache in new object[] { CharacterCache.Instance, ShelvesCache.Instance, MedalCache.Instance }) TestHost.Set(cache, "_inited", false);
-            CoroutineManager.Instance.StartCoroutine(Then(CharacterCache.Instance.LoadResouces(new List<CharacterData> { character }, true)));
-            CoroutineManager.Instance.StartCoroutine(Then(ShelvesCache.Instance.LoadResouces(new List<ShelvesData> { shelf }, true)));
-            CoroutineManager.Instance.StartCoroutine(Then(MedalCache.Instance.LoadResouces(new[] { "nobody" }, true)));
-            CoroutineManager.Instance.StartCoroutine(Then(GoodsCache.Instance.LoadResouces(new Dictionary<ESHELVESTYPE, List<string>> { { ESHELVESTYPE.Fruit, new List<string> { "nobody" } } })));
+            CoroutineManager.Instance.StartCoroutine(TestHost.Then(CharacterCache.Instance.LoadResouces(new List<CharacterData> { character }, true), () => done++));
+            CoroutineManager.Instance.StartCoroutine(TestHost.Then(ShelvesCache.Instance.LoadResouces(new List<ShelvesData> { shelf }, true), () => done++));
+            CoroutineManager.Instance.StartCoroutine(TestHost.Then(MedalCache.Instance.LoadResouces(new[] { "nobody" }, true), () => done++));
+            CoroutineManager.Instance.StartCoroutine(TestHost.Then(GoodsCache.Instance.LoadResouces(new Dictionary<ESHELVESTYPE, List<string>> { { ESHELVESTYPE.Fruit, new List<string> { "nobody" } } }), () => done++));
             TestHost.RunUntil(() => done == 4);
             Assert.Equal(4, done);
             Assert.Null(CharacterCache.Instance.GetCustomer("nobody"));
