@@ -65,7 +65,7 @@ public class ClothesListScrollView : UIScrollView
 		if (_itemList.Count > index && _itemList[index] != null)
 		{
 			_lastSelect = index;
-			BroadcastManager.Broadcast(2021, _itemList[index].GoodsName, _bodyPartType);
+			BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ModelWearOrTakeoffClothes, _itemList[index].GoodsName, _bodyPartType);
 			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 			{
 				MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothSecondUI, true);

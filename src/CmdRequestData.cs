@@ -143,7 +143,7 @@ public static class CmdRequestData
                 ProxyNetData.Instance.DiscoveryValue[i] = pageDiscoveryList;
             }
         }
-        BroadcastManager.Broadcast(1018);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.Discovery_TablePage);
     }
 
     /// <summary>

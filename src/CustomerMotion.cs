@@ -6,14 +6,6 @@ using UnityFramework;
 
 public class CustomerMotion : MonoBehaviour
 {
-    private const ushort TurnPointDirectionUpdate = 1002;
-
-    private const ushort TurnDragPointControl = 1003;
-
-    private const ushort TurnPointLeftControl = 1004;
-
-    private const ushort TurnPointRightControl = 1005;
-
     private string[] _shoppingDoneAnim = { "Handclap", "Like", "Cheer" };
 
     private string _name;
@@ -193,11 +185,11 @@ public class CustomerMotion : MonoBehaviour
             }
             if (turningPoint.Up)
             {
-                BroadcastManager.Broadcast(TurnPointDirectionUpdate, true);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, true);
             }
             else if (turningPoint.Down)
             {
-                BroadcastManager.Broadcast(TurnPointDirectionUpdate, false);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, false);
                 if (_enterTurningPointCallback != null)
                 {
                     _enterTurningPointCallback();
@@ -229,7 +221,7 @@ public class CustomerMotion : MonoBehaviour
             if (_canControl && turningPoint.Equals(_curTurningPoint))
             {
                 _curTurningPoint = null;
-                BroadcastManager.Broadcast(TurnDragPointControl);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_HideGuidepost);
             }
         }
     }
@@ -258,11 +250,11 @@ public class CustomerMotion : MonoBehaviour
                         //如果距离当前转角距离超过理论每帧移动的距离
                         if (!_canRight)
                         {
-                            BroadcastManager.Broadcast(TurnPointRightControl, true);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, true);
                         }
                         if (!_canLeft)
                         {
-                            BroadcastManager.Broadcast(TurnPointLeftControl, true);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, true);
                         }
                         _canRight = _canLeft = true;
                     }
@@ -271,19 +263,19 @@ public class CustomerMotion : MonoBehaviour
                         //在转角附近时
                         if (!_canRight && _curTurningPoint.Right)
                         {
-                            BroadcastManager.Broadcast(TurnPointRightControl, true);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, true);
                         }
                         if (!_canLeft && _curTurningPoint.Left)
                         {
-                            BroadcastManager.Broadcast(TurnPointLeftControl, true);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, true);
                         }
                         if (_canRight && !_curTurningPoint.Right)
                         {
-                            BroadcastManager.Broadcast(TurnPointRightControl, false);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, false);
                         }
                         if (_canLeft && !_curTurningPoint.Left)
                         {
-                            BroadcastManager.Broadcast(TurnPointLeftControl, false);
+                            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, false);
                         }
                         _canRight = _curTurningPoint.Right;
                         _canLeft = _curTurningPoint.Left;
@@ -656,8 +648,8 @@ public class CustomerMotion : MonoBehaviour
             }
             PlayCustomerAnim(ECUSTOMERANIMTYPE.Push);
         }
-        BroadcastManager.Broadcast(TurnPointRightControl, false);
-        BroadcastManager.Broadcast(TurnPointLeftControl, false);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, false);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, false);
     }
 
     /// <summary>
@@ -685,21 +677,21 @@ public class CustomerMotion : MonoBehaviour
         }
         if (_curTurningPoint.Up)
         {
-            BroadcastManager.Broadcast(TurnPointDirectionUpdate, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, true);
         }
         else if (_curTurningPoint.Down)
         {
-            BroadcastManager.Broadcast(TurnPointDirectionUpdate, false);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, false);
         }
         _canLeft = _curTurningPoint.Left;
         _canRight = _curTurningPoint.Right;
         if (_canRight)
         {
-            BroadcastManager.Broadcast(TurnPointRightControl, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, true);
         }
         if (_canLeft)
         {
-            BroadcastManager.Broadcast(TurnPointLeftControl, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, true);
         }
     }
 
@@ -824,9 +816,9 @@ public class CustomerMotion : MonoBehaviour
         TurningPoint nearPoint = _targetShelvesPoint.GetNearestTurningPoint(transform.position);
         _canControl = false;
         DotweenMove(nearPoint.transform.position, ArriveNearPoint);
-        BroadcastManager.Broadcast(TurnDragPointControl);
-        BroadcastManager.Broadcast(TurnPointLeftControl, false);
-        BroadcastManager.Broadcast(TurnPointRightControl, false);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_HideGuidepost);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, false);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, false);
     }
 
     /// <summary>
@@ -840,20 +832,20 @@ public class CustomerMotion : MonoBehaviour
             _canRight = _curTurningPoint.Right;
             if (_curTurningPoint.Up)
             {
-                BroadcastManager.Broadcast(TurnPointDirectionUpdate, true);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, true);
             }
             else if (_curTurningPoint.Down)
             {
-                BroadcastManager.Broadcast(TurnPointDirectionUpdate, false);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_ShowGuidepost, false);
             }
         }
         if (_canLeft)
         {
-            BroadcastManager.Broadcast(TurnPointLeftControl, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, true);
         }
         if (_canRight)
         {
-            BroadcastManager.Broadcast(TurnPointRightControl, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, true);
         }
         _canControl = true;
         DotweenMove(_targetShelvesPoint.transform.position, ArriveShelvesPoint);
@@ -884,13 +876,13 @@ public class CustomerMotion : MonoBehaviour
         _canControl = false;
         if (_canLeft)
         {
-            BroadcastManager.Broadcast(TurnPointLeftControl, false);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetLeftGuidepost, false);
         }
         if (_canRight)
         {
-            BroadcastManager.Broadcast(TurnPointRightControl, false);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_SetRightGuidepost, false);
         }
-        BroadcastManager.Broadcast(TurnDragPointControl);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISupermarketNear_HideGuidepost);
         PlayCustomerAnim(ECUSTOMERANIMTYPE.Push);
         if (Mathf.Abs(transform.position.x - nearTurningPoint.transform.position.x) <= 0.01f)
         {

@@ -58,13 +58,13 @@ public class DrinkBuyStepManager : BuyStepManager {
         _gameCamera.fieldOfView = shelvesCameraArchor.GetComponent<Camera>().fieldOfView;
 
         // 消息通知
-        BroadcastManager.Broadcast<ESHELVESTYPE>(1007, ESHELVESTYPE.Drink);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Drink);
         // 开始购买
         BeginBuy();
     }
     public override void QuitStep() {
         base.QuitStep();
-        BroadcastManager.Broadcast<ESHELVESTYPE>(1007, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     #endregion

@@ -44,14 +44,14 @@ public class GameRest
         CoroutineManager.Instance.onApplicationPause += OnApplicationPause;
         CoroutineManager.Instance.onApplicationFocus += OnApplicationFocus;
         CoroutineManager.Instance.onDestroy += OnGameDestroy;
-        BroadcastManager.AddListener<int>(1021, SetWaitRestTime);
-        BroadcastManager.AddListener(1017, OnRestUICloesd);
+        BroadcastManager.AddListener<int>((ushort)EBROADCASTEVENT_UI.RestTimeChanged, SetWaitRestTime);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UIRestPanelClosed, OnRestUICloesd);
     }
 
     public void OnGameDestroy()
     {
-        BroadcastManager.RemoveListener<int>(1021, SetWaitRestTime);
-        BroadcastManager.RemoveListener(1017, OnRestUICloesd);
+        BroadcastManager.RemoveListener<int>((ushort)EBROADCASTEVENT_UI.RestTimeChanged, SetWaitRestTime);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UIRestPanelClosed, OnRestUICloesd);
         CoroutineManager.Instance.onApplicationPause -= OnApplicationPause;
         CoroutineManager.Instance.onApplicationFocus -= OnApplicationFocus;
         CoroutineManager.Instance.onDestroy -= OnGameDestroy;

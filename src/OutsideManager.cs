@@ -5,12 +5,6 @@ using UnityFramework;
 
 public class OutsideManager : GameStepBase
 {
-    private const ushort Step = 2002;
-    private const ushort SetOutsideSceneActive = 2003;
-    private const ushort ShowDefendLeaflet = 2004;
-    private const ushort CloseDefendLeaflet = 2005;
-    private const ushort ComeInSupermarket = 2006;
-
     private StepScreenArchor _outsideScene;
 
     private AssetItem _loadOutside;
@@ -65,10 +59,10 @@ public class OutsideManager : GameStepBase
         AudioManager.Instance.PlayMusic(_bgm);
         AudioManager.Instance.SetMusicVolume(1f);
 
-        BroadcastManager.AddListener(ComeInSupermarket, ReadyToComeInSupermarket);
-        BroadcastManager.AddListener<bool>(SetOutsideSceneActive, SetOutsideActive);
-        BroadcastManager.AddListener(ShowDefendLeaflet, StopAudio);
-        BroadcastManager.AddListener(CloseDefendLeaflet, ResumeAudio);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.ReadyToComeInSupermarket, ReadyToComeInSupermarket);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_GAME.SetOutsideActive, SetOutsideActive);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio, StopAudio);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio, ResumeAudio);
 
         _outsideScene.gameObject.SetActive(true);
         _audioWaitTime = 0f;
@@ -104,10 +98,10 @@ public class OutsideManager : GameStepBase
         GameRest.Instance.TimeToRestCallback = null;
         GameRest.Instance.RestOverCallback = null;
 
-        BroadcastManager.RemoveListener(ComeInSupermarket, ReadyToComeInSupermarket);
-        BroadcastManager.RemoveListener<bool>(SetOutsideSceneActive, SetOutsideActive);
-        BroadcastManager.RemoveListener(ShowDefendLeaflet, StopAudio);
-        BroadcastManager.RemoveListener(CloseDefendLeaflet, ResumeAudio);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.ReadyToComeInSupermarket, ReadyToComeInSupermarket);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_GAME.SetOutsideActive, SetOutsideActive);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.StopOutsideAudio, StopAudio);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio, ResumeAudio);
         Resources.UnloadUnusedAssets();
     }
 
@@ -120,7 +114,7 @@ public class OutsideManager : GameStepBase
     {
         base.Finish();
 
-        BroadcastManager.Broadcast<EGAMESTEP, object>(Step, EGAMESTEP.Inside, null);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Inside, null);
     }
 
     private void LoadOutsideDone(AssetItem loadItem)

@@ -9,8 +9,6 @@ using UnityEngine;
 
 public class ProxyPlayer : ProxyBase
 {
-    private const ushort ResetWorkTimeMessage = 1021;
-
     private static ProxyPlayer _instance;
     
     private List<string> _babyDataList;
@@ -137,7 +135,7 @@ public class ProxyPlayer : ProxyBase
         PlayerPrefs.SetInt(_restTimeKey, _restTime);
         PlayerPrefs.Save();
         // Sent in seconds: 25 minutes broadcasts 1500.
-        UnityFramework.BroadcastManager.Broadcast<int>(ResetWorkTimeMessage,
+        UnityFramework.BroadcastManager.Broadcast<int>((ushort)EBROADCASTEVENT_UI.RestTimeChanged,
             _restTime*60); 
     }
 

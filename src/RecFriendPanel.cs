@@ -14,13 +14,6 @@ using UnityFramework;
 /// </summary>
 public class RecFriendPanel : SettingChildPanelBase
 {
-    /// <summary>
-    /// Event ids used with BroadcastManager: the first one is received to set the button gate, and
-    /// the second one is sent with a QR sprite to show it larger.
-    /// </summary>
-    private const ushort ShareTouchResponseEventId = 1015;
-    private const ushort CodeCardEventId = 1014;
-
     [SerializeField] private Button _btnWeChat;
     [SerializeField] private Button _btnFriend;
     [SerializeField] private Button _btnQQ;
@@ -91,7 +84,7 @@ public class RecFriendPanel : SettingChildPanelBase
         _weChatQrBtn.onClick.AddListener(OnWeChatQRClick);
 
         // Lets another part of the app re-enable or disable the buttons by broadcasting a bool.
-        BroadcastManager.AddListener<bool>(ShareTouchResponseEventId, SetShareBackAble);
+        BroadcastManager.AddListener<bool>((ushort)EBROADCASTEVENT_UI.ShareBackKey, SetShareBackAble);
     }
 
     private void RemoveEvent()
@@ -102,7 +95,7 @@ public class RecFriendPanel : SettingChildPanelBase
         _btnQZone.onClick.RemoveListener(OnQZoneClick);
         _downLoadQrBtn.onClick.RemoveListener(OnDownLoadQRClick);
         _weChatQrBtn.onClick.RemoveListener(OnWeChatQRClick);
-        BroadcastManager.RemoveListener<bool>(ShareTouchResponseEventId, SetShareBackAble);
+        BroadcastManager.RemoveListener<bool>((ushort)EBROADCASTEVENT_UI.ShareBackKey, SetShareBackAble);
 
     }
 
@@ -249,14 +242,14 @@ public class RecFriendPanel : SettingChildPanelBase
         {
             // Sends whatever sprite the button shows at this moment: the downloaded QR code if it
             // has arrived, otherwise the sprite set in the scene.
-            BroadcastManager.Broadcast(CodeCardEventId, _downLoadQrBtn.GetComponent<Image>().sprite);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.OpenBigImgPanelKey, _downLoadQrBtn.GetComponent<Image>().sprite);
         }
     }
     private void OnWeChatQRClick()
     {
         if (_handleAble)
         {
-            BroadcastManager.Broadcast(CodeCardEventId, _weChatQrBtn.GetComponent<Image>().sprite);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.OpenBigImgPanelKey, _weChatQrBtn.GetComponent<Image>().sprite);
         }
     }
 

@@ -59,9 +59,9 @@ public class SettlementStepManager : GameStepBase
 
         _customer = customPar != null ? customPar as CustomerMotion : null;
         Debug.Log("Settlement prepare done");
-        BroadcastManager.Broadcast(1006);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Reset);
         UIManager.Instance.CloseUI(EUITYPE.ShoppingList);
-        BroadcastManager.Broadcast(2010);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.DeactiveInsideScene);
         yield return null;
     }
 
@@ -72,10 +72,10 @@ public class SettlementStepManager : GameStepBase
     {
         base.BeginStep();
         //添加监听
-        BroadcastManager.AddListener(2015, SelectCashPayment);
-        BroadcastManager.AddListener(2016, SelectMobilePayment);
-        BroadcastManager.AddListener(2017, PayCashDone);
-        BroadcastManager.AddListener(2026, DestroyScene);//打开结算UI 销毁场景
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.SelectCashPayment, SelectCashPayment);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.SelectMobilePayment, SelectMobilePayment);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.PayCashDone, PayCashDone);
+        BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.DestorySettlementScene, DestroyScene);//打开结算UI 销毁场景
 
         _canMove = true;
         //相机、结算场景和角色的初始化
@@ -137,9 +137,9 @@ public class SettlementStepManager : GameStepBase
     {
         base.QuitStep();
         //取消监听
-        BroadcastManager.RemoveListener(2015, SelectCashPayment);
-        BroadcastManager.RemoveListener(2016, SelectMobilePayment);
-        BroadcastManager.RemoveListener(2017, PayCashDone);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.SelectCashPayment, SelectCashPayment);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.SelectMobilePayment, SelectMobilePayment);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.PayCashDone, PayCashDone);
 
         UIManager.Instance.CloseUI(EUITYPE.Settlement);
 
@@ -377,7 +377,7 @@ public class SettlementStepManager : GameStepBase
     /// </summary>
     private void ShowMoneyPosEff()
     {
-        BroadcastManager.Broadcast(1011, true);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, true);
     }
 
     private void SetPackageRigidbodyKinematic()
@@ -395,7 +395,7 @@ public class SettlementStepManager : GameStepBase
     {
         Debug.Log("现金支付");
         _handleable = true;
-        BroadcastManager.Broadcast(1009);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISettlement_SpawnMoney);
     }
 
     /// <summary>
@@ -417,7 +417,7 @@ public class SettlementStepManager : GameStepBase
 
         _stage = EGAMESTEPSTAGE.IsDoAnim;
 
-        BroadcastManager.Broadcast<bool>(1011, false);
+        BroadcastManager.Broadcast<bool>((ushort)EBROADCASTEVENT_UI.UISettlement_SetMoneyPosEff, false);
 
         _shopowner.PlayGotCash(SpawnBill);
     }
@@ -427,7 +427,7 @@ public class SettlementStepManager : GameStepBase
     /// </summary>
     private void DestroyScene()
     {
-        BroadcastManager.RemoveListener(2026, DestroyScene);
+        BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.DestorySettlementScene, DestroyScene);
         Destroy(_settlementScene.gameObject);
     }
 
@@ -438,7 +438,7 @@ public class SettlementStepManager : GameStepBase
     {
         Debug.Log("生成小票");
 
-        BroadcastManager.Broadcast(1010);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UISettlement_DestroyMoney);
 
         _cashier.SpawnBill(SpawnBillDone);
         //音频
@@ -484,7 +484,7 @@ public class SettlementStepManager : GameStepBase
     {
         SetPackageRigidbodyKinematic();
         _customer.Barrow.SetPos(_customer.transform);
-        BroadcastManager.Broadcast<EGAMESTEP, object>(2002, EGAMESTEP.ShoppingDone, _customer);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.ShoppingDone, _customer);
     }
 
     #region 资源加载

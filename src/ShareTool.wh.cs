@@ -56,14 +56,14 @@ public class ShareTool : MonoBehaviour
         if (!isCanShare)
         {
             DeviceEventHandle.Instance.CallFunction("MakeToast", "请安装QQ客户端");
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         // Empty text counts as nothing to share, and 1015 is still broadcast so listeners see the
         // attempt end.
         if (info.Info == "")
         {
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         ShareContent share = new ShareContent();
@@ -84,12 +84,12 @@ public class ShareTool : MonoBehaviour
         if (!isCanShare)
         {
             DeviceEventHandle.Instance.CallFunction("MakeToast", "请安装QQ客户端");
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         if (info.Info == "")
         {
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         ShareContent share = new ShareContent();
@@ -109,12 +109,12 @@ public class ShareTool : MonoBehaviour
         if (!isCanShare)
         {
             DeviceEventHandle.Instance.CallFunction("MakeToast", "请安装微信");
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         if (info.Info == "")
         {
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         ShareContent share = new ShareContent();
@@ -135,12 +135,12 @@ public class ShareTool : MonoBehaviour
         if (!isCanShare)
         {
             DeviceEventHandle.Instance.CallFunction("MakeToast", "请安装微信");
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         if (info.Info == "")
         {
-            BroadcastManager.Broadcast(1015, true);
+            BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
             return;
         }
         // 分享文本+图片
@@ -179,7 +179,7 @@ public class ShareTool : MonoBehaviour
     {
         // The broadcast fires before the state is inspected, so success, failure and cancel all
         // notify 1015 alike.
-        BroadcastManager.Broadcast(1015, true);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ShareBackKey, true);
         if (state == ResponseState.Success)
         {
             print("share successfully - share result :");

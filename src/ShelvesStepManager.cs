@@ -13,7 +13,7 @@ public class ShelvesStepManager : GameStepBase
     {
         base.BeginStep();
 
-        BroadcastManager.Broadcast(2010);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.DeactiveInsideScene);
     }
 
     public override void QuitStep()
@@ -156,7 +156,7 @@ public class ShelvesStepManager : GameStepBase
     /// </summary>
     protected void GotoInsideStep()
     {
-        BroadcastManager.Broadcast<EGAMESTEP, object>(2002, EGAMESTEP.Inside, null);
+        BroadcastManager.Broadcast<EGAMESTEP, object>((ushort)EBROADCASTEVENT_GAME.GoStep, EGAMESTEP.Inside, null);
     }
 
     #endregion

@@ -53,14 +53,14 @@ public class ToyBuyStepManager : BuyStepManager
         Camera pc = planeCamera.GetComponent<Camera>();
         _gameCamera.fieldOfView = pc.fieldOfView;
 
-        BroadcastManager.Broadcast<ESHELVESTYPE>(1007, ESHELVESTYPE.Toy);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.Toy);
         BeginBuy();
     }
 
     public override void QuitStep()
     {
         base.QuitStep();
-        BroadcastManager.Broadcast<ESHELVESTYPE>(1007, ESHELVESTYPE.None);
+        BroadcastManager.Broadcast<ESHELVESTYPE>((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
 
     protected override void BeginBuy()

@@ -56,8 +56,8 @@ public class UICakeIceTidy : UIBase
 
 	public override void OnVisible()
 	{
-		BroadcastManager.AddListener(1012, ShowCompleteBtn);
-		BroadcastManager.AddListener<EGAMESTEPSTAGE>(1013, ShowNextCakeList);
+		BroadcastManager.AddListener((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowCompleteBtn, ShowCompleteBtn);
+		BroadcastManager.AddListener<EGAMESTEPSTAGE>((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowNextGoodsList, ShowNextCakeList);
 		_listView.gameObject.SetActive(false);
 		_completeBtn.gameObject.SetActive(false);
 		base.OnVisible();
@@ -65,8 +65,8 @@ public class UICakeIceTidy : UIBase
 
 	public override void OnStop()
 	{
-		BroadcastManager.RemoveListener(1012, ShowCompleteBtn);
-		BroadcastManager.RemoveListener<EGAMESTEPSTAGE>(1013, ShowNextCakeList);
+		BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowCompleteBtn, ShowCompleteBtn);
+		BroadcastManager.RemoveListener<EGAMESTEPSTAGE>((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowNextGoodsList, ShowNextCakeList);
 		base.OnStop();
 	}
 
@@ -202,7 +202,7 @@ public class UICakeIceTidy : UIBase
 		_completeBtn.transform.DOKill();
 		_completeBtn.transform.localScale = Vector3.one;
 		_completeBtn.gameObject.SetActive(false);
-		BroadcastManager.Broadcast(2025);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart);
 	}
 
 	private void ShowCompleteBtn()

@@ -44,7 +44,7 @@ public class UIClothesBuy : UIBase
 		}
 		_showShoeshatsBtn.gameObject.SetActive(true);
 		_showClothesBtn.gameObject.SetActive(false);
-		BroadcastManager.Broadcast(2018);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ShowClothesShelves);
 		UmengHandle.Instance.Event(UmengEvent.clothes_change_shelves);
 	}
 
@@ -64,7 +64,7 @@ public class UIClothesBuy : UIBase
 		}
 		_showShoeshatsBtn.gameObject.SetActive(false);
 		_showClothesBtn.gameObject.SetActive(true);
-		BroadcastManager.Broadcast(2019);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ShowShoeshatsShelves);
 		UmengHandle.Instance.Event(UmengEvent.clothes_change_shelves);
 	}
 

@@ -97,7 +97,7 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 		{
 			_bodyPartList[j].SetButtonUnClick();
 		}
-		BroadcastManager.Broadcast(2022);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.QuitClothesTidy);
 	}
 
 	public void OnPointerDown(PointerEventData eventData)
@@ -154,7 +154,7 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 		WaitForFixedUpdate wffu = new WaitForFixedUpdate();
 		while (_press)
 		{
-			BroadcastManager.Broadcast(2020, direction);
+			BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ModelRotateAround, direction);
 			yield return wffu;
 		}
 	}

@@ -22,7 +22,7 @@ public class UILearningCard : UIBase
     public override void OnVisible()
     {
         base.OnVisible();
-        BroadcastManager.Broadcast<bool>(2003, false);
+        BroadcastManager.Broadcast<bool>((ushort)EBROADCASTEVENT_GAME.SetOutsideActive, false);
         AudioManager.Instance.PushMusic();
         SpwanLearningCard();
     }
@@ -33,7 +33,7 @@ public class UILearningCard : UIBase
         _scrollView.DestroyCardMeshCache();
         Resources.UnloadUnusedAssets();
         AudioManager.Instance.PlayMusic();
-        BroadcastManager.Broadcast(2005);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ResumeOutsideAudio);
     }
 
     public override void OnBackPressed()
@@ -43,7 +43,7 @@ public class UILearningCard : UIBase
 
     private void OnHomeBtnClick()
     {
-        BroadcastManager.Broadcast<bool>(2003, true);
+        BroadcastManager.Broadcast<bool>((ushort)EBROADCASTEVENT_GAME.SetOutsideActive, true);
         UIManager.Instance.CloseUI(this);
     }
 

@@ -169,7 +169,7 @@ public class UIMainMenu : UIBase
 	{
 		if (!_handelAble)
 			return;
-		BroadcastManager.Broadcast(2006);
+		BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ReadyToComeInSupermarket);
 		UIManager.Instance.CloseUI(this);
 		GuideManager.Instance.OpenGuide();
 		UmengHandle.Instance.Event(UmengEvent.main_start);

@@ -13,8 +13,6 @@ using UnityFramework;
 
 public class UIParentLock : UIBase
 {
-    private const ushort ShapeControlPanelEventId = 1016;
-
     public Text QuestionT;
     public List<Image> ImageList;
     public List<GameObject> SpriteList;
@@ -129,18 +127,18 @@ public class UIParentLock : UIBase
         {
             if (index - 1 == _right)
             {
-                BroadcastManager.Broadcast(ShapeControlPanelEventId, true, false);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ParentLockResult, true, false);
             }
             else
             {
-                BroadcastManager.Broadcast(ShapeControlPanelEventId, false, true);
+                BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ParentLockResult, false, true);
             }
         }
     }
 
     public void OnCloseClick()
     {
-        BroadcastManager.Broadcast(ShapeControlPanelEventId, false, false);
+        BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.ParentLockResult, false, false);
     }
 
     private void Init()
