@@ -60,7 +60,7 @@ public class BuyStepManager : ShelvesStepManager {
         }
         Vector3 uiTrans = shoppingListTargetTrans.position;
 
-        GoodsMotion goodsMotion = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(_curBuyGoods.GoodsName);
+        GoodsMotion goodsMotion = GoodsCache.Instance.GetGoodsRes(_curBuyGoods.GoodsName);
         GameObjectTool.ChangeChildrenLayerTo(goodsMotion.gameObject, "UI");
         goodsMotion.transform.SetParent(shoppingListTargetTrans.parent);
         goodsMotion.transform.ResetLocal();

@@ -33,7 +33,7 @@ public class CakeIceListScrollView : UIScrollView
         //给每个item创建模型，同时挂上相机
         for (int i = 0; i < data.Count; i++)
         {
-            GoodsMotion goods = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(data[i].Name);
+            GoodsMotion goods = GoodsCache.Instance.GetGoodsRes(data[i].Name);
             goods.BeSingle();
             goods.SetUIShow();
             UIGoodsItem item = Instantiate(_goodsItemTemplate, _content);

@@ -27,8 +27,8 @@ public class CakeTidyStepManager : TidyStepManager {
                 }
             }
         }
-        Dictionary<ESHELVESTYPE, List<string>> loadRes = MonoSingleton<GoodsCache>.Instance.MakeResourcePath(_cakeList);
-        yield return MonoSingleton<GoodsCache>.Instance.LoadResouces(loadRes);
+        Dictionary<ESHELVESTYPE, List<string>> loadRes = GoodsCache.Instance.MakeResourcePath(_cakeList);
+        yield return GoodsCache.Instance.LoadResouces(loadRes);
         yield return LoadShelvesScene("gameobject/cake", new string[] { "Cake" });
 
         AssetItem effectAsset = new AssetItem("sound/effect", _audioEffect);
@@ -79,7 +79,7 @@ public class CakeTidyStepManager : TidyStepManager {
         BroadcastManager.RemoveListener((ushort)EBROADCASTEVENT_GAME.CompleteCakeOrIceCurPart, CompleteCurrentPart);
 
         //商品卸载
-        MonoSingleton<GoodsCache>.Instance.DisposeResources(_cakeList);
+        GoodsCache.Instance.DisposeResources(_cakeList);
         UIManager.Instance.CloseUI(EUITYPE.CakeIceTidy, null);
     }
 
@@ -138,16 +138,16 @@ public class CakeTidyStepManager : TidyStepManager {
     private void ShowGuide() {
         UICakeIceTidy ui = UIManager.Instance.GetLoadedUI(EUITYPE.CakeIceTidy) as UICakeIceTidy;
         if (ui != null) {
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI)) {
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI)) {
                 //显示第一次引导
                 Vector3 firstUIWorldPos = ui.GetItemPos(true);
                 Vector3 screenPos = UIManager.Instance.UICamera().WorldToScreenPoint(firstUIWorldPos);
-                MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, -1, screenPos);
+                GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, -1, screenPos);
             } else {
                 //设置自动引导
                 Vector3 firstUIWorldPos = ui.GetItemPos(false);
                 Vector3 screenPos = UIManager.Instance.UICamera().WorldToScreenPoint(firstUIWorldPos);
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, 8, screenPos);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, 8, screenPos);
             }
         }
     }
@@ -165,16 +165,16 @@ public class CakeTidyStepManager : TidyStepManager {
 
         _curPartDone = false;
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI)) {
-            if (MonoSingleton<GuideManager>.Instance.GuideShow) {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI)) {
+            if (GuideManager.Instance.GuideShow) {
+                GuideManager.Instance.CloseGuide();
             }
             if (_stage == EGAMESTEPSTAGE.WaitTopClick) {
                 //完成一次教学
-                MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI, true);
+                GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI, true);
             }
         } else {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+            GuideManager.Instance.BreakAutoShow();
         }
 
         ShowFinishBtnClickGuide();
@@ -190,7 +190,7 @@ public class CakeTidyStepManager : TidyStepManager {
         }
 
         _curSelectGoodsName = goodsName;
-        _curSelectGoods = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goodsName);
+        _curSelectGoods = GoodsCache.Instance.GetGoodsRes(goodsName);
         if (_curSelectGoods == null) {
             Debug.LogError("得不到商品模型，goodsName=" + goodsName);
             _curSelectGoodsName = string.Empty;
@@ -227,16 +227,16 @@ public class CakeTidyStepManager : TidyStepManager {
         //显示下一引导
         BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UICakeIceTidy_ShowNextGoodsList, _stage);
 
-        if (MonoSingleton<GuideManager>.Instance.GuideShow) {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+        if (GuideManager.Instance.GuideShow) {
+            GuideManager.Instance.CloseGuide();
         }
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart) && _stage == EGAMESTEPSTAGE.StepFinish) {
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart, true);
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart) && _stage == EGAMESTEPSTAGE.StepFinish) {
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart, true);
         }
 
-        if (MonoSingleton<GuideManager>.Instance.AutoShow) {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+        if (GuideManager.Instance.AutoShow) {
+            GuideManager.Instance.BreakAutoShow();
         }
 
         StartCoroutine(WaitSomeSecond(0.1f, ShowGuide));
@@ -270,10 +270,10 @@ public class CakeTidyStepManager : TidyStepManager {
         if (_curPartDone) {
             return;
         }
-        if (MonoSingleton<GuideManager>.Instance.AutoShow && MonoSingleton<GuideManager>.Instance.CurAutoGuideName == EGUIDENAME.Guide_ClickCakeFirstUI) {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow();
-        } else if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickCakeFirstUI) {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+        if (GuideManager.Instance.AutoShow && GuideManager.Instance.CurAutoGuideName == EGUIDENAME.Guide_ClickCakeFirstUI) {
+            GuideManager.Instance.BreakAutoShow();
+        } else if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickCakeFirstUI) {
+            GuideManager.Instance.CloseGuide();
         }
     }
 
@@ -285,16 +285,16 @@ public class CakeTidyStepManager : TidyStepManager {
         if (ui == null) {
             return;
         }
-        bool isFirstClickCompleted = MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI);
+        bool isFirstClickCompleted = GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFirstUI);
 
         Vector3 firstUIWorldPos = ui.GetItemPos(!isFirstClickCompleted);
 
         Vector3 screenPos = UIManager.Instance.UICamera().WorldToScreenPoint(firstUIWorldPos);
 
         if (!isFirstClickCompleted) {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, -1, screenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, -1, screenPos);
         } else {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, 8, screenPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFirstUI, EGUIDETYPE.Click, 8, screenPos);
         }
     }
 
@@ -311,10 +311,10 @@ public class CakeTidyStepManager : TidyStepManager {
 
             Vector3 screenPos = UIManager.Instance.UICamera().WorldToScreenPoint(finishBtnWorldPos);
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart)) {
-                MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFinishOnePart, EGUIDETYPE.Click, -1, screenPos);
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCakeFinishOnePart)) {
+                GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickCakeFinishOnePart, EGUIDETYPE.Click, -1, screenPos);
             } else {
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFinishOnePart, EGUIDETYPE.Click, 8, screenPos);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickCakeFinishOnePart, EGUIDETYPE.Click, 8, screenPos);
             }
         }
     }

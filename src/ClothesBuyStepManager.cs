@@ -159,7 +159,7 @@ public class ClothesBuyStepManager : BuyStepManager
     public override void QuitStep()
     {
         //某些引导在离开这个阶段时需要关闭
-        MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+        GuideManager.Instance.BreakAutoShow(false);
 
         Destroy(_shelvesScene.gameObject);
         //回收货架缓存
@@ -218,19 +218,19 @@ public class ClothesBuyStepManager : BuyStepManager
         //如果上面的引导还显示，下面货架可能出于表现，与货物有碰撞而将上面引导关闭
         if (_lastPoint != clickPos && !_drag)
         {
-            if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName != EGUIDENAME.Guide_ClickClothShelvesBtn)
+            if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName != EGUIDENAME.Guide_ClickClothShelvesBtn)
             {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
-                if (MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_DragClothShelves && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragClothShelves))
+                GuideManager.Instance.CloseGuide();
+                if (GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_DragClothShelves && !GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragClothShelves))
                 {
-                    MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragClothShelves);
+                    GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragClothShelves);
                 }
             }
             //严谨性判断
-            if (MonoSingleton<GuideManager>.Instance.AutoShow && MonoSingleton<GuideManager>.Instance.CurAutoGuideName != EGUIDENAME.Guide_ClickClothShelvesBtn)
+            if (GuideManager.Instance.AutoShow && GuideManager.Instance.CurAutoGuideName != EGUIDENAME.Guide_ClickClothShelvesBtn)
             {
                 //内置了播放autoShow时如果引导消失则播放按钮点击引导
-                MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                GuideManager.Instance.BreakAutoShow(false);
             }
 
             //---运营数据打点---
@@ -305,15 +305,15 @@ public class ClothesBuyStepManager : BuyStepManager
     {
         base.DoBuy(goods);
         //引导处理
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothBuy) && MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothBuy)
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothBuy) && GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothBuy)
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothBuy);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothBuy);
         }
-        if (MonoSingleton<GuideManager>.Instance.AutoShow)
+        if (GuideManager.Instance.AutoShow)
         {
             //内置了播放autoShow时如果引导消失则播放按钮点击引导
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
 
         PlaySound(_audioEffectDic["common_click"]);
@@ -340,10 +340,10 @@ public class ClothesBuyStepManager : BuyStepManager
         }));
         PlaySelectErrorAudio();
 
-        if (MonoSingleton<GuideManager>.Instance.AutoShow)
+        if (GuideManager.Instance.AutoShow)
         {
             //内置了播放autoShow时如果引导消失则播放按钮点击引导
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+            GuideManager.Instance.BreakAutoShow(true);
         }
     }
 
@@ -474,13 +474,13 @@ public class ClothesBuyStepManager : BuyStepManager
             if (isEmpty)
             {
                 Vector3 screenPos = _gameCamera.WorldToScreenPoint(buyGoodsInFornt);
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothBuy))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothBuy))
                 {
-                    MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothBuy, EGUIDETYPE.Click, -1, screenPos);
+                    GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothBuy, EGUIDETYPE.Click, -1, screenPos);
                 }
                 else
                 {
-                    MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothBuy, EGUIDETYPE.Click, 8, screenPos);
+                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothBuy, EGUIDETYPE.Click, 8, screenPos);
                 }
             }
             else
@@ -497,13 +497,13 @@ public class ClothesBuyStepManager : BuyStepManager
                     dragScreenPosFrom = _gameCamera.WorldToScreenPoint(_endDrag.transform.position);
                     dragScreenPosTo = _gameCamera.WorldToScreenPoint(_beginDrag.position);
                 }
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragClothShelves))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragClothShelves))
                 {
-                    MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragClothShelves, EGUIDETYPE.Drag, -1, dragScreenPosFrom, dragScreenPosTo, EGESTURESHOWTYPE.Normal);
+                    GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragClothShelves, EGUIDETYPE.Drag, -1, dragScreenPosFrom, dragScreenPosTo, EGESTURESHOWTYPE.Normal);
                 }
                 else
                 {
-                    MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragClothShelves, EGUIDETYPE.Drag, 8, dragScreenPosFrom, dragScreenPosTo);
+                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragClothShelves, EGUIDETYPE.Drag, 8, dragScreenPosFrom, dragScreenPosTo);
                 }
             }
         }

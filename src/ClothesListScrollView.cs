@@ -38,7 +38,7 @@ public class ClothesListScrollView : UIScrollView
 	{
 		for (int i = 0; i < data.Count; i++)
 		{
-			GoodsMotion goodsRes = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(data[i].Name);
+			GoodsMotion goodsRes = GoodsCache.Instance.GetGoodsRes(data[i].Name);
 			goodsRes.BeSingle(null, -1);
 			goodsRes.SetUIShow();
 			UIGoodsItem uIGoodsItem = Object.Instantiate(_clothesItemTemplate, _content);
@@ -66,12 +66,12 @@ public class ClothesListScrollView : UIScrollView
 		{
 			_lastSelect = index;
 			BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.ModelWearOrTakeoffClothes, _itemList[index].GoodsName, _bodyPartType);
-			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
+			if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 			{
-				MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothSecondUI, true);
-				if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothSecondUI)
+				GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothSecondUI, true);
+				if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothSecondUI)
 				{
-					MonoSingleton<GuideManager>.Instance.CloseGuide();
+					GuideManager.Instance.CloseGuide();
 				}
 			}
 		}
@@ -85,10 +85,10 @@ public class ClothesListScrollView : UIScrollView
 	private IEnumerator DelayShowGuide()
 	{
 		yield return new WaitForSeconds(0.1f);
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI) && !MonoSingleton<GuideManager>.Instance.GuideShow)
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI) && !GuideManager.Instance.GuideShow)
 		{
 			Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_itemList[0].transform.position);
-			MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothSecondUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
+			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothSecondUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
 		}
 	}
 
@@ -97,13 +97,13 @@ public class ClothesListScrollView : UIScrollView
 		if (!_moving)
 		{
 			base.OnBeginDrag(eventData);
-			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
+			if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
+				GuideManager.Instance.CloseGuide();
 			}
 			else
 			{
-				MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+				GuideManager.Instance.BreakAutoShow(true);
 			}
 		}
 	}
@@ -113,13 +113,13 @@ public class ClothesListScrollView : UIScrollView
 		if (!_moving)
 		{
 			base.OnLastBtnClicked();
-			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
+			if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
+				GuideManager.Instance.CloseGuide();
 			}
 			else
 			{
-				MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+				GuideManager.Instance.BreakAutoShow(true);
 			}
 		}
 	}
@@ -129,13 +129,13 @@ public class ClothesListScrollView : UIScrollView
 		if (!_moving)
 		{
 			base.OnNextBtnClicked();
-			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
+			if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
+				GuideManager.Instance.CloseGuide();
 			}
 			else
 			{
-				MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+				GuideManager.Instance.BreakAutoShow(true);
 			}
 		}
 	}
@@ -143,9 +143,9 @@ public class ClothesListScrollView : UIScrollView
 	protected override void ToCenterDone()
 	{
 		base.ToCenterDone();
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI))
 		{
-			MonoSingleton<GuideManager>.Instance.ResumeClickGuide();
+			GuideManager.Instance.ResumeClickGuide();
 		}
 	}
 }

@@ -151,7 +151,7 @@ public class ClothesTidyStepManager : TidyStepManager
             clothesTidy.SetLeftRightBtnPos(_model.ModelPos);
             List<GoodsData> clothesList = new List<GoodsData>(_clothesList);
             clothesTidy.SetMesh(clothesList);
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFirstUI))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFirstUI))
             {
                 clothesTidy.ShowSecondUIClickGuide();
             }
@@ -175,9 +175,9 @@ public class ClothesTidyStepManager : TidyStepManager
         _model.WearOrTakeoffClothes(goodsName, bodyPart);
 
         UIClothesTidy uiClothesTidy = UIManager.Instance.GetLoadedUI(EUITYPE.ClothesTidy) as UIClothesTidy;
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn))
         {
-            if (MonoSingleton<GuideManager>.Instance.GuideShow)
+            if (GuideManager.Instance.GuideShow)
             {
                 return;
             }

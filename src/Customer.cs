@@ -27,7 +27,7 @@ public class Customer
 
         _data = new CustomerData();
 
-        CurrentScore = MonoSingleton<ScoreManager>.Instance.GetCustomerScore(Name);
+        CurrentScore = ScoreManager.Instance.GetCustomerScore(Name);
 
         //顾客转身回调
         _motion.EnterTurningPointCallback = new Callback(ShowCustomerDownGuide);
@@ -244,7 +244,7 @@ public class Customer
 
     void ShowCustomerDownGuide()
     {
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove) && !MonoSingleton<GuideManager>.Instance.GuideShow && CheckContainDownShelves())
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove) && !GuideManager.Instance.GuideShow && CheckContainDownShelves())
         {
             UISupermarketNear ui = UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketNear) as UISupermarketNear;
             if (ui != null)

@@ -48,7 +48,7 @@ public class CustomerData
         {
             ESHELVESTYPE type = (ESHELVESTYPE)XmlManager.Instance.ShelvesData.ShelvesDataList[i].ShelvesType;
 
-            if (MonoSingleton<ScoreManager>.Instance.GetShelvesState(type) == ESHELVESSTATE.Lock)
+            if (ScoreManager.Instance.GetShelvesState(type) == ESHELVESSTATE.Lock)
             {
                 RemoveShelvesAllGoods(goodsList, type);
             }
@@ -62,7 +62,7 @@ public class CustomerData
         //负责筛减购物清单数值
         int fruitCnt = 0, dailyUseCnt = 0, snackCnt = 0, drinkCnt = 0, clothesCnt = 0, seafoodCnt = 0,cakeCnt = 0, toyCnt = 0, iceCnt = 0;
 
-        int cnt = UnityEngine.Random.Range(MonoSingleton<ScoreManager>.Instance.MinShoppingListCnt, MonoSingleton<ScoreManager>.Instance.MaxShoppingListCnt + 1);
+        int cnt = UnityEngine.Random.Range(ScoreManager.Instance.MinShoppingListCnt, ScoreManager.Instance.MaxShoppingListCnt + 1);
         for (int i = 0; i < cnt; i++)
         {
             if(goodsList.Count <= 0)

@@ -83,7 +83,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
 
         Transform sPostion = _shelvesScene.ArchorDic["CharacterPos"] as Transform;
-        _shopowner = MonoSingleton<CharacterCache>.Instance.GetShopowner(sPostion);
+        _shopowner = CharacterCache.Instance.GetShopowner(sPostion);
 
         while (_needLoadResCount != 0)                                 //若从场景加载了商店或者货架，但是还没加载完，则等待加载完成
         {
@@ -130,14 +130,14 @@ public class DrinkTidyStepManager : TidyStepManager
                     _scanner.SetCollider(false);                        //手指开始拖动扫描仪时，关闭扫描仪的碰撞，不会阻挡当前拖动的扫描仪焦点。
                     _stage = EGAMESTEPSTAGE.IsDragControl;
 
-                    if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkScanner))
+                    if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkScanner))
                     {
-                        MonoSingleton<GuideManager>.Instance.CloseGuide();
-                        MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragDrinkScanner, true);
+                        GuideManager.Instance.CloseGuide();
+                        GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragDrinkScanner, true);
                     }
                     else
                     {
-                        MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);      //打破引导手指的自动随机指引
+                        GuideManager.Instance.BreakAutoShow(false);      //打破引导手指的自动随机指引
                     }
                 }
                 break;
@@ -192,7 +192,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
                             Vector3 screenScannerPos = _gameCamera.WorldToScreenPoint(scannerPos);
                             Vector3 screenNotScannerPos = _gameCamera.WorldToScreenPoint(noScannerPos);
-                            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, 8, screenScannerPos, screenNotScannerPos, 1f);
+                            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, 8, screenScannerPos, screenNotScannerPos, 1f);
                         }
                     }
                 }
@@ -218,13 +218,13 @@ public class DrinkTidyStepManager : TidyStepManager
         Vector3 screenScannerPos = _gameCamera.WorldToScreenPoint(scannerPos);
         Vector3 screenNotScannerPos = _gameCamera.WorldToScreenPoint(noScannerPos);
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkScanner))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkScanner))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, -1, screenScannerPos, screenNotScannerPos, EGESTURESHOWTYPE.Normal);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, -1, screenScannerPos, screenNotScannerPos, EGESTURESHOWTYPE.Normal);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, 8, screenScannerPos, screenNotScannerPos, 1f);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkScanner, EGUIDETYPE.Drag, 8, screenScannerPos, screenNotScannerPos, 1f);
         }
 
         UIManager.Instance.OpenUI(EUITYPE.BtnReturn, OnUIBtnReturnOpen);
@@ -329,13 +329,13 @@ public class DrinkTidyStepManager : TidyStepManager
         _drinkShelves.ShowFlashGoods(_curGoods.GoodsName);
         _drinkShelves.SetRigidbody(true);
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
     }
 
@@ -363,10 +363,10 @@ public class DrinkTidyStepManager : TidyStepManager
             _curGoods.DestroyGoodsMotion();
             PlaySound(_audioEffectDic["common_click"], true, 1);
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
             {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
-                MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragDrinkGrounding, true);
+                GuideManager.Instance.CloseGuide();
+                GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragDrinkGrounding, true);
             }
         }
         else
@@ -379,9 +379,9 @@ public class DrinkTidyStepManager : TidyStepManager
                 _shopowner.PlayShakeHead();
             }
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
             {
-                MonoSingleton<GuideManager>.Instance.ResumeDragGuide();
+                GuideManager.Instance.ResumeDragGuide();
             }
         }
 
@@ -409,7 +409,7 @@ public class DrinkTidyStepManager : TidyStepManager
 
         Vector3 screenStartPos = _gameCamera.WorldToScreenPoint(startPos);
         Vector3 screenEndPos = _gameCamera.WorldToScreenPoint(endPos);
-        MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, 8, screenStartPos, screenEndPos, 1f);
+        GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, 8, screenStartPos, screenEndPos, 1f);
     }
 
     /// <summary> 检查扔的货物是否扔完了 </summary>
@@ -448,13 +448,13 @@ public class DrinkTidyStepManager : TidyStepManager
         Vector3 screenStartPos = _gameCamera.WorldToScreenPoint(startPos);
         Vector3 screenEndPos = _gameCamera.WorldToScreenPoint(endPos);
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragDrinkGrounding))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, -1, screenStartPos, screenEndPos, EGESTURESHOWTYPE.Normal);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, -1, screenStartPos, screenEndPos, EGESTURESHOWTYPE.Normal);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, 8, screenStartPos, screenEndPos, 1f);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragDrinkGrounding, EGUIDETYPE.Drag, 8, screenStartPos, screenEndPos, 1f);
         }
     }
 

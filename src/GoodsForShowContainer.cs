@@ -50,19 +50,19 @@ public class GoodsForShowContainer : MonoBehaviour
         }
         
         //读取资源 实例化
-        yield return MonoSingleton<GoodsCache>.Instance.LoadResouces(loadParams, true, delaySpawn);
+        yield return GoodsCache.Instance.LoadResouces(loadParams, true, delaySpawn);
 
         List<GameObject> goodsObjList = new List<GameObject>();
         // If no entry matched, allResList stays empty and the callback receives an empty list;
         // e.g. names [a, a, b] load a and b once but yield three objects.
         for (int a = 0; a < allResList.Count; a++)
         {
-            GoodsMotion go = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(allResList[a]);
+            GoodsMotion go = GoodsCache.Instance.GetGoodsRes(allResList[a]);
             go.SetInsideShow(beGray);
             goodsObjList.Add(go.gameObject);
         }
         //释放掉无用的资源
-        MonoSingleton<GoodsCache>.Instance.DisposeResources(noRepetitionResList);
+        GoodsCache.Instance.DisposeResources(noRepetitionResList);
         
         if (callback != null)
         {

@@ -287,15 +287,15 @@ public class IceBuyStepManager : BuyStepManager
         }
 
 
-        Dictionary<ESHELVESTYPE, List<string>> tmpDic = MonoSingleton<GoodsCache>.Instance.MakeResourcePath(_disposeGoodsList);
+        Dictionary<ESHELVESTYPE, List<string>> tmpDic = GoodsCache.Instance.MakeResourcePath(_disposeGoodsList);
 
-        yield return MonoSingleton<GoodsCache>.Instance.LoadResouces(tmpDic, true, false);
+        yield return GoodsCache.Instance.LoadResouces(tmpDic, true, false);
 
         GameObject[] tmpGoodsObj = new GameObject[_allGoods.Count];
         for (int i = 0; i < _allGoods.Count; i++)
         {
             string goodsName = _allGoods[i].Data.Name;
-            GoodsMotion tmpMotion = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goodsName);
+            GoodsMotion tmpMotion = GoodsCache.Instance.GetGoodsRes(goodsName);
             if (tmpMotion != null)
             {
                 _allGoods[i].Init(tmpMotion);
@@ -398,14 +398,14 @@ public class IceBuyStepManager : BuyStepManager
         Vector3 point = _gameCamera.WorldToScreenPoint(goToBuyCake.transform.position + new Vector3(0, 0.1f, 0)); //因为引导类型是Click，所以用Gesture表示引导的位置
 
         //引导下选择可购买蛋糕
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickIceBuy))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickIceBuy))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickIceBuy, EGUIDETYPE.Click, -1, point);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickIceBuy, EGUIDETYPE.Click, -1, point);
         }
         else
         {
             //时延后开始自动释放
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickIceBuy, EGUIDETYPE.Click, 8, point);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickIceBuy, EGUIDETYPE.Click, 8, point);
         }
     }
 
@@ -420,7 +420,7 @@ public class IceBuyStepManager : BuyStepManager
     {
         base.QuitStep();
 
-        MonoSingleton<GoodsCache>.Instance.DisposeResources(_disposeGoodsList);
+        GoodsCache.Instance.DisposeResources(_disposeGoodsList);
 
         BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_UI.UIShoppingList_Filter, ESHELVESTYPE.None);
     }
@@ -464,14 +464,14 @@ public class IceBuyStepManager : BuyStepManager
     private void DoBuy()
     {
         //引导结束
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickIceBuy))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickIceBuy))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickIceBuy, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickIceBuy, true);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+            GuideManager.Instance.BreakAutoShow();
         }
 
         PlaySound(_audioEffectDic["common_click"]);
@@ -519,9 +519,9 @@ public class IceBuyStepManager : BuyStepManager
 
         PlaySelectErrorAudio();
 
-        if (MonoSingleton<GuideManager>.Instance.AutoShow)
+        if (GuideManager.Instance.AutoShow)
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+            GuideManager.Instance.BreakAutoShow(true);
         }
     }
 

@@ -119,10 +119,10 @@ public class InsideManager : GameStepBase
         if (_medalList == null)
         {
             _medalList = new List<MedalGameObj>();
-            string[] fullCustomerName = MonoSingleton<ScoreManager>.Instance.GetFullCustomerName();
+            string[] fullCustomerName = ScoreManager.Instance.GetFullCustomerName();
             for (int i = 0; i < fullCustomerName.Length; i++)
             {
-                MedalGameObj medalObj = MonoSingleton<MedalCache>.Instance.GetMedal(fullCustomerName[i]);
+                MedalGameObj medalObj = MedalCache.Instance.GetMedal(fullCustomerName[i]);
                 if (medalObj == null)
                     continue;
 
@@ -153,7 +153,7 @@ public class InsideManager : GameStepBase
         BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudio, PlayGetHeartWayAudio);
         BroadcastManager.AddListener((ushort)EBROADCASTEVENT_GAME.InsidePlayGetHeartAudioDone, GetHeartWayAudioDone);
 
-        _customerMaxCnt = MonoSingleton<ScoreManager>.Instance.MaxCustomerCnt;
+        _customerMaxCnt = ScoreManager.Instance.MaxCustomerCnt;
 
         CoroutineManager.Instance.onUpdate += OnUpdate;
 
@@ -162,7 +162,7 @@ public class InsideManager : GameStepBase
         _active = true;
         _curTime = 0;
         _insideScene.gameObject.SetActive(true);
-        _canClickCustomer |= MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer);
+        _canClickCustomer |= GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer);
 
         if (_curCustomer != null)
         {
@@ -194,15 +194,15 @@ public class InsideManager : GameStepBase
 
                 if (_curCustomer.CheckAllShoppingListDone())
                 {
-                    if (MonoSingleton<GuideManager>.Instance.GuideShow)
-                        MonoSingleton<GuideManager>.Instance.CloseGuide();
+                    if (GuideManager.Instance.GuideShow)
+                        GuideManager.Instance.CloseGuide();
 
-                    if (MonoSingleton<GuideManager>.Instance.EffectShow)
-                        MonoSingleton<GuideManager>.Instance.CloseEffect();
+                    if (GuideManager.Instance.EffectShow)
+                        GuideManager.Instance.CloseEffect();
 
                     // 停止引导界面监听自动打开指导与闲置指导动画
-                    if (MonoSingleton<GuideManager>.Instance.AutoShow)
-                        MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+                    if (GuideManager.Instance.AutoShow)
+                        GuideManager.Instance.BreakAutoShow();
 
                     _curCustomer.GotoCashierPoint(_cashierPoint.position, _turningPoints[3], ArriveCashierPoint);
                 }
@@ -232,7 +232,7 @@ public class InsideManager : GameStepBase
                     _customerDic[_charNames[i]].SetCustomerState(ECUSTOMERSTATE.AIWalking, _insideScene.transform);
                 }
             }
-            if (_canClickCustomer && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+            if (_canClickCustomer && !GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
             {
                 CustomerArriveGuidePoint(_guideCustomerPos);
             }
@@ -241,32 +241,32 @@ public class InsideManager : GameStepBase
             float cameraNewZPos = 0;
             ESHELVESTYPE newShelvesType = ESHELVESTYPE.None;
 
-            if (!string.IsNullOrEmpty(MonoSingleton<ScoreManager>.Instance.NewMedal))
+            if (!string.IsNullOrEmpty(ScoreManager.Instance.NewMedal))
             {
-                MedalGameObj medalObj = MonoSingleton<MedalCache>.Instance.GetMedal(MonoSingleton<ScoreManager>.Instance.NewMedal);
+                MedalGameObj medalObj = MedalCache.Instance.GetMedal(ScoreManager.Instance.NewMedal);
                 if(medalObj != null)
                     _medalBoard.AddNewMedal(medalObj);
 
-                MonoSingleton<ScoreManager>.Instance.NewMedal = "";
+                ScoreManager.Instance.NewMedal = "";
             }
 
-            if (MonoSingleton<ScoreManager>.Instance.NewShelvesList.Count > 0)
+            if (ScoreManager.Instance.NewShelvesList.Count > 0)
             {
                 _handleable = false;
                 PlaySound("sound/effect", "tidy_done");
 
-                ShelvesData curData = XmlManager.Instance.ShelvesData.GetShelvesData(MonoSingleton<ScoreManager>.Instance.NewShelvesList[0]);
+                ShelvesData curData = XmlManager.Instance.ShelvesData.GetShelvesData(ScoreManager.Instance.NewShelvesList[0]);
                 if (!string.IsNullOrEmpty(curData.UnlockAudioName))
                 {
                     PlaySound("sound/maoxiaoshuai", curData.UnlockAudioName);
                 }
 
-                newShelvesType = MonoSingleton<ScoreManager>.Instance.NewShelvesList[0];
+                newShelvesType = ScoreManager.Instance.NewShelvesList[0];
 
-                for (int i = 0; i < MonoSingleton<ScoreManager>.Instance.NewShelvesList.Count; i++)
+                for (int i = 0; i < ScoreManager.Instance.NewShelvesList.Count; i++)
                 {
                     ShelvesMotion curShelves;
-                    _shelves.TryGetValue(MonoSingleton<ScoreManager>.Instance.NewShelvesList[i], out curShelves);
+                    _shelves.TryGetValue(ScoreManager.Instance.NewShelvesList[i], out curShelves);
                     if (curShelves != null)
                     {
                         curShelves.ShowInsideUnlock(true, ShelvesUnlockEffectDone);
@@ -345,9 +345,9 @@ public class InsideManager : GameStepBase
         _press = false;
         _pressTime = 0;
 
-        MonoSingleton<GuideManager>.Instance.CloseGuide();
-        MonoSingleton<GuideManager>.Instance.CloseEffect();
-        MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+        GuideManager.Instance.CloseGuide();
+        GuideManager.Instance.CloseEffect();
+        GuideManager.Instance.BreakAutoShow();
 
         if (_bgm != null && _deactiveImmediately)
         {
@@ -424,7 +424,7 @@ public class InsideManager : GameStepBase
                 _curTime = 0;
 
                 int noInCharListIndex = Random.Range(0, _noInCharList.Count);
-                CustomerMotion cc = MonoSingleton<CharacterCache>.Instance.GetCustomer(_noInCharList[noInCharListIndex]);
+                CustomerMotion cc = CharacterCache.Instance.GetCustomer(_noInCharList[noInCharListIndex]);
                 cc.SetBarrow(GameObject.Instantiate(_barrow));
                 cc.transform.SetParent(_insideScene.transform);
                 cc.transform.position = _enterPoint.position;
@@ -441,7 +441,7 @@ public class InsideManager : GameStepBase
 
                 _door.DoAutoDoorAnim(_insideType == EINSIDETYPE.Far);
 
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
                 {
                     cc.AIMoveBeginWithGuide(_pathPoints[0], CustomerArriveGuidePoint);
                 }
@@ -463,8 +463,8 @@ public class InsideManager : GameStepBase
         _canClickCustomer = true;
         _guideCustomerPos = customerPos;
         Vector3 guidePos = _gameCamera.WorldToScreenPoint(customerPos);
-        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCustomer, EGUIDETYPE.Click, -1, guidePos);
-        MonoSingleton<GuideManager>.Instance.ShowEffect(EGUIDETYPE.Click, guidePos);
+        GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickCustomer, EGUIDETYPE.Click, -1, guidePos);
+        GuideManager.Instance.ShowEffect(EGUIDETYPE.Click, guidePos);
     }
 
     public override void OnClick(Vector2 clickPos)
@@ -484,14 +484,14 @@ public class InsideManager : GameStepBase
         if(_curCustomer!=null)
             _curCustomer.OnClick(clickPos);
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerRightMove)
-            && MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerRightMove
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_CustomerRightMove)
+            && GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_CustomerRightMove
             && (((UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketNear)) as UISupermarketNear).HitRightBtn(clickPos)))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_CustomerRightMove, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_CustomerRightMove, true);
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
             {
                 ((UIManager.Instance.GetLoadedUI(EUITYPE.ShoppingList)) as UIShoppingList).ShowClickShoppingListGuide();
             }
@@ -520,7 +520,7 @@ public class InsideManager : GameStepBase
 
         if (_curCustomer == null)
         {
-            if (_lastPoint != clickPos && MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) && !MonoSingleton<GuideManager>.Instance.ShowingTidyGuide())
+            if (_lastPoint != clickPos && GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) && !GuideManager.Instance.ShowingTidyGuide())
             {
                 float deltaZPos = (clickPos.x - _lastPoint.x) / Screen.width * 22;
                 float curXpos = _gameCamera.transform.position.x;
@@ -528,8 +528,8 @@ public class InsideManager : GameStepBase
                 float curZpos = Mathf.Clamp(_gameCamera.transform.position.z + deltaZPos, -22.524f, -2.8f);
                 _gameCamera.transform.position = new Vector3(curXpos, curYpos, curZpos);
 
-                if (MonoSingleton<GuideManager>.Instance.EffectShow)
-                    MonoSingleton<GuideManager>.Instance.CloseEffect();
+                if (GuideManager.Instance.EffectShow)
+                    GuideManager.Instance.CloseEffect();
             }
         }
         else
@@ -565,30 +565,30 @@ public class InsideManager : GameStepBase
                 if(hitTransform.gameObject.CompareTag("Character"))
                 {
                     CustomerMotion cm = hitTransform.GetComponent<CustomerMotion>();
-                    if(cm != null && cm.HadBarrow && _curCustomer == null && _canClickCustomer && !MonoSingleton<GuideManager>.Instance.ShowingTidyGuide())
+                    if(cm != null && cm.HadBarrow && _curCustomer == null && _canClickCustomer && !GuideManager.Instance.ShowingTidyGuide())
                     {
                         SelectCustomer(_customerDic[cm.Name]);
                     }
                 }
                 else if(hitTransform.gameObject.CompareTag("Shelves"))
                 {
-                    if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+                    if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
                     {
                         ShelvesMotion curShelves = hitTransform.GetComponent<ShelvesMotion>();
                         if (curShelves != null)
                         {
                             if (_insideType == EINSIDETYPE.Far)
                             {
-                                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickDailyTidy)
-                                    && MonoSingleton<GuideManager>.Instance.GuideShow
-                                    && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickDailyTidy && curShelves.ShelvesType != ESHELVESTYPE.DailyUse)
+                                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickDailyTidy)
+                                    && GuideManager.Instance.GuideShow
+                                    && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickDailyTidy && curShelves.ShelvesType != ESHELVESTYPE.DailyUse)
                                 {
                                     return;
                                 }
 
                                 UmengHandle.Instance.Event(UmengEvent.inside_shelves_tidy, curShelves.ShelvesType.ToString());
 
-                                if (MonoSingleton<ScoreManager>.Instance.GetShelvesState(curShelves.ShelvesType) == ESHELVESSTATE.Lock)
+                                if (ScoreManager.Instance.GetShelvesState(curShelves.ShelvesType) == ESHELVESSTATE.Lock)
                                 {
                                     string curSoundName = "no_open_shelve";
                                     if (XmlManager.Instance.ShelvesData.GetShelvesData(curShelves.ShelvesType).NeedScore < 0)
@@ -601,16 +601,16 @@ public class InsideManager : GameStepBase
                                 }
 
                                 #region 引导显示管理
-                                EGUIDENAME curGuideName = MonoSingleton<GuideManager>.Instance.ShelvesTypeToTidyGuideName(curShelves.ShelvesType);
-                                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(curGuideName))
+                                EGUIDENAME curGuideName = GuideManager.Instance.ShelvesTypeToTidyGuideName(curShelves.ShelvesType);
+                                if (!GuideManager.Instance.GetGuideState(curGuideName))
                                 {
-                                    MonoSingleton<GuideManager>.Instance.CloseGuide();
-                                    MonoSingleton<GuideManager>.Instance.CloseEffect();
-                                    MonoSingleton<GuideManager>.Instance.SetGuideState(curGuideName, true);
+                                    GuideManager.Instance.CloseGuide();
+                                    GuideManager.Instance.CloseEffect();
+                                    GuideManager.Instance.SetGuideState(curGuideName, true);
                                 }
-                                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_FirstTidyGuide))
+                                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_FirstTidyGuide))
                                 {
-                                    MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_FirstTidyGuide, true);
+                                    GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_FirstTidyGuide, true);
                                 }
                                 #endregion
                                 object param = null;
@@ -650,7 +650,7 @@ public class InsideManager : GameStepBase
 
     void SupermarketFarOpened(UIBase ui)
     {
-        if(MonoSingleton<ScoreManager>.Instance.NewShelvesList.Count > 0)
+        if(ScoreManager.Instance.NewShelvesList.Count > 0)
         {
             (ui as UISupermarketFar).OnPause();
         }
@@ -658,7 +658,7 @@ public class InsideManager : GameStepBase
 
     void ShelvesUnlockEffectDone(ESHELVESTYPE type)
     {
-        MonoSingleton<ScoreManager>.Instance.NewShelvesList.Clear();
+        ScoreManager.Instance.NewShelvesList.Clear();
         _handleable = true;
         (UIManager.Instance.GetLoadedUI(EUITYPE.SupermarketFar) as UISupermarketFar).OnResume();
         ShowEnterTidyGuide(type);
@@ -669,17 +669,17 @@ public class InsideManager : GameStepBase
         _curCustomer = customer;
 
         // 选中顾客后关闭顾客磁场指引
-        if(!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-        MonoSingleton<GuideManager>.Instance.CloseEffect();
+        if(!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+            GuideManager.Instance.CloseGuide();
+        GuideManager.Instance.CloseEffect();
 
         StartCoroutine(ShowConfirmWin());
     }
 
     IEnumerator ShowConfirmWin()
     {
-        Dictionary<ESHELVESTYPE, List<string>> resourcePath = MonoSingleton<GoodsCache>.Instance.MakeResourcePath(_curCustomer.GetGoodsDataList());
-        yield return MonoSingleton<GoodsCache>.Instance.LoadResouces(resourcePath, true, false);
+        Dictionary<ESHELVESTYPE, List<string>> resourcePath = GoodsCache.Instance.MakeResourcePath(_curCustomer.GetGoodsDataList());
+        yield return GoodsCache.Instance.LoadResouces(resourcePath, true, false);
 
         _curCustomer.ShowShoppingList();
         UIManager.Instance.OpenUI(EUITYPE.ShoppingListWin, SetWindowData);
@@ -709,7 +709,7 @@ public class InsideManager : GameStepBase
         _handleable = false;
 
         win.Init(false, _curCustomer, BeginShoppingOkBtnClicked, BeginShoppingCancelBtnClicked);
-        if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) == false)
+        if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) == false)
         {
             win.ShowClickOkGuide();
         }
@@ -719,11 +719,11 @@ public class InsideManager : GameStepBase
     {
         _insideType = EINSIDETYPE.Near;
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.CloseEffect();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickCustomer, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.CloseEffect();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickCustomer, true);
         }
 
         for (int i = 0; i < _shelvesPoints.Length; i++)
@@ -772,7 +772,7 @@ public class InsideManager : GameStepBase
     void BeginShoppingCancelBtnClicked()
     {
         UIManager.Instance.CloseUI(EUITYPE.ShoppingListWin);
-        MonoSingleton<GoodsCache>.Instance.DisposeResources(_curCustomer.GetGoodsDataList());
+        GoodsCache.Instance.DisposeResources(_curCustomer.GetGoodsDataList());
         _curCustomer = null;
         _handleable = true;
         UmengHandle.Instance.Event(UmengEvent.inside_refuse_shopping);
@@ -853,11 +853,11 @@ public class InsideManager : GameStepBase
             else if(_curCustomer.CurEnterShelves == ESHELVESTYPE.Snack)
                 nearCustomerUI.ShowGuidepost(false);
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerRightMove) && !MonoSingleton<GuideManager>.Instance.GuideShow)
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_CustomerRightMove) && !GuideManager.Instance.GuideShow)
             {
                 nearCustomerUI.ShowRightBtnGuide();
             }
-            else if(!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove) && _curCustomer.CheckContainDownShelves() && !MonoSingleton<GuideManager>.Instance.GuideShow)
+            else if(!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove) && _curCustomer.CheckContainDownShelves() && !GuideManager.Instance.GuideShow)
             {
                 nearCustomerUI.ShowDownBtnGuide();
             }
@@ -882,11 +882,11 @@ public class InsideManager : GameStepBase
 
         if (newType != ESHELVESTYPE.None)
         {
-            curGuideName = MonoSingleton<GuideManager>.Instance.ShelvesTypeToTidyGuideName(newType);
+            curGuideName = GuideManager.Instance.ShelvesTypeToTidyGuideName(newType);
         }
         else
         {
-            if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) == false)
+            if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickCustomer) == false)
                 return;
 
             curGuideName = EGUIDENAME.Guide_ClickDailyTidy;
@@ -895,10 +895,10 @@ public class InsideManager : GameStepBase
             // 查找第一个已解锁且未完成整理引导的货架
             for (int i = 0; i < _shelvesPoints.Length; i++)
             {
-                if (MonoSingleton<ScoreManager>.Instance.GetShelvesState(_shelvesPoints[i].ShelvesType) != ESHELVESSTATE.Lock)
+                if (ScoreManager.Instance.GetShelvesState(_shelvesPoints[i].ShelvesType) != ESHELVESSTATE.Lock)
                 {
-                    curGuideName = MonoSingleton<GuideManager>.Instance.ShelvesTypeToTidyGuideName(_shelvesPoints[i].ShelvesType);
-                    if (!MonoSingleton<GuideManager>.Instance.GetGuideState(curGuideName))
+                    curGuideName = GuideManager.Instance.ShelvesTypeToTidyGuideName(_shelvesPoints[i].ShelvesType);
+                    if (!GuideManager.Instance.GetGuideState(curGuideName))
                     {
                         targetType = _shelvesPoints[i].ShelvesType;
                         foundShelves = true;
@@ -921,16 +921,16 @@ public class InsideManager : GameStepBase
             Vector3 guideWorldPos = targetShelves.transform.position + new Vector3(0, 1f, 0);
             Vector3 guideScreenPos = _gameCamera.WorldToScreenPoint(guideWorldPos);
 
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_FirstTidyGuide))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_FirstTidyGuide))
             {
-                MonoSingleton<GuideManager>.Instance.ShowGuide(curGuideName, EGUIDETYPE.Click, -1, guideScreenPos);
+                GuideManager.Instance.ShowGuide(curGuideName, EGUIDETYPE.Click, -1, guideScreenPos);
             }
             else
             {
-                MonoSingleton<GuideManager>.Instance.ShowEffect(EGUIDETYPE.Click, guideScreenPos);
+                GuideManager.Instance.ShowEffect(EGUIDETYPE.Click, guideScreenPos);
             }
 
-            MonoSingleton<GuideManager>.Instance.SetTiding();
+            GuideManager.Instance.SetTiding();
         }
     }
 
@@ -984,7 +984,7 @@ public class InsideManager : GameStepBase
     {
         _insideType = EINSIDETYPE.Far;
         _handleable = true;
-        MonoSingleton<GoodsCache>.Instance.DisposeResources(_curCustomer.GetGoodsDataList());
+        GoodsCache.Instance.DisposeResources(_curCustomer.GetGoodsDataList());
         _curCustomer.DestoryCustomer();
         _customerDic.Remove(_curCustomer.Name);
         _noInCharList.Add(_curCustomer.Name);
@@ -1131,12 +1131,12 @@ public class InsideManager : GameStepBase
 
         for (int i = 0; i < _shelvesPoints.Length; i++)
         {
-            ShelvesMotion curShelves = MonoSingleton<ShelvesCache>.Instance.GetShelves(_shelvesPoints[i].ShelvesType);
+            ShelvesMotion curShelves = ShelvesCache.Instance.GetShelves(_shelvesPoints[i].ShelvesType);
             _shelves.Add(_shelvesPoints[i].ShelvesType, curShelves);
             curShelves.transform.SetParent(_shelvesPoints[i].ShelvesSetPos);
             curShelves.transform.ResetLocal();
 
-            bool shelvesState = MonoSingleton<ScoreManager>.Instance.GetShelvesState(_shelvesPoints[i].ShelvesType) == ESHELVESSTATE.Lock;
+            bool shelvesState = ScoreManager.Instance.GetShelvesState(_shelvesPoints[i].ShelvesType) == ESHELVESSTATE.Lock;
             StartCoroutine(_goodsForShowContainer.GetGoodsForShow(_shelvesPoints[i].ShelvesType, GoodsForShowLoadDone, shelvesState, true));
 
             if (shelvesState == true)

@@ -107,13 +107,13 @@ public class SeafoodBuyStepManager : BuyStepManager
         Vector3 netPos = _netMotion.CenterPos;
         Vector3 netScreenPos = _gameCamera.WorldToScreenPoint(netPos);
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click, -1, netScreenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click, -1, netScreenPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click,
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click,
                 8f, netScreenPos);
         }
     }
@@ -187,14 +187,14 @@ public class SeafoodBuyStepManager : BuyStepManager
                         _stage = EGAMESTEPSTAGE.IsDragControl;
                         PlaySound(_audioEffectDic["seafood_inwater"], true, 1);
 
-                        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy))
+                        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy))
                         {
-                            MonoSingleton<GuideManager>.Instance.CloseGuide();
-                            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy, true);
+                            GuideManager.Instance.CloseGuide();
+                            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSeafoodNetBuy, true);
                         }
                         else
                         {
-                            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                            GuideManager.Instance.BreakAutoShow(false);
                         }
                     }
                 }
@@ -330,7 +330,7 @@ public class SeafoodBuyStepManager : BuyStepManager
     {
         Vector3 netPos = _netMotion.CenterPos;
         Vector3 netScreenPos = _gameCamera.WorldToScreenPoint(netPos);
-        MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click,
+        GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSeafoodNetBuy, EGUIDETYPE.Click,
             8f, netScreenPos);
     }
 

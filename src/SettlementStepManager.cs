@@ -55,7 +55,7 @@ public class SettlementStepManager : GameStepBase
 
         //获取角色
         Transform point = _settlementScene.ArchorDic["CharacterPos"] as Transform;
-        _shopowner = MonoSingleton<CharacterCache>.Instance.GetShopowner(point);
+        _shopowner = CharacterCache.Instance.GetShopowner(point);
 
         _customer = customPar != null ? customPar as CustomerMotion : null;
         Debug.Log("Settlement prepare done");
@@ -120,13 +120,13 @@ public class SettlementStepManager : GameStepBase
 
         Vector3 pos = _customer.Barrow.Packages[0].CenterPos;
         Vector3 showPos = _gameCamera.WorldToScreenPoint(pos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickBarrowGoods))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickBarrowGoods))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, -1, showPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, -1, showPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, 8f, showPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, 8f, showPos);
         }
     }
 
@@ -210,14 +210,14 @@ public class SettlementStepManager : GameStepBase
             OnComplete(() => { ArrivaLandingPoint(pack); });
 
         PlaySound("sound/effect", "common_click", true);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickBarrowGoods))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickBarrowGoods))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickBarrowGoods, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickBarrowGoods, true);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+            GuideManager.Instance.BreakAutoShow();
         }
 
         _packageCnt--;
@@ -263,7 +263,7 @@ public class SettlementStepManager : GameStepBase
             }
             Vector3 pos = _customer.Barrow.Packages[index].CenterPos;
             Vector3 showPos = _gameCamera.WorldToScreenPoint(pos);
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, 8f, showPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBarrowGoods, EGUIDETYPE.Click, 8f, showPos);
         }
     }
 
@@ -458,13 +458,13 @@ public class SettlementStepManager : GameStepBase
 
         Vector3 pos = _cashier.GetBillPos();
         Vector3 showPos = _gameCamera.WorldToScreenPoint(pos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickBill))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickBill))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickBill, EGUIDETYPE.Click, -1, showPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickBill, EGUIDETYPE.Click, -1, showPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBill, EGUIDETYPE.Click, 8f, showPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickBill, EGUIDETYPE.Click, 8f, showPos);
         }
     }
 

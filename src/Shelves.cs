@@ -439,7 +439,7 @@ public class Shelves
         for (int a = 0; a < _allGoods.Count; a++)
         {
             string goodsName = _allGoods[a].Data.Name;
-            GoodsMotion goodsMotion = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goodsName);
+            GoodsMotion goodsMotion = GoodsCache.Instance.GetGoodsRes(goodsName);
             if (goodsMotion != null)
             {
                 _allGoods[a].Init(goodsMotion);

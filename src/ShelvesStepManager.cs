@@ -24,7 +24,7 @@ public class ShelvesStepManager : GameStepBase
 
         if(_shelves != null)
         {
-            MonoSingleton<GoodsCache>.Instance.DisposeResources(_shelves.GetNeedCacheGoodsDataList());
+            GoodsCache.Instance.DisposeResources(_shelves.GetNeedCacheGoodsDataList());
             _shelves = null;
         }
 
@@ -78,7 +78,7 @@ public class ShelvesStepManager : GameStepBase
     protected ShelvesMotion LoadShelves(ESHELVESTYPE shelvesType)
     {
         //加载目标物品
-        ShelvesMotion shelves = MonoSingleton<ShelvesCache>.Instance.GetShelves(shelvesType);
+        ShelvesMotion shelves = ShelvesCache.Instance.GetShelves(shelvesType);
         if (shelves != null)
         {
             Transform shelvesAnchor = _shelvesScene.ArchorDic["ShelvesAnchor"] as Transform;
@@ -108,8 +108,8 @@ public class ShelvesStepManager : GameStepBase
     protected virtual IEnumerator SetAllGoodsShow()
     {
         var goodsDataList = _shelves.GetNeedCacheGoodsDataList();
-        var resNeedLoad = MonoSingleton<GoodsCache>.Instance.MakeResourcePath(goodsDataList);
-        yield return MonoSingleton<GoodsCache>.Instance.LoadResouces(resNeedLoad);
+        var resNeedLoad = GoodsCache.Instance.MakeResourcePath(goodsDataList);
+        yield return GoodsCache.Instance.LoadResouces(resNeedLoad);
 
         GameObject[] gameObjects = _shelves.InitAllGoodsMotions();
         _shelves.SetGoodsShowWithList(gameObjects);

@@ -125,11 +125,11 @@ public class ShoppingDoneStepManager : GameStepBase
         if (done != null)
         {
             done.HeartEnlarge(ClickHeart, HeartFlyDone);
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickHeart))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickHeart))
             {
                 Vector3 heartWorldPos = done.GetHeartPos();
                 Vector3 heartScreenPos = UIManager.Instance.UICamera().WorldToScreenPoint(heartWorldPos);
-                MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickHeart, EGUIDETYPE.Click, -1, heartScreenPos);
+                GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickHeart, EGUIDETYPE.Click, -1, heartScreenPos);
             }
         }
 

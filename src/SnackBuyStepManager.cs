@@ -89,14 +89,14 @@ public class SnackBuyStepManager : BuyStepManager
         base.DoBuy(goods);
         _stage = EGAMESTEPSTAGE.IsDoAnim;
 
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackJar))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackJar))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackJar, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackJar, true);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
         MoveJarToUI(_currentJar);
     }
@@ -105,14 +105,14 @@ public class SnackBuyStepManager : BuyStepManager
     {
         if (_snackShelves.CheckNeedBuy(index))
         {
-            if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn))
+            if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn))
             {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
-                MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn, true);
+                GuideManager.Instance.CloseGuide();
+                GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn, true);
             }
             else
             {
-                MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                GuideManager.Instance.BreakAutoShow(false);
             }
             _stage = EGAMESTEPSTAGE.IsDoAnim;
             _snackShelves.DoBuy(index, CheckJarFull);
@@ -138,7 +138,7 @@ public class SnackBuyStepManager : BuyStepManager
             _stage = EGAMESTEPSTAGE.WaitCellClick;
             Vector3 cellBtnPos = _snackShelves.GetBuyCellBtnPos();
             Vector3 screenPos = _gameCamera.WorldToScreenPoint(cellBtnPos);
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
         }
     }
 
@@ -161,13 +161,13 @@ public class SnackBuyStepManager : BuyStepManager
     {
         Vector3 screenPos = _currentJar.PackageGameObj.CenterPos;
         Vector3 pos = _gameCamera.WorldToScreenPoint(screenPos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackJar))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackJar))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackJar, EGUIDETYPE.Click, -1, pos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackJar, EGUIDETYPE.Click, -1, pos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackJar, EGUIDETYPE.Click, 8f, pos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackJar, EGUIDETYPE.Click, 8f, pos);
         }
         _stage = EGAMESTEPSTAGE.WaitJarClick;
         _currentJar.PackageGameObj.transform.DOBlendableScaleBy(new Vector3(0.05f, 0.05f, 0.05f), 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
@@ -199,13 +199,13 @@ public class SnackBuyStepManager : BuyStepManager
         _stage = EGAMESTEPSTAGE.WaitCellClick;
         Vector3 cellBtnPos = _snackShelves.GetBuyCellBtnPos();
         Vector3 screenPos = _gameCamera.WorldToScreenPoint(cellBtnPos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackBuyBtn))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, -1, screenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, -1, screenPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
         }
     }
 
@@ -216,7 +216,7 @@ public class SnackBuyStepManager : BuyStepManager
         base.BuyAnimOver();
         Vector3 cellBtnPos = _snackShelves.GetBuyCellBtnPos();
         Vector3 screenPos = _gameCamera.WorldToScreenPoint(cellBtnPos);
-        MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
+        GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackBuyBtn, EGUIDETYPE.Click, 8f, screenPos);
     }
 
     protected override void EndBuy()

@@ -209,7 +209,7 @@ public class SnackShelves : Shelves
     private void SetBuyBag(int index)
     {
         GoodsData goodsData = _allGoods[index].Data;
-        BuyBag bag = new BuyBag(MonoSingleton<PackageCache>.Instance.GetPackageRes((EPACKAGETYPE)goodsData.PackingBagType), index, _allGoods[index]);
+        BuyBag bag = new BuyBag(PackageCache.Instance.GetPackageRes((EPACKAGETYPE)goodsData.PackingBagType), index, _allGoods[index]);
         //假装替换
         bag.Cover.SetActive(false);
         _cells[index].PutJarIn(bag);
@@ -239,7 +239,7 @@ public class SnackShelves : Shelves
         SnackMotion[] goodsList = new SnackMotion[btnCnt];
         for (int j = 0; j < goodsList.Length; j++)
         {
-            goodsList[j] = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(bag.CurrentGoods.GoodsName) as SnackMotion;
+            goodsList[j] = GoodsCache.Instance.GetGoodsRes(bag.CurrentGoods.GoodsName) as SnackMotion;
             Transform trans = _cells[cellIndex].BuyGoodsPos;
             goodsList[j].BeSingle();
             _allGoods[cellIndex].GroupHiddenTo(1);

@@ -44,7 +44,7 @@ public class SnackTidyStepManager : TidyStepManager
 
         //商家
         Transform pos = _shelvesScene.ArchorDic["CharacterPos"] as Transform;
-        _shopowner = MonoSingleton<CharacterCache>.Instance.GetShopowner(pos);
+        _shopowner = CharacterCache.Instance.GetShopowner(pos);
 
         _doneEffect = _shelvesScene.ArchorDic["Recover"] as Transform;
 
@@ -121,14 +121,14 @@ public class SnackTidyStepManager : TidyStepManager
         {
             if (_snackShelves.IsCoverOpen(index))
             {
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
                 {
-                    MonoSingleton<GuideManager>.Instance.CloseGuide();
-                    MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackCover, true);
+                    GuideManager.Instance.CloseGuide();
+                    GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickSnackCover, true);
                 }
                 else
                 {
-                    MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                    GuideManager.Instance.BreakAutoShow(false);
                 }
 
                 Vector3 start = _bags[index].GetCenterPos();
@@ -136,24 +136,24 @@ public class SnackTidyStepManager : TidyStepManager
                 Vector3 start_s = _gameCamera.WorldToScreenPoint(start);
                 Vector3 target_s = _gameCamera.WorldToScreenPoint(target);
 
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
                 {
-                    MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, -1, start_s, target_s);
+                    GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, -1, start_s, target_s);
                 }
                 else
                 {
-                    MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
+                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
                 }
             }
             else
             {
-                if (MonoSingleton<GuideManager>.Instance.GuideShow)
+                if (GuideManager.Instance.GuideShow)
                 {
-                    MonoSingleton<GuideManager>.Instance.CloseGuide();
+                    GuideManager.Instance.CloseGuide();
                 }
-                if (MonoSingleton<GuideManager>.Instance.AutoShow)
+                if (GuideManager.Instance.AutoShow)
                 {
-                    MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                    GuideManager.Instance.BreakAutoShow(false);
                 }
 
                 this.StartCoroutine(WaitSomeSecond(0.5f, ShowCoverClickGuide));
@@ -170,13 +170,13 @@ public class SnackTidyStepManager : TidyStepManager
     {
         Vector3 pos = _snackShelves.GetGroundingCoverPos();
         Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
         }
     }
 
@@ -188,7 +188,7 @@ public class SnackTidyStepManager : TidyStepManager
             _bagZ = GameManager.Instance.MainCamera.WorldToScreenPoint(bag.transform.position).z;
 
             _stage = EGAMESTEPSTAGE.IsDragControl;
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
     }
 
@@ -237,14 +237,14 @@ public class SnackTidyStepManager : TidyStepManager
 
                 _snackShelves.DoGrounding(bag, GroundingOneOver);
                 GameStepBase.PlaySound((_audioEffectDic["candy_drop"]));
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
                 {
-                    MonoSingleton<GuideManager>.Instance.CloseGuide();
-                    MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragSnackGrounding, true);
+                    GuideManager.Instance.CloseGuide();
+                    GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragSnackGrounding, true);
                 }
-                if (MonoSingleton<GuideManager>.Instance.AutoShow)
+                if (GuideManager.Instance.AutoShow)
                 {
-                    MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                    GuideManager.Instance.BreakAutoShow(false);
                 }
             }
         }
@@ -268,11 +268,11 @@ public class SnackTidyStepManager : TidyStepManager
                     {
                         if (_bags[i].OnClick(clickPos))
                         {
-                            if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
+                            if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
                             {
                                 break;
                             }
-                            MonoSingleton<GuideManager>.Instance.CloseGuide();
+                            GuideManager.Instance.CloseGuide();
                             break;
                         }
                     }
@@ -316,15 +316,15 @@ public class SnackTidyStepManager : TidyStepManager
         _currentBag.SetCollider(true);
         _currentBag.SetOriginPos();
         _currentBag = null;
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickSnackCover))
         {
             Vector3 pos = _snackShelves.GetGroundingCoverPos();
             Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, -1, pos_s);
         }
-        else if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
+        else if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragSnackGrounding))
         {
-            MonoSingleton<GuideManager>.Instance.ResumeDragGuide();
+            GuideManager.Instance.ResumeDragGuide();
         }
         else
         {
@@ -335,13 +335,13 @@ public class SnackTidyStepManager : TidyStepManager
                 Vector3 target = _snackShelves.GetGroundingCoverPos();
                 Vector3 start_s = _gameCamera.WorldToScreenPoint(start);
                 Vector3 target_s = _gameCamera.WorldToScreenPoint(target);
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
             }
             else
             {
                 Vector3 pos = _snackShelves.GetGroundingCoverPos();
                 Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
             }
         }
     }
@@ -380,13 +380,13 @@ public class SnackTidyStepManager : TidyStepManager
                 Vector3 target = _snackShelves.GetGroundingCoverPos();
                 Vector3 start_s = _gameCamera.WorldToScreenPoint(start);
                 Vector3 target_s = _gameCamera.WorldToScreenPoint(target);
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragSnackGrounding, EGUIDETYPE.Drag, 8f, start_s, target_s);
             }
             else
             {
                 Vector3 pos = _snackShelves.GetGroundingCoverPos();
                 Vector3 pos_s = _gameCamera.WorldToScreenPoint(pos);
-                MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
+                GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickSnackCover, EGUIDETYPE.Click, 8f, pos_s);
             }
         }
     }

@@ -60,7 +60,7 @@ public class TidyStepManager : ShelvesStepManager
 
     protected void SpawnGroundingGoods(Goods goods)
     {
-        GoodsMotion goodsMotion = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goods.GoodsName);
+        GoodsMotion goodsMotion = GoodsCache.Instance.GetGoodsRes(goods.GoodsName);
         _shelves.PutObjToCell(goods.InShelvesIndex, goodsMotion.gameObject);
         goods.Init(goodsMotion);
         goods.BeSingle();
@@ -75,7 +75,7 @@ public class TidyStepManager : ShelvesStepManager
             Debug.LogError("得不到丢弃商品初始位置信息，请检查");
             return null;
         }
-        GoodsMotion goodsMotion = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(goods.GoodsName);
+        GoodsMotion goodsMotion = GoodsCache.Instance.GetGoodsRes(goods.GoodsName);
         goodsMotion.BeSingle(goods.LastHideTrans.parent);
         goodsMotion.BeDirty(1, mat);
         _shelves.PutObjToCell(goods.InShelvesIndex, goodsMotion.gameObject);

@@ -82,13 +82,13 @@ public class ToyBuyStepManager : BuyStepManager
 
         Vector3 gesturePos = _toyShelves.GetBtnGuidePos();
         Vector3 gesturePosSP = _gameCamera.WorldToScreenPoint(gesturePos);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyBtn))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyBtn))
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, -1, gesturePosSP);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, -1, gesturePosSP);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, 8f, gesturePosSP);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, 8f, gesturePosSP);
         }
     }
 
@@ -147,7 +147,7 @@ public class ToyBuyStepManager : BuyStepManager
             Vector3 gesturePos = _toyShelves.GetBtnGuidePos();
             Vector3 gesturePosSP = _gameCamera.WorldToScreenPoint(gesturePos);
 
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, 8f, gesturePosSP);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickToyBtn, EGUIDETYPE.Click, 8f, gesturePosSP);
         }
     }
 
@@ -174,14 +174,14 @@ public class ToyBuyStepManager : BuyStepManager
 
     private void CloseClickGuide()
     {
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyBtn))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyBtn))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickToyBtn, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickToyBtn, true);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
     }
 }

@@ -195,7 +195,7 @@ public class ToyTidyStepManager : TidyStepManager
                     _clearEffect.gameObject.SetActive(false);
                     _stage = EGAMESTEPSTAGE.WaitCellClick;
                     //判断是否需要弹出点击引导
-                    if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyGoods))
+                    if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickToyGoods))
                     {
                         _isTimerStart = true;
                     }
@@ -267,17 +267,17 @@ public class ToyTidyStepManager : TidyStepManager
 
     public override void QuitStep()
     {
-        if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
+        if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
         }
         if (_isClickGuideNeedShow)
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
             _isClickGuideOpen = false;
             _isClickGuideNeedShow = false;
         }
@@ -294,30 +294,30 @@ public class ToyTidyStepManager : TidyStepManager
 
         if (isAuto)
         {
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, 8.0f, anchorPos, targetPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, 8.0f, anchorPos, targetPos);
             return;
         }
 
-        if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
+        if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
         {            
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, 8.0f, anchorPos, targetPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, 8.0f, anchorPos, targetPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, -1, anchorPos, targetPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragToyRag, EGUIDETYPE.Drag, -1, anchorPos, targetPos);
         }
     }
 
     private void CloseDragGuide()
     {
-        if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
+        if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragToyRag))
         {
-            MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+            GuideManager.Instance.BreakAutoShow(false);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragToyRag, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragToyRag, true);
         }
     }
 
@@ -347,7 +347,7 @@ public class ToyTidyStepManager : TidyStepManager
         var cellPos = _toyShelves.GetShowGuideCell(EGOODSSTATE.Arrangement);
         if (cellPos == Vector3.zero)
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
             _isClickGuideOpen = false;
             return;
         }
@@ -355,11 +355,11 @@ public class ToyTidyStepManager : TidyStepManager
         var screenPos = _gameCamera.WorldToScreenPoint(cellPos);
         if (_isClickGuideOpen)
         {
-            MonoSingleton<GuideManager>.Instance.ChangeGesturePos(screenPos);
+            GuideManager.Instance.ChangeGesturePos(screenPos);
         }
         else
         {
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyGoods, EGUIDETYPE.Click, -1, screenPos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickToyGoods, EGUIDETYPE.Click, -1, screenPos);
             _isClickGuideOpen = true;
         }
     }
@@ -370,8 +370,8 @@ public class ToyTidyStepManager : TidyStepManager
             return;
 
         _isClickGuideNeedShow = false;
-        MonoSingleton<GuideManager>.Instance.CloseGuide();
-        MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickToyGoods, true);
+        GuideManager.Instance.CloseGuide();
+        GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickToyGoods, true);
         _isClickGuideOpen = false;
     }
 }

@@ -168,7 +168,7 @@ public class UICakeIceTidy : UIBase
 	{
 		for (int i = 0; i < allList.Count; i++)
 		{
-			GoodsMotion goodsRes = MonoSingleton<GoodsCache>.Instance.GetGoodsRes(allList[i].Name);
+			GoodsMotion goodsRes = GoodsCache.Instance.GetGoodsRes(allList[i].Name);
 			goodsRes.BeSingle(null, -1);
 			goodsRes.SetUIShow();
 			goodsRes.gameObject.SetActive(false);

@@ -30,17 +30,17 @@ public class UIClothesBuy : UIBase
 
 	private void OnShowClothesBtnClicked()
 	{
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
 		{
-			MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
-			if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
+			GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
+			if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
+				GuideManager.Instance.CloseGuide();
 			}
 		}
-		else if (MonoSingleton<GuideManager>.Instance.AutoShow)
+		else if (GuideManager.Instance.AutoShow)
 		{
-			MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+			GuideManager.Instance.BreakAutoShow(false);
 		}
 		_showShoeshatsBtn.gameObject.SetActive(true);
 		_showClothesBtn.gameObject.SetActive(false);
@@ -50,17 +50,17 @@ public class UIClothesBuy : UIBase
 
 	private void OnShowShoeshatsBtnClicked()
 	{
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
 		{
-			MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
-			if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
+			GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn, true);
+			if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_ClickClothShelvesBtn)
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
+				GuideManager.Instance.CloseGuide();
 			}
 		}
-		else if (MonoSingleton<GuideManager>.Instance.AutoShow)
+		else if (GuideManager.Instance.AutoShow)
 		{
-			MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+			GuideManager.Instance.BreakAutoShow(false);
 		}
 		_showShoeshatsBtn.gameObject.SetActive(false);
 		_showClothesBtn.gameObject.SetActive(true);
@@ -71,13 +71,13 @@ public class UIClothesBuy : UIBase
 	public void ShowShelvesBtnClickGuide()
 	{
 		Vector3 vector = UIManager.Instance.UICamera().WorldToScreenPoint(_showShoeshatsBtn.transform.position);
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
 		{
-			MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, -1, vector, default(Vector3));
+			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, -1, vector, default(Vector3));
 		}
 		else
 		{
-			MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, 8f, vector, default(Vector3));
+			GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, 8f, vector, default(Vector3));
 		}
 	}
 }

@@ -75,17 +75,17 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 
 	private void OnFinishBtnClicked()
 	{
-		if (MonoSingleton<GuideManager>.Instance.GuideShow)
+		if (GuideManager.Instance.GuideShow)
 		{
-			MonoSingleton<GuideManager>.Instance.CloseGuide();
+			GuideManager.Instance.CloseGuide();
 		}
-		if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn))
+		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn))
 		{
-			MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn, true);
+			GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothFinishBtn, true);
 		}
-		if (MonoSingleton<GuideManager>.Instance.AutoShow)
+		if (GuideManager.Instance.AutoShow)
 		{
-			MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+			GuideManager.Instance.BreakAutoShow(false);
 		}
 		StopAllCoroutines();
 		_finishBtn.interactable = false;
@@ -131,14 +131,14 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 			{
 				_bodyPartList[index].transform.parent.gameObject.SetActive(true);
 			}
-			if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFirstUI))
+			if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothFirstUI))
 			{
-				MonoSingleton<GuideManager>.Instance.CloseGuide();
-				MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothFirstUI, true);
+				GuideManager.Instance.CloseGuide();
+				GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickClothFirstUI, true);
 			}
-			else if (MonoSingleton<GuideManager>.Instance.AutoShow)
+			else if (GuideManager.Instance.AutoShow)
 			{
-				MonoSingleton<GuideManager>.Instance.BreakAutoShow(true);
+				GuideManager.Instance.BreakAutoShow(true);
 			}
 			_bodyPartList[index].ShowClickFirstUIGuide();
 			_curViewIndex = index;
@@ -218,19 +218,19 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 	{
 		yield return new WaitForSeconds(0.1f);
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_bodyPartTges[1].transform.position);
-		MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFirstUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
+		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFirstUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
 	}
 
 	public void ShowFinishBtnClickGuide()
 	{
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_finishBtn.transform.position);
-		MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, -1, pos, default(Vector3));
+		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, -1, pos, default(Vector3));
 	}
 
 	public void ShowFinishBtnClickEffect()
 	{
-		MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+		GuideManager.Instance.BreakAutoShow(false);
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_finishBtn.transform.position);
-		MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, 8f, pos, default(Vector3));
+		GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, 8f, pos, default(Vector3));
 	}
 }

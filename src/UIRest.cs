@@ -35,8 +35,8 @@ public class UIRest : UIBase
         }
 
         AudioManager.Instance.StopSound();
-        MonoSingleton<GuideManager>.Instance.CloseEffect();
-        MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+        GuideManager.Instance.CloseEffect();
+        GuideManager.Instance.BreakAutoShow(false);
     }
     //关闭休息
     public override void OnStop()

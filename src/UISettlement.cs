@@ -99,15 +99,15 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
         }
 
         Vector3 guideOriigalPos = _uiCam.WorldToScreenPoint(_moneyList[0].transform.position + new Vector3(0f, 50f, 0f));
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
         {
             Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position + new Vector3(-0.4f, 0f, -1.5f));
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, -1, guideOriigalPos, guideTargetPos, EGESTURESHOWTYPE.Normal);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, -1, guideOriigalPos, guideTargetPos, EGESTURESHOWTYPE.Normal);
         }
         else
         {
             Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position);
-            MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
         }
     }
 
@@ -136,13 +136,13 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
                 _curMoney.SetBreath(false);
                 _moneyZ = UIManager.Instance.UICamera().WorldToScreenPoint(_curMoney.transform.position).z;
 
-                if (MonoSingleton<GuideManager>.Instance.GuideShow)
+                if (GuideManager.Instance.GuideShow)
                 {
-                    MonoSingleton<GuideManager>.Instance.CloseGuide();
+                    GuideManager.Instance.CloseGuide();
                 }
                 else
                 {
-                    MonoSingleton<GuideManager>.Instance.BreakAutoShow();
+                    GuideManager.Instance.BreakAutoShow();
                 }
                 break;
             }
@@ -168,10 +168,10 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
                 _curMoney.transform.ResetLocal();
                 _curMoney.Pay = true;
                 _moneyCnt--;
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
                 {
-                    MonoSingleton<GuideManager>.Instance.CloseGuide();
-                    MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_DragMoney, true);
+                    GuideManager.Instance.CloseGuide();
+                    GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_DragMoney, true);
                 }
                 GameStepBase.PlaySound("sound/effect", "common_click", true);
             }
@@ -179,9 +179,9 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
             {
                 _curMoney.ResetPos();
                 _curMoney.SetBreath(true);
-                if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
+                if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
                 {
-                    MonoSingleton<GuideManager>.Instance.ResumeDragGuide();
+                    GuideManager.Instance.ResumeDragGuide();
                 }
             }
             _curMoney = null;
@@ -193,7 +193,7 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
             }
             else
             {
-                if (MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
+                if (GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
                 {
                     Vector3 position = Vector3.zero;
                     for (int i = 0; i < _moneyList.Count; i++)
@@ -206,7 +206,7 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
                     }
                     Vector3 guideOriigalPos = _uiCam.WorldToScreenPoint(position + new Vector3(0f, 50f, 0f));
                     Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position);
-                    MonoSingleton<GuideManager>.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
+                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
                 }
             }
         }

@@ -40,7 +40,7 @@ public class UIShoppingDone : UIBase
         GameRest.Instance.TimeToRestCallback = SubOrderInLayer;
         GameRest.Instance.RestOverCallback = AddOrderInLayer;
         _heart.interactable = true;
-        _scoreText.text = MonoSingleton<ScoreManager>.Instance.TotalScore.ToString();
+        _scoreText.text = ScoreManager.Instance.TotalScore.ToString();
     }
 
     public override void OnStop()
@@ -80,10 +80,10 @@ public class UIShoppingDone : UIBase
         _heart.transform.localScale = new Vector3(2f, 2f, 1f);
         _heart.transform.DOScale(new Vector3(1.5f, 1.5f, 1f), 1.5f);
         _heart.transform.DOBlendableMoveBy(_heartTargetPos.position - _heart.transform.position, 1.5f).SetEase(Ease.Linear).OnComplete(HeartFlyDone);
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickHeart))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickHeart))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickHeart, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickHeart, true);
         }
         GameStepBase.PlaySound("sound/effect", "common_click", true);
         if(_clickHeart != null)
@@ -94,7 +94,7 @@ public class UIShoppingDone : UIBase
 
     private void HeartFlyDone()
     {
-        _scoreText.text = MonoSingleton<ScoreManager>.Instance.TotalScore.ToString();
+        _scoreText.text = ScoreManager.Instance.TotalScore.ToString();
         _heart.gameObject.SetActive(false);
         _heartFlyDoneEffect.SetActive(true);
         if(_heartFlyDone != null)
@@ -106,7 +106,7 @@ public class UIShoppingDone : UIBase
 
     public void ShowNewMedal(string medalName, Callback<MedalGameObj> showMedalDone)
     {
-        MedalGameObj medal = MonoSingleton<MedalCache>.Instance.GetMedal(medalName);
+        MedalGameObj medal = MedalCache.Instance.GetMedal(medalName);
         if(medal == null)
         {
             return;

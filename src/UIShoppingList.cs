@@ -84,13 +84,13 @@ public class UIShoppingList : UIBase
     {
         if (!_combineParts.TryGetValue(itemName, out List<string> parts))
         {
-            item.Init(MonoSingleton<GoodsCache>.Instance.GetGoodsRes(itemName), isDone);
+            item.Init(GoodsCache.Instance.GetGoodsRes(itemName), isDone);
             return;
         }
         Transform combine = new GameObject(itemName).transform;
         for (int i = 0; i < parts.Count; i++)
         {
-            MonoSingleton<GoodsCache>.Instance.GetGoodsRes(parts[i]).transform.SetParent(combine, false);
+            GoodsCache.Instance.GetGoodsRes(parts[i]).transform.SetParent(combine, false);
         }
         item.Init(combine, isDone, itemName);
     }
@@ -118,10 +118,10 @@ public class UIShoppingList : UIBase
     public void ShowClickShoppingListGuide()
     {
         ShoppingListData data = _lists.Find(d => !d.Done);
-        if (data != null && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
+        if (data != null && !GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
         {
             Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_items[data.GoodsName].transform.position);
-            MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickShoppingList, EGUIDETYPE.Click, -1, pos);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickShoppingList, EGUIDETYPE.Click, -1, pos);
         }
     }
 
@@ -131,10 +131,10 @@ public class UIShoppingList : UIBase
         {
             return;
         }
-        if (!MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
+        if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickShoppingList))
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
-            MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_ClickShoppingList, true);
+            GuideManager.Instance.CloseGuide();
+            GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_ClickShoppingList, true);
         }
         BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.CustomerGotoShelves, data.ShelvesType);
     }

@@ -41,14 +41,14 @@ public class UIShoppingListWin : UIBase
         for (int i = 0; i < lists.Length; i++)
         {
             UISingleGoodsItem item = Instantiate(_itemPfb, _itemRoot);
-            item.Init(MonoSingleton<GoodsCache>.Instance.GetGoodsRes(lists[i].GoodsName), showDone && lists[i].Done);
+            item.Init(GoodsCache.Instance.GetGoodsRes(lists[i].GoodsName), showDone && lists[i].Done);
         }
     }
 
     public void ShowClickOkGuide()
     {
         Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_okBtn.transform.position);
-        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_ClickCustomer, EGUIDETYPE.Click, -1, pos);
+        GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickCustomer, EGUIDETYPE.Click, -1, pos);
     }
 
     private void OnOkClick()

@@ -51,17 +51,17 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
         if (_handelAble)
         {
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.OnBtnQuitShoppingClick);
-            if (MonoSingleton<GuideManager>.Instance.GuideShow)
+            if (GuideManager.Instance.GuideShow)
             {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
+                GuideManager.Instance.CloseGuide();
             }
-            if (MonoSingleton<GuideManager>.Instance.EffectShow)
+            if (GuideManager.Instance.EffectShow)
             {
-                MonoSingleton<GuideManager>.Instance.CloseEffect();
+                GuideManager.Instance.CloseEffect();
             }
-            if (MonoSingleton<GuideManager>.Instance.AutoShow)
+            if (GuideManager.Instance.AutoShow)
             {
-                MonoSingleton<GuideManager>.Instance.BreakAutoShow(false);
+                GuideManager.Instance.BreakAutoShow(false);
             }
         }
     }
@@ -75,9 +75,9 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
     public void SetRightGuidepostState(bool isOn)
     {
         _rightGuidepost.gameObject.SetActive(isOn);
-        if (!isOn && MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerRightMove)
+        if (!isOn && GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_CustomerRightMove)
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
         }
     }
 
@@ -97,9 +97,9 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
     {
         _upGuidepost.SetActive(false);
         _downGuidepost.SetActive(false);
-        if (MonoSingleton<GuideManager>.Instance.GuideShow && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
+        if (GuideManager.Instance.GuideShow && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
         {
-            MonoSingleton<GuideManager>.Instance.CloseGuide();
+            GuideManager.Instance.CloseGuide();
         }
     }
 
@@ -108,12 +108,12 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
         GameObject curRaycast = eventData.pointerCurrentRaycast.gameObject;
         if (curRaycast.Equals(_upGuidepost) || curRaycast.Equals(_downGuidepost))
         {
-            if (MonoSingleton<GuideManager>.Instance.GuideShow
-                && !MonoSingleton<GuideManager>.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove)
-                && MonoSingleton<GuideManager>.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
+            if (GuideManager.Instance.GuideShow
+                && !GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_CustomerDownMove)
+                && GuideManager.Instance.CurGuideName == EGUIDENAME.Guide_CustomerDownMove)
             {
-                MonoSingleton<GuideManager>.Instance.CloseGuide();
-                MonoSingleton<GuideManager>.Instance.SetGuideState(EGUIDENAME.Guide_CustomerDownMove,true);
+                GuideManager.Instance.CloseGuide();
+                GuideManager.Instance.SetGuideState(EGUIDENAME.Guide_CustomerDownMove,true);
             }
             HideGuidepost();
             BroadcastManager.Broadcast((ushort)EBROADCASTEVENT_GAME.CustomerUpOrDown);
@@ -127,7 +127,7 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
             return;
         }
         Vector3 rightBtnScreenPos = UIManager.Instance.UICamera().WorldToScreenPoint(_rightGuidepost.transform.position);
-        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_CustomerRightMove, EGUIDETYPE.Click, -1, rightBtnScreenPos, Vector3.zero, EGESTURESHOWTYPE.Left);
+        GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_CustomerRightMove, EGUIDETYPE.Click, -1, rightBtnScreenPos, Vector3.zero, EGESTURESHOWTYPE.Left);
     }
 
     public void ShowDownBtnGuide()
@@ -139,7 +139,7 @@ public class UISupermarketNear : UIBase, IPointerDownHandler
         Vector3 downBtnScreenPos =
             UIManager.Instance.UICamera()
                 .WorldToScreenPoint(_downGuidepost.transform.position + new Vector3(0f, 50f, 0f));
-        MonoSingleton<GuideManager>.Instance.ShowGuide(EGUIDENAME.Guide_CustomerDownMove, EGUIDETYPE.Click, -1,
+        GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_CustomerDownMove, EGUIDETYPE.Click, -1,
             downBtnScreenPos, Vector3.zero, EGESTURESHOWTYPE.Up);
     }
 
