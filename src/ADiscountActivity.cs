@@ -118,8 +118,8 @@ public class ADiscountActivity : UIBase
     }
 
     private void OnCopyCodeBtnClick() {
-        bool flag = DeviceEventHandle.Instance.CallFunction<bool>("CopyTextToClipboard", new object[] { _codeString });
-        if (flag && !GetCodeSuccessTip.activeSelf)
+        bool copied = DeviceEventHandle.Instance.CallFunction<bool>("CopyTextToClipboard", new object[] { _codeString });
+        if (copied && !GetCodeSuccessTip.activeSelf)
         {
             GetCodeSuccessTip.SetActive(true);
         }
@@ -245,8 +245,7 @@ public class ADiscountActivity : UIBase
 
     private bool IsInstalledADiscountApp()
     {
-        bool flag = DeviceEventHandle.Instance.CallFunction<bool>("IsInstalledPackage", new object[] { PackageName });
-        return flag;
+        return DeviceEventHandle.Instance.CallFunction<bool>("IsInstalledPackage", new object[] { PackageName });
     }
 
 	private void OnValueChanged(Vector2 value)

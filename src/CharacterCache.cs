@@ -31,7 +31,7 @@ public class CharacterCache : MonoSingleton<CharacterCache>
             }
 
             AssetItem temp = new AssetItem("pfb/character", shouldLoadRes).SetHotUpdate(hotUpdate).SetFinishCallBack(LoadResoucesDone);
-            UnityFramework.ResourcesManager.Instance.Load(temp);
+            ResourcesManager.Instance.Load(temp);
 
             while (!_inited)
             {
@@ -72,7 +72,7 @@ public class CharacterCache : MonoSingleton<CharacterCache>
             AddNewRes(loadItem.AssetNameList[i], loadItem.AssetObjectDic[loadItem.AssetNameList[i]] as GameObject);
             yield return wfs;
         }
-        UnityFramework.ResourcesManager.Instance.UnLoad(loadItem);
+        ResourcesManager.Instance.UnLoad(loadItem);
         _inited = true;
         Debug.Log("加载角色到缓存 成功");
     }

@@ -88,7 +88,7 @@ public class ClothesListScrollView : UIScrollView
 		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothSecondUI) && !GuideManager.Instance.GuideShow)
 		{
 			Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_itemList[0].transform.position);
-			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothSecondUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
+			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothSecondUI, EGUIDETYPE.Click, -1, pos);
 		}
 	}
 

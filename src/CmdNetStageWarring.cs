@@ -40,7 +40,7 @@ public class CmdNetStageWarring
     /// </summary>
     private static void SetTipWindowData(UIBase uI)
     {
-        UITipWindow uITipWindow = (UITipWindow)(object)uI;
+        UITipWindow uITipWindow = (UITipWindow)uI;
         uITipWindow.SetData(BgType.Normal, "哦哦,没有网络咯~~", "刷新", "取消", OkBackFun, CancelBackFun, "");
     }
 

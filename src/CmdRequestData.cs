@@ -162,7 +162,7 @@ public static class CmdRequestData
             string version = table["version"] as string;
 
             PrivacyInfo pcs = new PrivacyInfo();
-            pcs.Popup = isPopup != 0 ? true : false;
+            pcs.Popup = isPopup != 0;
             pcs.Privacy_url = privacyUrl;
             pcs.Protocol_url = protocolUrl;
             pcs.Version = version;
@@ -380,10 +380,10 @@ public static class CmdRequestData
             var discovery = table["discovery"] as string;
             var parentCenterApp = table["parent_center_app_rec"] as string;
             var moreApp = table["app_popup_rec"] as string;
-            nav.AnimCityShow = animCity.ToString() == "1" ? true : false;
-            nav.DiscoveryShow = discovery.ToString() == "1" ? true : false;
-            nav.ParentCenterAppShow = parentCenterApp.ToString() == "1" ? true : false;
-            nav.MoreAppShow = moreApp.ToString() == "1" ? true : false;
+            nav.AnimCityShow = animCity.ToString() == "1";
+            nav.DiscoveryShow = discovery.ToString() == "1";
+            nav.ParentCenterAppShow = parentCenterApp.ToString() == "1";
+            nav.MoreAppShow = moreApp.ToString() == "1";
             ProxyNetData.Instance.Navigation = nav;
         }
     }

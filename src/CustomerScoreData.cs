@@ -39,7 +39,7 @@ public class CustomerScoreData
             CustomerScore = 0;
             PlayerPrefs.SetInt(Name, CustomerScore);
         }
-        IsFull = CustomerScore >= FullScore ? true : false;
+        IsFull = CustomerScore >= FullScore;
     }
 
     public void AddScore(int score, ref bool hasNew)

@@ -18,7 +18,7 @@ public class DrinkGoods : Goods
     private Renderer _meshRenderer;
 
     //饮品原本的方向
-    private Vector3 _forward = new Vector3(0, 0, 0);
+    private Vector3 _forward = Vector3.zero;
 
     //用于计算射线投射点和模型中心的差距
     private Vector3 _offset;

@@ -23,7 +23,7 @@ public class FruitGoods : Goods
 
     public FruitGoods(GoodsData data) : base(data)
     {
-        _forward = new Vector3(0, 0, 0);
+        _forward = Vector3.zero;
     }
 
     public override void Init(GoodsMotion motion)

@@ -63,7 +63,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
             ESHELVESTYPE key = keys[i];
             AssetItem temp = new AssetItem("goods/" + key.ToString().ToLower(), resShouldLoadDic[keys[i]].ToArray()).SetHotUpdate(hotUpdate).SetFinishCallBack(LoadResoucesDone);
             _needLoadCnt += 1;
-            UnityFramework.ResourcesManager.Instance.Load(temp);
+            ResourcesManager.Instance.Load(temp);
         }
 
         while (_needLoadCnt > 0)
@@ -92,7 +92,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
                 {
                     AddNewGoodsRes(loadItem.AssetNameList[i], loadItem.AssetObjectDic[loadItem.AssetNameList[i]] as GameObject);
                 }
-                UnityFramework.ResourcesManager.Instance.UnLoad(loadItem);
+                ResourcesManager.Instance.UnLoad(loadItem);
                 _needLoadCnt--;
                 Debug.Log("加载商品到缓存 成功");
             }
@@ -116,7 +116,7 @@ public class GoodsCache : MonoSingleton<GoodsCache>
             AddNewGoodsRes(loadItem.AssetNameList[i], loadItem.AssetObjectDic[loadItem.AssetNameList[i]] as GameObject);
             yield return wfs;
         }
-        UnityFramework.ResourcesManager.Instance.UnLoad(loadItem);
+        ResourcesManager.Instance.UnLoad(loadItem);
         _needLoadCnt--;
         Debug.Log("加载商品到缓存 成功");
     }

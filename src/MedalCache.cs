@@ -87,7 +87,7 @@ public class MedalCache : MonoSingleton<MedalCache>
             AddNewRes(loadItem.AssetNameList[i], loadItem.AssetObjectDic[loadItem.AssetNameList[i]] as GameObject);
             yield return wfs;
         }
-        UnityFramework.ResourcesManager.Instance.UnLoad(loadItem);
+        ResourcesManager.Instance.UnLoad(loadItem);
         _inited = true;
         Debug.Log("加载勋章到缓存 成功");
     }

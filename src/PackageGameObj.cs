@@ -230,7 +230,7 @@ public class PackageGameObj : MonoBehaviour
 
         List<Transform> posGoods = new List<Transform>(group.AllGoodsTrans);
 
-        int num = posGoods.Count;
+        int spawnCount = posGoods.Count;
 
         //不是坚果则不加载坚果
         if (!data.GoodsName.Contains("nut"))
@@ -245,21 +245,21 @@ public class PackageGameObj : MonoBehaviour
                 }
             }
 
-            num = posGoods.Count;
+            spawnCount = posGoods.Count;
         }
 
         if (!full)
         {
-            if (data.NeedCnt > num)
+            if (data.NeedCnt > spawnCount)
             {
                 Debug.LogError("商品数量大于包装锚点数，无法生成商品");
                 return;
             }
 
-            num = data.NeedCnt;
+            spawnCount = data.NeedCnt;
         }
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < spawnCount; i++)
         {
             GoodsMotion go = GoodsCache.Instance.GetGoodsRes(data.GoodsName);
 

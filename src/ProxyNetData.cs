@@ -331,22 +331,22 @@ public class ProxyNetData : ProxyBase
     /// </summary>
     private bool CheckDailyUpdate()
     {
-        var flag = true;
+        var isToday = true;
         var currentTime = DateTime.Now.ToString("yyyy-MM-dd");
         if (PlayerPrefs.HasKey(DailySaveKey))
         {
             if (!PlayerPrefs.GetString(DailySaveKey)
                 .Equals(currentTime))
             {
-                flag = false;
+                isToday = false;
             }
         }
         else
         {
-            flag = false;
+            isToday = false;
         }
 
-        return flag;
+        return isToday;
     }
 
     /// <summary>

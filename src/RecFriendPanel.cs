@@ -260,7 +260,7 @@ public class RecFriendPanel : SettingChildPanelBase
             Rect rect = new Rect(0, 0, texture.width, texture.height);
             // The sprite covers the whole texture, with its pivot at the bottom-left corner (0,
             // 0).
-            Sprite sp = Sprite.Create(texture, rect, new Vector2(0, 0));
+            Sprite sp = Sprite.Create(texture, rect, Vector2.zero);
             _downLoadQrBtn.GetComponent<Image>().sprite = sp;
         }
     }
@@ -270,7 +270,7 @@ public class RecFriendPanel : SettingChildPanelBase
         if (texture != null)
         {
             Rect rect = new Rect(0, 0, texture.width, texture.height);
-            Sprite sp = Sprite.Create(texture, rect, new Vector2(0, 0));
+            Sprite sp = Sprite.Create(texture, rect, Vector2.zero);
             _weChatQrBtn.GetComponent<Image>().sprite = sp;
         }
     }

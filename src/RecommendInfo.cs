@@ -70,7 +70,7 @@ public class RecommendInfo {
 
         string lastFileName = arr[arr.Length - 1];
 
-        Texture2D readTex = UnityFramework.FileTool.LoadTextureFile(Define_Path.NetPicSavePath,lastFileName);
+        Texture2D readTex = FileTool.LoadTextureFile(Define_Path.NetPicSavePath,lastFileName);
 
         if (readTex != null)
         {
@@ -80,7 +80,7 @@ public class RecommendInfo {
             }
             else
             {
-                UnityFramework.FileTool.DeleteFile(Define_Path.NetPicSavePath, lastFileName);
+                FileTool.DeleteFile(Define_Path.NetPicSavePath, lastFileName);
 
                 GetPic(url, callBack);
                 return;
@@ -112,7 +112,7 @@ public class RecommendInfo {
     {
         if (handle != null)
         {
-            Texture2D PicTexture = UnityFramework.FileTool.LoadTextureFile(Define_Path.NetPicSavePath, handle.FileName);
+            Texture2D PicTexture = FileTool.LoadTextureFile(Define_Path.NetPicSavePath, handle.FileName);
 
             if(_loadPicCallBack.ContainsKey(handle.FileName))
             {

@@ -136,11 +136,11 @@ public class ScrollPermitModule : MonoBehaviour, IDragHandler, IBeginDragHandler
         {
             if (mouseBeginX > mouseEndX)
             {
-                tempCount = (int)Mathf.Clamp(tempCount + 1, 0, _pageArr.Count - 1);
+                tempCount = Mathf.Clamp(tempCount + 1, 0, _pageArr.Count - 1);
             }
             if (mouseBeginX < mouseEndX)
             {
-                tempCount = (int)Mathf.Clamp(tempCount - 1, 0, _pageArr.Count - 1);
+                tempCount = Mathf.Clamp(tempCount - 1, 0, _pageArr.Count - 1);
             }
         }
         currentIndex = tempCount;

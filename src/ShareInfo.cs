@@ -31,7 +31,7 @@ public class ShareInfo : RecommendInfo
 
         string lastFileName = arr[arr.Length - 1];
 
-        return UnityFramework.Define_Path.NetPicSavePath + lastFileName;
+        return Define_Path.NetPicSavePath + lastFileName;
 
     }
 }

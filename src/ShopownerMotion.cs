@@ -29,8 +29,7 @@ public class ShopownerMotion : MonoBehaviour
     }
     public void PlayTalk(ETALKINDEX index)
     {
-        int tem = (int)index;
-        _anim.SetTrigger("Talk"+tem);
+        _anim.SetTrigger("Talk" + (int)index);
         _playShake = false;
     }
     public void PlayGettingCash(Callback onDone)

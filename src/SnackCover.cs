@@ -43,7 +43,7 @@ public class SnackCover : MonoBehaviour
     public void Close()
 	{
         _isOpen = false;
-        _mod.transform.DOLocalRotate(new Vector3(0, 0, 0), 0.3f);
+        _mod.transform.DOLocalRotate(Vector3.zero, 0.3f);
     }
 
     public Vector3 GetGuidePos()

@@ -70,14 +70,14 @@ public class UIClothesBuy : UIBase
 
 	public void ShowShelvesBtnClickGuide()
 	{
-		Vector3 vector = UIManager.Instance.UICamera().WorldToScreenPoint(_showShoeshatsBtn.transform.position);
+		Vector3 screenPos = UIManager.Instance.UICamera().WorldToScreenPoint(_showShoeshatsBtn.transform.position);
 		if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_ClickClothShelvesBtn))
 		{
-			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, -1, vector, default(Vector3));
+			GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, -1, screenPos);
 		}
 		else
 		{
-			GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, 8f, vector, default(Vector3));
+			GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothShelvesBtn, EGUIDETYPE.Click, 8f, screenPos);
 		}
 	}
 }

@@ -29,9 +29,9 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 
 	public void SetLeftRightBtnPos(Vector3 pos)
 	{
-		Vector3 vector = GameManager.Instance.MainCamera.WorldToScreenPoint(pos);
+		Vector3 screenPos = GameManager.Instance.MainCamera.WorldToScreenPoint(pos);
 		Vector2 localPoint;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(), vector, UIManager.Instance.UICamera(), out localPoint);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(), screenPos, UIManager.Instance.UICamera(), out localPoint);
 		_leftBtn.localPosition = new Vector2(localPoint.x - 345f, localPoint.y + 200f);
 		_rightBtn.localPosition = new Vector2(localPoint.x + 375f, localPoint.y + 200f);
 	}
@@ -161,27 +161,27 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 
 	public void SetMesh(List<GoodsData> clothesList)
 	{
-		List<GoodsData> list = new List<GoodsData>();
-		List<GoodsData> list2 = new List<GoodsData>();
-		List<GoodsData> list3 = new List<GoodsData>();
-		List<GoodsData> list4 = new List<GoodsData>();
+		List<GoodsData> headList = new List<GoodsData>();
+		List<GoodsData> upperList = new List<GoodsData>();
+		List<GoodsData> lowerList = new List<GoodsData>();
+		List<GoodsData> footList = new List<GoodsData>();
 		for (int i = 0; i < clothesList.Count; i++)
 		{
 			if (clothesList[i].Name.Contains("head"))
 			{
-				list.Add(clothesList[i]);
+				headList.Add(clothesList[i]);
 			}
 			else if (clothesList[i].Name.Contains("upper"))
 			{
-				list2.Add(clothesList[i]);
+				upperList.Add(clothesList[i]);
 			}
 			else if (clothesList[i].Name.Contains("lower"))
 			{
-				list3.Add(clothesList[i]);
+				lowerList.Add(clothesList[i]);
 			}
 			else if (clothesList[i].Name.Contains("foot"))
 			{
-				list4.Add(clothesList[i]);
+				footList.Add(clothesList[i]);
 			}
 		}
 		for (int j = 0; j < _bodyPartList.Length; j++)
@@ -189,16 +189,16 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 			switch (_bodyPartList[j].BodyPartType)
 			{
 			case EBODYPARTTYPE.Head:
-				_bodyPartList[j].SetMesh(list);
+				_bodyPartList[j].SetMesh(headList);
 				break;
 			case EBODYPARTTYPE.Upper:
-				_bodyPartList[j].SetMesh(list2);
+				_bodyPartList[j].SetMesh(upperList);
 				break;
 			case EBODYPARTTYPE.Lower:
-				_bodyPartList[j].SetMesh(list3);
+				_bodyPartList[j].SetMesh(lowerList);
 				break;
 			case EBODYPARTTYPE.Foot:
-				_bodyPartList[j].SetMesh(list4);
+				_bodyPartList[j].SetMesh(footList);
 				break;
 			}
 		}
@@ -218,19 +218,19 @@ public class UIClothesTidy : UIBase, IPointerDownHandler, IEventSystemHandler, I
 	{
 		yield return new WaitForSeconds(0.1f);
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_bodyPartTges[1].transform.position);
-		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFirstUI, EGUIDETYPE.Click, -1, pos, default(Vector3));
+		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFirstUI, EGUIDETYPE.Click, -1, pos);
 	}
 
 	public void ShowFinishBtnClickGuide()
 	{
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_finishBtn.transform.position);
-		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, -1, pos, default(Vector3));
+		GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, -1, pos);
 	}
 
 	public void ShowFinishBtnClickEffect()
 	{
 		GuideManager.Instance.BreakAutoShow(false);
 		Vector3 pos = UIManager.Instance.UICamera().WorldToScreenPoint(_finishBtn.transform.position);
-		GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, 8f, pos, default(Vector3));
+		GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_ClickClothFinishBtn, EGUIDETYPE.Click, 8f, pos);
 	}
 }

@@ -169,7 +169,7 @@ public class UIDiscovery : UIBase
             cell.name = gridRoot.transform.childCount.ToString();
             cell.gameObject.SetActive(true);
             cell.transform.SetParent(gridRoot.transform);
-            cell.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+            cell.transform.localRotation = Quaternion.Euler(Vector3.zero);
             _tableCells.Add(cell);
         }
         float height = ScrollRect.content.rect.height + info.Count * ScrollItemY;

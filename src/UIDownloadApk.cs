@@ -91,7 +91,7 @@ public class UIDownloadApk : UIBase
             readLenght = _downloadHandle.ReadLength;
             if (totalLenght != 0)
             {
-                value = (float)(readLenght) / (float)totalLenght;
+                value = (float)readLenght / totalLenght;
             }
             else
             {

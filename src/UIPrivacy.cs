@@ -148,7 +148,7 @@ public class UIPrivacy : UIBase
 
         int localV = Int32.Parse(updateVersionStr);
 
-        isCanShow = Int32.Parse(updateVersion) > localV ? true : false;
+        isCanShow = Int32.Parse(updateVersion) > localV;
 
         if (updateVersionStr == "-1")
         {
