@@ -35,7 +35,7 @@ public class IceTidyStepManager : TidyStepManager
             _goodsList = new List<GoodsData>();
             for (int i = 0; i < XmlManager.Instance.GoodsData.GoodsDataList.Count; i++)
             {
-                if (XmlManager.Instance.GoodsData.GoodsDataList[i].ShelvesType == 12)
+                if (XmlManager.Instance.GoodsData.GoodsDataList[i].ShelvesType == (int)ESHELVESTYPE.Ice)
                 {
                     _goodsList.Add(XmlManager.Instance.GoodsData.GoodsDataList[i]);
                 }
