@@ -47,7 +47,7 @@ public class DatePanel : MonoBehaviour
     //定位点记录
     private List<int> _initYearLocal;
     /// <summary>
-    /// Per-label y offsets from Initance (0, 80, 160 and so on), used as the bands in Changed.
+    /// Per-label y offsets from InitLabels (0, 80, 160 and so on), used as the bands in Changed.
     /// </summary>
     private List<int> _initMonthLocal;
     private List<int> _initDayLocal;
@@ -113,9 +113,9 @@ public class DatePanel : MonoBehaviour
         {
             Destroy(YearGrid.transform.GetChild(i).gameObject);
         }
-        Initance(YearGrid, _yearList, _initYearLocal);
-        Initance(MonthGrid, _monthList, _initMonthLocal);
-        Initance(DayGrid, _dayList, _initDayLocal);
+        InitLabels(YearGrid, _yearList, _initYearLocal);
+        InitLabels(MonthGrid, _monthList, _initMonthLocal);
+        InitLabels(DayGrid, _dayList, _initDayLocal);
         // The stored date is expected as year-month-day; with fewer than three parts today is
         // used, and with more than three no grid is moved.
         var time = ProxyPlayer.Instance.BabyDataList[1];
@@ -238,7 +238,7 @@ public class DatePanel : MonoBehaviour
             }
         }
         _initDayLocal.Clear();
-        Initance(DayGrid, _dayList, _initDayLocal);
+        InitLabels(DayGrid, _dayList, _initDayLocal);
 
         //刷新Month
         if (MonthGrid.transform.childCount !=0)
@@ -249,7 +249,7 @@ public class DatePanel : MonoBehaviour
             }
         }
         _initMonthLocal.Clear();
-        Initance(MonthGrid, _monthList,_initMonthLocal);
+        InitLabels(MonthGrid, _monthList,_initMonthLocal);
     }
 
     /// <summary>
@@ -310,7 +310,7 @@ public class DatePanel : MonoBehaviour
     /// <summary>
     /// 初始化textLable
     /// </summary>
-    void Initance(GridLayoutGroup Grid, List<string> datas,List<int> local)
+    void InitLabels(GridLayoutGroup Grid, List<string> datas,List<int> local)
     {
         if(_textPatten != null)
         {

@@ -138,10 +138,10 @@ public class RecAppPanel : SettingChildPanelBase
     {
         // Screen height cancels out, so the result is toolbar height / 2160. For example, a
         // 108-unit toolbar gives 0.05 on a 1080 screen (1 / 20) and on any other screen.
-        Vector2 stanponit = new Vector2(1920, 1080);
-        Vector2 vramponit = new Vector2(Screen.width, Screen.height);
-        var heightRatio = (vramponit.y / stanponit.y);
-        var toolBarRatio = (vramponit.y / toolBarRect.rect.height)*2;
+        Vector2 designSize = new Vector2(1920, 1080);
+        Vector2 screenSize = new Vector2(Screen.width, Screen.height);
+        var heightRatio = (screenSize.y / designSize.y);
+        var toolBarRatio = (screenSize.y / toolBarRect.rect.height)*2;
         return heightRatio / toolBarRatio;
     }
     private IEnumerator LateGo()

@@ -69,14 +69,14 @@ public class UIParentLock : UIBase
     private void Refresh(string init)
     {
 
-        ShapeXToData sahpe = XmlManager.Instance.ShapeData;
+        ShapeXToData shapeTable = XmlManager.Instance.ShapeData;
         if (init == "init")
         {
-            sahpe.ResetCount();
+            shapeTable.ResetCount();
         }
 
         List<int> question = new List<int>();
-        List<int> lastQuestion = sahpe.LastID;
+        List<int> lastQuestion = shapeTable.LastID;
         // Ids from the previous quiz are taken out of the pool so this draw cannot repeat them,
         // and they are put back at the end.
         if (lastQuestion != null)
@@ -95,7 +95,7 @@ public class UIParentLock : UIBase
             question.Add(_shapeList[random]);
             _shapeList.Remove(_shapeList[random]);
         }
-        sahpe.SetList(question);
+        shapeTable.SetList(question);
         LoadImage(question);
 
         // For example, question [4, 2, 7] and temp 1 give answer id 2 and _right = 1.

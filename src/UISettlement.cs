@@ -98,16 +98,16 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
             _moneyList.Add(money);
         }
 
-        Vector3 guideOriigalPos = _uiCam.WorldToScreenPoint(_moneyList[0].transform.position + new Vector3(0f, 50f, 0f));
+        Vector3 guideOriginalPos = _uiCam.WorldToScreenPoint(_moneyList[0].transform.position + new Vector3(0f, 50f, 0f));
         if (!GuideManager.Instance.GetGuideState(EGUIDENAME.Guide_DragMoney))
         {
             Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position + new Vector3(-0.4f, 0f, -1.5f));
-            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, -1, guideOriigalPos, guideTargetPos, EGESTURESHOWTYPE.Normal);
+            GuideManager.Instance.ShowGuide(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, -1, guideOriginalPos, guideTargetPos, EGESTURESHOWTYPE.Normal);
         }
         else
         {
             Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position);
-            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
+            GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, 8f, guideOriginalPos, guideTargetPos);
         }
     }
 
@@ -204,9 +204,9 @@ public class UISettlement : UIBase, IPointerDownHandler, IPointerUpHandler, IDra
                             break;
                         }
                     }
-                    Vector3 guideOriigalPos = _uiCam.WorldToScreenPoint(position + new Vector3(0f, 50f, 0f));
+                    Vector3 guideOriginalPos = _uiCam.WorldToScreenPoint(position + new Vector3(0f, 50f, 0f));
                     Vector3 guideTargetPos = GameManager.Instance.MainCamera.WorldToScreenPoint(_moneyTargetPoint.position);
-                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, (float)8f, guideOriigalPos, guideTargetPos);
+                    GuideManager.Instance.SetAutoShowEffect(EGUIDENAME.Guide_DragMoney, EGUIDETYPE.Drag, 8f, guideOriginalPos, guideTargetPos);
                 }
             }
         }
