@@ -207,9 +207,8 @@ public class CustomerData
             _shoppingListDic.TryGetValue(type, out List<ShoppingListData> list);
             if(list == null)
             {
-                List<ShoppingListData> tmpNewList = new List<ShoppingListData>();
-                tmpNewList.Add(shoppingListData);
-                list = tmpNewList;
+                list = new List<ShoppingListData>();
+                list.Add(shoppingListData);
                 _shoppingListDic[type] = list;
             }
             else
@@ -221,8 +220,7 @@ public class CustomerData
         {
             List<ShoppingListData> tmpList = new List<ShoppingListData>();
             tmpList.Add(shoppingListData);
-            List<ShoppingListData> dicList = tmpList;
-            _shoppingListDic.Add(type, dicList);
+            _shoppingListDic.Add(type, tmpList);
         }
     }
 
