@@ -88,15 +88,15 @@ public class CharacterCache : MonoSingleton<CharacterCache>
         tempObj.name = charName;
         tempObj.transform.SetParent(transform);
         tempObj.SetActive(false);
-        CustomerMotion temp = tempObj.GetComponent<CustomerMotion>();
-        if (temp != null)
+        CustomerMotion motion = tempObj.GetComponent<CustomerMotion>();
+        if (motion != null)
         {
             if (!_customerCacheDic.ContainsKey(charName))
             {
                 _customerCacheDic.Add(charName, null);
             }
-            _customerCacheDic[charName] = temp;
-            temp.Init(charName);
+            _customerCacheDic[charName] = motion;
+            motion.Init(charName);
         }
         else
         {

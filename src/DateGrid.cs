@@ -14,14 +14,14 @@ public class DateGrid : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
     /// <summary>拖拽结束要做的事</summary>
     public void OnEndDrag(PointerEventData aEventData)
     {
-        Vector2 temp = Grid.GetComponent<RectTransform>().anchoredPosition;
-        var tempx = temp.x;
-        var tempy = temp.y;
-        if (tempy < 0)
-            tempy = 0;
-        var temp1 = (int)Math.Round(tempy / Grid.cellSize.y);
-        tempy = Grid.cellSize.y * temp1;
-        Grid.GetComponent<RectTransform>().anchoredPosition = new Vector2(tempx, tempy);
+        Vector2 pos = Grid.GetComponent<RectTransform>().anchoredPosition;
+        var x = pos.x;
+        var y = pos.y;
+        if (y < 0)
+            y = 0;
+        var row = (int)Math.Round(y / Grid.cellSize.y);
+        y = Grid.cellSize.y * row;
+        Grid.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
     }
     public void OnDrag(PointerEventData aEventData)
     {

@@ -150,11 +150,11 @@ public class GoodsCache : MonoSingleton<GoodsCache>
     {
         for (int i = 0; i < dataList.Count; i++)
         {
-            string temp = dataList[i].Name;
-            if (_goodsCacheDic[temp] != null)
+            string goodsName = dataList[i].Name;
+            if (_goodsCacheDic[goodsName] != null)
             {
-                Destroy(_goodsCacheDic[temp].gameObject);
-                _goodsCacheDic[temp] = null;
+                Destroy(_goodsCacheDic[goodsName].gameObject);
+                _goodsCacheDic[goodsName] = null;
             }
         }
 

@@ -142,22 +142,22 @@ public class SettingRestTimePanel : SettingChildPanelBase
             BottomTip.SetActive(false);
             return;
         }
-        string temp = "";
+        string timeText = "";
         // Formats minutes, for example 45 → "45分钟", 120 → "2小时", 90 → "1小时30分钟".
         if (time < 60)
         {
-            temp = time + "分钟";
+            timeText = time + "分钟";
 
         }
         else if (time % 60 == 0)
         {
-            temp = (time / 60) + "小时";
+            timeText = (time / 60) + "小时";
         }
         else
         {
-            temp = (time / 60) + "小时" + (time % 60) + "分钟";
+            timeText = (time / 60) + "小时" + (time % 60) + "分钟";
         }
-        Time.text = temp;
+        Time.text = timeText;
         BottomTip.SetActive(true);
 
     }

@@ -157,11 +157,11 @@ public class ToyBuyStepManager : BuyStepManager
         goods.DoBuyAnim();
 
         //飞向购物单
-        GoodsMotion temp = SpawnFlyToUIGoods();
-        if (temp != null)
+        GoodsMotion flyGoods = SpawnFlyToUIGoods();
+        if (flyGoods != null)
         {
             _stage = EGAMESTEPSTAGE.IsDoAnim;
-            ObjFlyToShoppingList(temp.gameObject);
+            ObjFlyToShoppingList(flyGoods.gameObject);
         }
     }
 

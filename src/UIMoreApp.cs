@@ -150,9 +150,9 @@ public class UIMoreApp : UIBase
         {
             if (i < AppCout)
             {
-                GameObject tmp = Instantiate(AppTemp1.gameObject, Content1);
-                var temp = tmp.GetComponent<UIMoreAppRecIcon>();
-                temp.Init(ProxyNetData.Instance.AppRecommend.Apps[i], OnCellClick);
+                GameObject iconObj = Instantiate(AppTemp1.gameObject, Content1);
+                var icon = iconObj.GetComponent<UIMoreAppRecIcon>();
+                icon.Init(ProxyNetData.Instance.AppRecommend.Apps[i], OnCellClick);
             }
         }
     }
@@ -167,9 +167,9 @@ public class UIMoreApp : UIBase
         {
             if (i < AppMaxCout)
             {
-                GameObject tmp = Instantiate(AppTemp2.gameObject, Content2);
-                var temp = tmp.GetComponent<UIMoreAppRecIcon>();
-                temp.Init(ProxyNetData.Instance.AppRecommend.Apps[i], OnCellClick);
+                GameObject iconObj = Instantiate(AppTemp2.gameObject, Content2);
+                var icon = iconObj.GetComponent<UIMoreAppRecIcon>();
+                icon.Init(ProxyNetData.Instance.AppRecommend.Apps[i], OnCellClick);
             }
         }
     }

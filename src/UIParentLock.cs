@@ -98,10 +98,10 @@ public class UIParentLock : UIBase
         shapeTable.SetList(question);
         LoadImage(question);
 
-        // For example, question [4, 2, 7] and temp 1 give answer id 2 and _right = 1.
-        int temp = UnityEngine.Random.Range(0, question.Count);
-        _right = question[temp] - 1;
-        SetQusText(question, temp);
+        // For example, question [4, 2, 7] and answerIndex 1 give answer id 2 and _right = 1.
+        int answerIndex = UnityEngine.Random.Range(0, question.Count);
+        _right = question[answerIndex] - 1;
+        SetQusText(question, answerIndex);
 
         // Restores the pool so it again holds every id for the next draw.
         _shapeList.AddRange(question);
